@@ -1,0 +1,13 @@
+namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
+{
+    /// <summary>Indicates the the processing state of the object for which the property is required.</summary>
+    public enum ProcessingState
+    { 
+        /// <summary>Indicates that the <see cref="Sample"/> has not been proccessed.</summary>
+        Initialized=0, 
+        /// <summary>Indicates that the <see cref="Sample"/> has been proccessed.</summary>
+        Processed=1, 
+        /// <summary>Indicates that the <see cref="Sample"/> has required processing that is not completed.</summary>
+        Dirty=2
+    }
+}
