@@ -1,0 +1,11 @@
+namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
+{
+    /// <summary>
+    /// How far a batch has been processed.
+    /// </summary>
+    public enum BatchState
+    {
+        Unknown,
+        Calibrated
+    }
+}

@@ -1,0 +1,13 @@
+namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
+{
+    /// <summary>
+    /// A quantitation step failed in a way the analysis may pass over, such as a peak that was
+    /// not found.
+    /// </summary>
+    public class RecoverableQuantitationException : ApplicationCommandException
+    {
+        public RecoverableQuantitationException(string message) : base(message)
+        {
+        }
+    }
+}
