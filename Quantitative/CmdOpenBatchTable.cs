@@ -1,0 +1,70 @@
+using System;
+using System.Data;
+using System.IO;
+using System.Xml;
+
+namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
+{
+    /// <summary>
+    /// Opens a batch file (.batch.xml): reads its rows into a new data set and its attributes
+    /// from the root, checks its hash when it has one, and makes it the context's open batch.
+    /// Execute returns the batch ID (a boxed short).
+    /// </summary>
+    public class CmdOpenBatchTable : BatchCommandBase
+    {
+        private readonly string m_batchFolder;
+        private readonly string m_batchFile;
+        private readonly bool m_readOnly;
+
+        public CmdOpenBatchTable(AppCommandContext context, string batchFolder, string batchFile, bool readOnly)
+            : base(context)
+        {
+            m_batchFolder = batchFolder;
+            m_batchFile = batchFile;
+            m_readOnly = readOnly;
+        }
+
+        public override object Execute()
+        {
+            string path = Path.GetFullPath(Path.Combine(m_batchFolder, m_batchFile));
+            if (!File.Exists(path))
+            {
+                throw new ApplicationCommandException(Format("The batch file '{0}' does not exist.", path));
+            }
+            BatchAttributes attributes = new BatchAttributes();
+            BatchDataSet dataSet = new BatchDataSet();
+            try
+            {
+                using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    XmlReaderSettings settings = new XmlReaderSettings();
+                    settings.XmlResolver = null;
+                    settings.CloseInput = false;
+                    using (XmlReader reader = XmlReader.Create(stream, settings))
+                    {
+                        reader.MoveToContent();
+                        attributes.ReadFrom(reader);
+                    }
+                    stream.Position = 0;
+                    if (attributes.HashCode != null && !BatchWriter.CheckHashCode(stream))
+                    {
+                        throw new ApplicationCommandException(Format(
+                            "The batch file '{0}' has been changed outside the program: its hash does not match.", path));
+                    }
+                    stream.Position = 0;
+                    dataSet.ReadXml(stream, XmlReadMode.IgnoreSchema);
+                }
+            }
+            catch (Exception e) when (e is XmlException || e is IOException || e is UnauthorizedAccessException ||
+                e is FormatException)
+            {
+                dataSet.Dispose();
+                throw new ApplicationCommandException(Format("The batch file '{0}' cannot be read: {1}", path, e.Message), e);
+            }
+            dataSet.AcceptChanges();
+            short batchId = dataSet.Batch.Count > 0 ? dataSet.Batch[0].BatchID : (short)1;
+            OpenInContext(batchId, new BatchFile(path, attributes, m_readOnly), dataSet);
+            return batchId;
+        }
+    }
+}
