@@ -198,8 +198,15 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
                 dlg.height = PlotPageSettings.ToDialogUnit(m_pageSettings.Height, isMetric);
                 // GetHdevmode and GetHdevnames return newly allocated global memory; the finally
                 // block frees whatever handles the structure holds when the dialog returns.
-                dlg.hDevMode = printerSettings.GetHdevmode();
-                dlg.hDevNames = printerSettings.GetHdevnames();
+                // Mono has no printer handles (NotImplementedException): the dialog goes without.
+                try
+                {
+                    dlg.hDevMode = printerSettings.GetHdevmode();
+                    dlg.hDevNames = printerSettings.GetHdevnames();
+                }
+                catch (NotImplementedException)
+                {
+                }
                 dlg.nPageRanges = m_nPageRanges;
                 dlg.lpPageRanges = m_pageRanges;
 
@@ -212,8 +219,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
                 {
                     // The dialog may return different DEVMODE/DEVNAMES handles, so the settings
                     // are copied back before the finally block frees them.
-                    printerSettings.SetHdevmode(dlg.hDevMode);
-                    printerSettings.SetHdevnames(dlg.hDevNames);
+                    if (dlg.hDevMode != IntPtr.Zero)
+                    {
+                        printerSettings.SetHdevmode(dlg.hDevMode);
+                        printerSettings.SetHdevnames(dlg.hDevNames);
+                    }
 
                     // Flags are checked in a fixed order, and the first zoom flag found wins; with
                     // none set, the previous zoom is kept.
@@ -255,9 +265,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
                     m_pageSettings.Width = PlotPageSettings.FromDialogUnit(dlg.width, isMetric);
                     m_pageSettings.Height = PlotPageSettings.FromDialogUnit(dlg.height, isMetric);
                 }
-                // Converts by member name from the CustomDialogs result type to the return type,
-                // so both enums need matching names.
-                return (PrintGraphicsDialogResult)Enum.Parse(typeof(PrintGraphicsDialogResult), ret.ToString());
+                // Maps the CustomDialogs result, whose member names differ, to the return type.
+                return CustomDialogs.PrintGraphicsDialogResult.IDOK == ret ? PrintGraphicsDialogResult.Print
+                    : CustomDialogs.PrintGraphicsDialogResult.IDAPPLY == ret ? PrintGraphicsDialogResult.Apply
+                    : CustomDialogs.PrintGraphicsDialogResult.IDCANCEL == ret ? PrintGraphicsDialogResult.Cancel : PrintGraphicsDialogResult.Error;
             }
             finally
             {
