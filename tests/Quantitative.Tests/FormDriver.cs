@@ -1,0 +1,58 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+
+namespace Quantitative.Tests
+{
+    /// <summary>
+    /// Drives forms without a person: reads their private controls and answers the next modal
+    /// dialog that opens.
+    /// </summary>
+    internal static class FormDriver
+    {
+        public static T Get<T>(object owner, string field)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo info = type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (info != null)
+                {
+                    return (T)info.GetValue(owner);
+                }
+            }
+            throw new MissingFieldException(owner.GetType().Name, field);
+        }
+
+        public static void Click(object owner, string field)
+        {
+            Get<Button>(owner, field).PerformClick();
+        }
+
+        /// <summary>The control of the given name anywhere on the form.</summary>
+        public static T Find<T>(Control form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true)[0];
+        }
+
+        /// <summary>
+        /// Runs the action on the next form that is shown modally while the caller waits for it.
+        /// </summary>
+        public static void OnNextDialog(Action<Form> action)
+        {
+            EventHandler idle = null;
+            idle = delegate
+            {
+                foreach (Form form in Application.OpenForms)
+                {
+                    if (form.Modal && form.Visible)
+                    {
+                        Application.Idle -= idle;
+                        action(form);
+                        return;
+                    }
+                }
+            };
+            Application.Idle += idle;
+        }
+    }
+}
