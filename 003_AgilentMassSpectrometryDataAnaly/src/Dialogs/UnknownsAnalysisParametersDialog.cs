@@ -10,6 +10,7 @@ using Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils;
 
 namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs
 {
+  using Utilities = UIUtils.Utilities; // the namespace Agilent.MassSpectrometry.Utilities would hide it
   /// <summary>
   /// Parameters dialog of unknowns analysis.
   /// </summary>

@@ -1,6 +1,5 @@
 using System;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative;
-using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Resources;
 
 namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
 {

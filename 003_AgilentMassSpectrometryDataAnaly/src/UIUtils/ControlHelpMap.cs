@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using System.ComponentModel;
 
-using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Resources;
 
 namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
 {

@@ -1,5 +1,4 @@
 using System;
-using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Resources;
 
 
 namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils

@@ -128,7 +128,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
 					}
 				    m_ionPolarity = details.IonPolarity;
                     m_scanType = details.MSScanType;
-                    if (IonizationMode.Unspecified != details.IonizationMode)
+                    if (Agilent.MassSpectrometry.DataAnalysis.IonizationMode.Unspecified != details.IonizationMode)
                     {
                         m_ionizationMode = details.IonizationMode;
                     }

@@ -1,5 +1,4 @@
 using System;
-using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Resources;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils.Properties;
 using System.Globalization;
 using System.Windows.Forms;
