@@ -1,6 +1,10 @@
 using System.Data;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
+using Agilent.MassSpectrometry.Compliance;
+using Agilent.MassSpectrometry.DataAnalysis;
+using Agilent.MassSpectrometry.DataAnalysis.Quantitative;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Controls2;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs;
 using Xunit;
@@ -49,6 +53,96 @@ namespace Quantitative.Tests
                 Assert.Equal(Color.Red.ToArgb(), dialog.Color.Value.ToArgb());
                 Assert.True(dialog.Fill);
                 Assert.Equal(8, dialog.Size);
+            }
+        }
+    
+        [Fact]
+        public void ValidateUserReason_AcceptsConfiguredUserAndGivesUpAfterThreeWrongPasswords()
+        {
+            LocalCompliance compliance = new LocalCompliance();
+            compliance.UsersFile = Path.Combine(TestUtil.NewTempDir(), "users.xml");
+            // SHA-256 of "secret".
+            File.WriteAllText(compliance.UsersFile, "<Users><User Name=\"ann\" " +
+                "PasswordSha256=\"2bb80d537b1da3e38bd30361aa855686bde0eacd7162fef6a25fe97bf527a25b\"/></Users>");
+            using (ValidateUserReasonDialog dialog = new ValidateUserReasonDialog())
+            {
+                dialog.Compliance = compliance;
+                dialog.Show();
+                FormDriver.Get<TextBox>(dialog, "m_textBoxUser").Text = "ann";
+                FormDriver.Get<TextBox>(dialog, "m_textBoxPassword").Text = "wrong";
+                for (int trial = 1; trial <= 3; trial++)
+                {
+                    Assert.Equal(DialogResult.None, dialog.DialogResult);
+                    FormDriver.OnNextDialog(box => box.Close());
+                    FormDriver.Click(dialog, "m_buttonOk");
+                }
+                Assert.Equal(DialogResult.OK, dialog.DialogResult);
+                Assert.True(compliance.UserValidationExecuted);
+                Assert.Null(compliance.User);
+            }
+            using (ValidateUserReasonDialog dialog = new ValidateUserReasonDialog())
+            {
+                dialog.Compliance = compliance;
+                dialog.Show();
+                FormDriver.Get<TextBox>(dialog, "m_textBoxUser").Text = "ann";
+                FormDriver.Get<TextBox>(dialog, "m_textBoxPassword").Text = "secret";
+                FormDriver.Click(dialog, "m_buttonOk");
+                Assert.Equal(DialogResult.OK, dialog.DialogResult);
+                Assert.False(compliance.UserValidationExecuted);
+                Assert.Equal("ann", compliance.User);
+            }
+        }
+    
+        [Fact]
+        public void UnknownsParameters_EditResetAndDefaultTheGivenObjects()
+        {
+            ComponentPerceptionParams deconvolution = new ComponentPerceptionParams(SeparationTechnique.Liquid);
+            LibrarySearchParams search = new LibrarySearchParams();
+            search.MaxHitCount = 3;
+            search.RTMatchFactorType = RTMatchFactorType.Gaussian;
+            search.RTRange = 0.05;
+            using (UnknownsAnalysisParametersDialog dialog = new UnknownsAnalysisParametersDialog())
+            {
+                dialog.ComponentPerceptionParams = deconvolution;
+                dialog.LibrarySearchParams = search;
+                dialog.Show();
+                Assert.Equal("3", FormDriver.Get<TextBox>(dialog, "m_tbLibraryStandardDeviation").Text);
+                FormDriver.Get<TextBox>(dialog, "m_tbMaxHitCount").Text = "7";
+                FormDriver.Get<TextBox>(dialog, "m_tbExcludedMz").Text = "73,147";
+                FormDriver.Click(dialog, "m_buttonOk");
+                Assert.Equal(DialogResult.OK, dialog.DialogResult);
+                Assert.Equal(7, search.MaxHitCount);
+                Assert.Equal(new[] { 73.0, 147.0 }, deconvolution.ExcludedMZs);
+
+                FormDriver.Click(dialog, "m_buttonRest");
+                Assert.Equal(3, search.MaxHitCount);
+                Assert.Null(deconvolution.ExcludedMZs);
+
+                FormDriver.Click(dialog, "m_buttonDefault");
+                Assert.Equal(10, search.MaxHitCount);
+                Assert.Equal(RTMatchFactorType.None, search.RTMatchFactorType);
+                Assert.Equal(MzDeltaUnits.AMU, deconvolution.MzDeltaUnits);
+                Assert.Equal("10", FormDriver.Get<TextBox>(dialog, "m_tbMaxHitCount").Text);
+            }
+        }
+    
+        [Fact]
+        public void BatchAttributes_ShowsTheValuesOfTheBatch()
+        {
+            BatchAttributes attributes = new BatchAttributes();
+            attributes.AnalystName = "Ann";
+            attributes.AuditTrail = true;
+            using (BatchAttributesDialog dialog = new BatchAttributesDialog())
+            {
+                dialog.Initialize(InstrumentType.GCMS, attributes);
+                dialog.Show();
+                GridItem item = FormDriver.Get<PropertyGrid>(dialog, "m_propertyGrid").SelectedGridItem;
+                while (item.Parent != null)
+                {
+                    item = item.Parent;
+                }
+                Assert.Equal("Ann", item.GridItems["AnalystName"].Value);
+                Assert.Equal(true, item.GridItems["AuditTrail"].Value);
             }
         }
     }
