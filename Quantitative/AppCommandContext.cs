@@ -74,6 +74,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             }
         }
 
+        /// <summary>A navigator over the sample data of the open batch.</summary>
+        public DataItemNavigator CreateDataItemNavigator()
+        {
+            return new DataItemNavigator(this);
+        }
+
         public void OnAnalysisStart(AnalysisEventArgs e)
         {
             Raise(AnalysisStart, e);
