@@ -6,7 +6,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
     /// <summary>
     /// A plain peak finder. The signal is smoothed over three points to locate apexes and bounds;
     /// a peak's apex must rise more than five times the noise above the signal's floor, and its
-    /// bounds lie where the signal falls back to the floor or rises again into a neighbour. Each
+    /// bounds lie where the signal falls back within twice the noise of the floor or rises again
+    /// into a neighbour. Each
     /// peak is integrated on the raw points over the straight baseline between its bounds.
     /// </summary>
     internal sealed class ChromatogramIntegrator : IIntegrator
@@ -34,6 +35,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             double noise = EstimateNoise(y);
             double floor = Percentile(s, 0.25);
             double threshold = ThresholdNoiseMultiple * noise;
+            double baseLevel = floor + 2.0 * noise;
 
             // Highest apexes first: a smaller maximum inside a peak already found is a wiggle of it.
             List<int> apexes = new List<int>();
@@ -53,12 +55,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                     continue;
                 }
                 int start = apex;
-                while (start > 0 && s[start] > floor + noise && s[start - 1] <= s[start] + noise)
+                while (start > 0 && s[start] > baseLevel && s[start - 1] <= s[start] + noise)
                 {
                     start--;
                 }
                 int end = apex;
-                while (end < n - 1 && s[end] > floor + noise && s[end + 1] <= s[end] + noise)
+                while (end < n - 1 && s[end] > baseLevel && s[end + 1] <= s[end] + noise)
                 {
                     end++;
                 }
