@@ -94,7 +94,7 @@ namespace Quantitative.Tests
             return double.Parse(text, CultureInfo.InvariantCulture);
         }
 
-        private static string ExampleBatchFolder
+        internal static string ExampleBatchFolder
         {
             get
             {
