@@ -11,6 +11,7 @@ using Xunit;
 
 namespace Quantitative.Tests
 {
+    [Collection("Forms")]
     public class DialogTests
     {
         [Fact]

@@ -6,7 +6,8 @@ namespace Quantitative.Tests
 {
     /// <summary>
     /// Drives forms without a person: reads their private controls and answers the next modal
-    /// dialog that opens.
+    /// dialog that opens. Test classes that show forms share the collection "Forms", so they do
+    /// not run in parallel.
     /// </summary>
     internal static class FormDriver
     {
