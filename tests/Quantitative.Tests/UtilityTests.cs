@@ -122,6 +122,13 @@ namespace Quantitative.Tests
             }
             finally
             {
+                // The handler ends with Application.Exit, whose quit message would end the next
+                // dialog at once: a throwaway modal form takes it.
+                using (Form quit = new Form())
+                {
+                    quit.Shown += delegate { quit.Close(); };
+                    quit.ShowDialog();
+                }
                 UnhandledExceptionHandler.Cleanup();
                 Trace.Listeners.Remove(memory);
                 memory.Dispose();

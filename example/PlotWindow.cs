@@ -1,0 +1,145 @@
+using System;
+using System.Data;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Agilent.MassSpectrometry.DataAnalysis;
+using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs;
+using Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils;
+using Agilent.MassSpectrometry.GUI.Plot;
+
+namespace QuantExample
+{
+    /// <summary>
+    /// A plot of a sample (its TIC over the spectrum of its highest scan) above a table; its menu
+    /// exports and prints the plot, prints the table and takes a snapshot of the spectrum.
+    /// </summary>
+    public class PlotWindow : Form
+    {
+        private readonly PlotControl m_plot = new PlotControl();
+        private readonly DataGridView m_table = new DataGridView();
+        private readonly PlotPageSettings m_pageSettings = new PlotPageSettings();
+        private readonly ExportPlotParameters m_exportParameters = new ExportPlotParameters();
+        private readonly MassSpectrum m_spectrum;
+
+        public PlotWindow(string samplePath, DataView table)
+        {
+            Text = Path.GetFileName(samplePath);
+            Size = new Size(700, 600);
+            PreviewPrinter.RegisterWhereNoPrinter();
+
+            SampleDataFile sample = SampleDataFile.Open(samplePath);
+            Chromatogram tic = sample.GetTic();
+            int top = Array.IndexOf(tic.YValues, tic.YValues.Max());
+            m_spectrum = sample.GetSpectrum(tic.XValues[top]);
+            m_plot.Panes.SetSize(2, 1);
+            Pane pane = m_plot.Panes[0, 0];
+            pane.Title = "TIC " + Text;
+            pane.XAxisTitle = "Acquisition time (min)";
+            pane.YAxisTitle = "Counts";
+            pane.AddSeries(SeriesType.Line, tic.XValues, tic.YValues, Color.Blue);
+            pane = m_plot.Panes[1, 0];
+            pane.Title = string.Format(CultureInfo.CurrentCulture, "Spectrum at {0:F2} min", tic.XValues[top]);
+            pane.XAxisTitle = "m/z";
+            pane.YAxisTitle = "Counts";
+            pane.AddSeries(SeriesType.Sticks, m_spectrum.XValues, m_spectrum.YValues, Color.DarkGreen);
+            m_plot.Dock = DockStyle.Fill;
+
+            m_table.DataSource = table;
+            m_table.ReadOnly = true;
+            m_table.AllowUserToAddRows = false;
+            m_table.Dock = DockStyle.Bottom;
+            m_table.Height = 150;
+
+            MenuStrip menu = new MenuStrip();
+            ToolStripMenuItem file = new ToolStripMenuItem("&File");
+            file.DropDownItems.Add("&Export Plot...", null, delegate { ExportPlot(); });
+            file.DropDownItems.Add("&Print Plot...", null, delegate { PrintPlot(); });
+            file.DropDownItems.Add("Print Pre&view of Plot...", null, delegate { PreviewPlot(); });
+            file.DropDownItems.Add(new ToolStripSeparator());
+            file.DropDownItems.Add("Print &Table...", null, delegate { PrintDataGridViewUtil.Print(m_table, true, Text); });
+            file.DropDownItems.Add("Print Preview of T&able...", null, delegate { PrintDataGridViewUtil.PrintPreview(m_table, Text); });
+            file.DropDownItems.Add(new ToolStripSeparator());
+            file.DropDownItems.Add("&Spectrum Snapshot", null, delegate { ShowSnapshot(); });
+            menu.Items.Add(file);
+            Controls.Add(m_plot);
+            Controls.Add(m_table);
+            Controls.Add(menu);
+            MainMenuStrip = menu;
+        }
+
+        public PlotControl Plot
+        {
+            get { return m_plot; }
+        }
+
+        public PlotPageSettings PageSettings
+        {
+            get { return m_pageSettings; }
+        }
+
+        public ExportPlotParameters ExportParameters
+        {
+            get { return m_exportParameters; }
+        }
+
+        /// <summary>Asks for the export choices; writes the picture when accepted.</summary>
+        public bool ExportPlot()
+        {
+            if (!ExportPlotDialog.ShowDialog(m_plot, m_exportParameters))
+            {
+                return false;
+            }
+            m_exportParameters.Export(m_plot);
+            return true;
+        }
+
+        /// <summary>Shows the print dialog and prints when asked to.</summary>
+        public PrintGraphicsDialogResult PrintPlot()
+        {
+            using (PlotPrintDocument document = NewPrintDocument())
+            {
+                PrintGraphicsDialogResult result = document.ShowPrintDialog(RegionInfo.CurrentRegion.IsMetric);
+                if (result == PrintGraphicsDialogResult.Print)
+                {
+                    document.Print();
+                }
+                return result;
+            }
+        }
+
+        public void PreviewPlot()
+        {
+            using (PlotPrintDocument document = NewPrintDocument())
+            using (PrintUtils.PrintPreviewDialog dialog = new PrintUtils.PrintPreviewDialog())
+            {
+                dialog.Document = document;
+                dialog.Size = Size;
+                dialog.ShowDialog(this);
+            }
+        }
+
+        /// <summary>The spectrum normalized to 100, as a snapshot; shows its base peak.</summary>
+        public SpectrumTransfer ShowSnapshot()
+        {
+            SpectrumTransfer snapshot = new SpectrumTransfer(m_spectrum);
+            snapshot.Normalize(100);
+            double? x, y;
+            snapshot.GetBasePeak(out x, out y);
+            Utilities.ShowMessage(this, string.Format(CultureInfo.CurrentCulture,
+                "{0}: {1} points, base peak m/z {2} ({3}), retention time {4:F2} min, {5}",
+                snapshot.Title, snapshot.Count, x, y, snapshot.RetentionTime, snapshot.InstrumentType),
+                Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
+            return snapshot;
+        }
+
+        public PlotPrintDocument NewPrintDocument()
+        {
+            PlotPrintDocument document = new PlotPrintDocument(m_plot, PrintUtils.PrinterSettings, m_pageSettings);
+            document.DocumentName = Text;
+            return document;
+        }
+    }
+}

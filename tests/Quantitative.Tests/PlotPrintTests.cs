@@ -1,0 +1,143 @@
+using System;
+using System.Data;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Drawing.Printing;
+using System.IO;
+using System.Windows.Forms;
+using Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils;
+using QuantExample;
+using Xunit;
+
+namespace Quantitative.Tests
+{
+    [Collection("Forms")]
+    public class PlotPrintTests
+    {
+        [Fact]
+        public void ExportPlot_WritesAPngOfTheChosenSize()
+        {
+            using (PlotWindow window = NewWindow())
+            {
+                window.Show();
+                string file = Path.Combine(TestUtil.NewTempDir(), "tic");
+                FormDriver.OnNextDialog(dialog =>
+                {
+                    FormDriver.Find<TextBox>(dialog, "File").Text = file;
+                    ComboBox format = FormDriver.Find<ComboBox>(dialog, "Format");
+                    format.SelectedIndex = format.FindString("PNG");
+                    FormDriver.Find<ComboBox>(dialog, "Units").SelectedIndex = 0;
+                    FormDriver.Find<NumericUpDown>(dialog, "Width").Value = 400;
+                    FormDriver.Find<NumericUpDown>(dialog, "Height").Value = 300;
+                    FormDriver.Find<Button>(dialog, "OK").PerformClick();
+                });
+                Assert.True(window.ExportPlot());
+                Assert.Equal(file + ".PNG", window.ExportParameters.FilePath);
+                using (Bitmap png = new Bitmap(window.ExportParameters.FilePath))
+                {
+                    Assert.Equal(ImageFormat.Png.Guid, png.RawFormat.Guid);
+                    Assert.Equal(new Size(400, 300), png.Size);
+                    Assert.True(Count(png, IsBlue) > 100);
+                }
+            }
+        }
+
+        [Fact]
+        public void PrintPlot_DialogSetsTheZoomAndPreviewDrawsThePlot()
+        {
+            using (PlotWindow window = NewWindow())
+            {
+                window.Show();
+                FormDriver.OnNextDialog(dialog =>
+                {
+                    FormDriver.Find<ComboBox>(dialog, "Size").SelectedIndex = 3;
+                    FormDriver.Find<Button>(dialog, "Apply").PerformClick();
+                });
+                Assert.Equal(PrintGraphicsDialogResult.Apply, window.PrintPlot());
+                Assert.Equal(PrintPlotZoomType.FitToSheetWidth, window.PageSettings.Zoom);
+
+                using (PlotPrintDocument document = window.NewPrintDocument())
+                {
+                    Bitmap page = Preview(document);
+                    Assert.True(Count(page, IsBlue) > 100);
+                }
+            }
+        }
+
+        [Fact]
+        public void PrintPreview_OfADataGridView_DrawsItsRows()
+        {
+            DataTable table = new DataTable();
+            table.Columns.Add("Sample", typeof(string));
+            for (int i = 1; i <= 12; i++)
+            {
+                table.Rows.Add("Cal " + i);
+            }
+            using (PlotWindow window = NewWindow(table))
+            {
+                window.Show();
+                DataGridView grid = FormDriver.Get<DataGridView>(window, "m_table");
+                grid.GridColor = Color.Red;
+                Bitmap page = null;
+                FormDriver.OnNextDialog(dialog =>
+                {
+                    page = Preview(((System.Windows.Forms.PrintPreviewDialog)dialog).Document);
+                    dialog.Close();
+                });
+                PrintDataGridViewUtil.PrintPreview(grid, "Samples");
+                // The borders of the header and the twelve rows, down the first column.
+                int x = 0;
+                while (!IsRed(page.GetPixel(x, page.Height / 10)) && x < page.Width - 1)
+                {
+                    x++;
+                }
+                int lines = 0;
+                for (int y = 1; y < page.Height; y++)
+                {
+                    if (IsRed(page.GetPixel(x + grid.RowHeadersWidth / 2, y)) && !IsRed(page.GetPixel(x + grid.RowHeadersWidth / 2, y - 1)))
+                    {
+                        lines++;
+                    }
+                }
+                Assert.Equal(14, lines);
+            }
+        }
+
+        private static PlotWindow NewWindow(DataTable table = null)
+        {
+            return new PlotWindow(Path.Combine(DataAccessTests.ExampleBatchFolder, "Cal_L4.d"), (table ?? new DataTable()).DefaultView);
+        }
+
+        /// <summary>The first page of the document as a print preview draws it.</summary>
+        private static Bitmap Preview(PrintDocument document)
+        {
+            PreviewPrintController preview = new PreviewPrintController();
+            document.PrintController = preview;
+            document.Print();
+            return (Bitmap)preview.GetPreviewPageInfo()[0].Image;
+        }
+
+        private static int Count(Bitmap bitmap, Func<Color, bool> test)
+        {
+            int count = 0;
+            for (int y = 0; y < bitmap.Height; y++)
+            {
+                for (int x = 0; x < bitmap.Width; x++)
+                {
+                    count += test(bitmap.GetPixel(x, y)) ? 1 : 0;
+                }
+            }
+            return count;
+        }
+
+        private static bool IsBlue(Color c)
+        {
+            return c.B > 200 && c.R < 100 && c.G < 100;
+        }
+
+        private static bool IsRed(Color c)
+        {
+            return c.R > 200 && c.G < 100 && c.B < 100;
+        }
+    }
+}
