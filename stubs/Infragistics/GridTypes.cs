@@ -1,0 +1,282 @@
+// Stands in for the Infragistics grid library: the UltraWinGrid enums, event arguments, key
+// mappings, the row-walk exporter interface and the grid's string table.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Windows.Forms;
+
+namespace Infragistics.Win.UltraWinGrid
+{
+    /// <summary>What the grid is doing now.</summary>
+    [Flags]
+    public enum UltraGridState
+    {
+        InEdit = 1,
+        Dragging = 2
+    }
+
+    /// <summary>Actions the grid performs on request or on a mapped key.</summary>
+    public enum UltraGridAction
+    {
+        EnterEditMode,
+        EnterEditModeAndDropdown,
+        ExitEditMode,
+        ToggleEditMode
+    }
+
+    public enum ViewStyleBand
+    {
+        Vertical,
+        OutlookGroupBy
+    }
+
+    public enum ViewStyle
+    {
+        MultiBand,
+        SingleBand
+    }
+
+    public enum SortIndicator
+    {
+        None,
+        Ascending,
+        Descending
+    }
+
+    public enum Activation
+    {
+        AllowEdit,
+        NoEdit
+    }
+
+    public enum AllowAddNew
+    {
+        Default,
+        No
+    }
+
+    public enum AllowColMoving
+    {
+        Default,
+        NotAllowed,
+        WithinBand
+    }
+
+    public enum AllowColSizing
+    {
+        Default,
+        None,
+        Free
+    }
+
+    public enum CellClickAction
+    {
+        Default,
+        CellSelect,
+        EditAndSelectText
+    }
+
+    public enum ColumnSizingArea
+    {
+        Default,
+        EntireColumn
+    }
+
+    public enum HeaderClickAction
+    {
+        Default,
+        SortSingle,
+        SortMulti
+    }
+
+    public enum SelectType
+    {
+        Default,
+        Single
+    }
+
+    [Flags]
+    public enum SummaryDisplayAreas
+    {
+        Default = 0,
+        BottomFixed = 1
+    }
+
+    public enum ScrollBounds
+    {
+        ScrollToLastItem,
+        ScrollToFill
+    }
+
+    public enum ScrollStyle
+    {
+        Default,
+        Immediate
+    }
+
+    public enum TabNavigation
+    {
+        NextCell,
+        NextControl
+    }
+
+    public enum ColumnStyle
+    {
+        Default,
+        URL,
+        DropDown,
+        DropDownList,
+        DropDownValidate
+    }
+
+    public enum PerformAutoSizeType
+    {
+        VisibleRows,
+        AllRowsInBand
+    }
+
+    public enum VisibleRelation
+    {
+        Next,
+        Previous
+    }
+
+    /// <summary>Runs an action when a key is pressed in a given grid state.</summary>
+    public class GridKeyActionMapping
+    {
+        public GridKeyActionMapping(Keys keyCode, UltraGridAction actionCode, UltraGridState stateDisallowed, UltraGridState stateRequired, int specialKeysDisallowed, int specialKeysRequired)
+        {
+            KeyCode = keyCode;
+            ActionCode = actionCode;
+            StateDisallowed = stateDisallowed;
+            StateRequired = stateRequired;
+        }
+
+        public Keys KeyCode { get; private set; }
+        public UltraGridAction ActionCode { get; private set; }
+        public UltraGridState StateDisallowed { get; private set; }
+        public UltraGridState StateRequired { get; private set; }
+
+        internal bool Matches(Keys keyData, UltraGridState state)
+        {
+            return keyData == KeyCode && 0 == (state & StateDisallowed) && StateRequired == (state & StateRequired);
+        }
+    }
+
+    /// <summary>The grid's key mappings, tried in the order added.</summary>
+    public class GridKeyActionMappings : IEnumerable<GridKeyActionMapping>
+    {
+        private readonly List<GridKeyActionMapping> m_items = new List<GridKeyActionMapping>();
+
+        public int Count
+        {
+            get { return m_items.Count; }
+        }
+
+        public void Add(GridKeyActionMapping mapping)
+        {
+            m_items.Add(mapping);
+        }
+
+        public IEnumerator<GridKeyActionMapping> GetEnumerator()
+        {
+            return m_items.GetEnumerator();
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return m_items.GetEnumerator();
+        }
+    }
+
+    public class CellEventArgs : EventArgs
+    {
+        public CellEventArgs(UltraGridCell cell)
+        {
+            Cell = cell;
+        }
+
+        public UltraGridCell Cell { get; private set; }
+    }
+
+    /// <summary>Raised before a new cell value is stored; Cancel keeps the old value.</summary>
+    public class BeforeCellUpdateEventArgs : CancelEventArgs
+    {
+        public BeforeCellUpdateEventArgs(UltraGridCell cell, object newValue)
+        {
+            Cell = cell;
+            NewValue = newValue;
+        }
+
+        public UltraGridCell Cell { get; private set; }
+        public object NewValue { get; private set; }
+    }
+
+    /// <summary>Raised when typed text cannot be stored in a cell.</summary>
+    public class CellDataErrorEventArgs : EventArgs
+    {
+        public CellDataErrorEventArgs(Exception exception)
+        {
+            Exception = exception;
+            RaiseErrorEvent = true;
+        }
+
+        public Exception Exception { get; private set; }
+
+        /// <summary>True puts the cell's stored value back into the editor.</summary>
+        public bool RestoreOriginalValue { get; set; }
+
+        /// <summary>True shows the grid's own error message.</summary>
+        public bool RaiseErrorEvent { get; set; }
+    }
+
+    /// <summary>Raised for each row when the row filters are evaluated.</summary>
+    public class FilterRowEventArgs : EventArgs
+    {
+        public FilterRowEventArgs(UltraGridRow row, bool rowFilteredOut)
+        {
+            Row = row;
+            RowFilteredOut = rowFilteredOut;
+        }
+
+        public UltraGridRow Row { get; private set; }
+        public bool RowFilteredOut { get; private set; }
+    }
+
+    public delegate void FilterRowEventHandler(object sender, FilterRowEventArgs e);
+
+    /// <summary>Raised before the custom filter dialog of a column is shown.</summary>
+    public class BeforeCustomRowFilterDialogEventArgs : CancelEventArgs
+    {
+        public BeforeCustomRowFilterDialogEventArgs(Form dialog)
+        {
+            CustomRowFiltersDialog = dialog;
+        }
+
+        public Form CustomRowFiltersDialog { get; private set; }
+    }
+
+    public delegate void BeforeCustomRowFilterDialogEventHandler(object sender, BeforeCustomRowFilterDialogEventArgs e);
+
+    /// <summary>Per-row options of an export walk (none are offered).</summary>
+    public class ProcessRowParams
+    {
+    }
+
+    /// <summary>Receives a grid's rows, depth first, from UltraGrid.Export.</summary>
+    public interface IUltraGridExporter
+    {
+        void BeginExport(UltraGridLayout exportLayout, RowsCollection rows);
+
+        void ProcessRow(UltraGridRow row, ProcessRowParams processRowParams);
+
+        void EndExport(bool canceled);
+    }
+
+    /// <summary>String table of the grid.</summary>
+    public static class Resources
+    {
+        public static readonly Infragistics.Win.ResourceCustomizer Customizer = new Infragistics.Win.ResourceCustomizer();
+    }
+}
