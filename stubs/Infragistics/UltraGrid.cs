@@ -24,6 +24,7 @@ namespace Infragistics.Win.UltraWinGrid
     public class UltraGrid : DataGridView
     {
         private const int FilterGlyphWidth = 14;
+        private const int WM_KEYDOWN = 0x100;
 
         private readonly UltraGridLayout m_layout;
         private readonly GridKeyActionMappings m_keyActionMappings = new GridKeyActionMappings();
@@ -42,6 +43,7 @@ namespace Infragistics.Win.UltraWinGrid
         private bool m_syncing;
         private int m_commitDepth;
         private bool m_refreshPending;
+        private bool m_keyDone;
 
         public UltraGrid()
         {
@@ -151,7 +153,12 @@ namespace Infragistics.Win.UltraWinGrid
                 case UltraGridAction.EnterEditModeAndDropdown:
                     return EnterEditMode(true);
                 case UltraGridAction.ExitEditMode:
-                    return IsCurrentCellInEditMode && EndEdit() && !IsCurrentCellInEditMode;
+                    if (!IsCurrentCellInEditMode)
+                        return false;
+                    // Mono can miss text put into the editor by code: mark the cell changed.
+                    if (EditingControl is TextBoxBase && EditingControl.Text != Convert.ToString(CurrentCell.FormattedValue))
+                        NotifyCurrentCellDirty(true);
+                    return EndEdit() && !IsCurrentCellInEditMode;
                 case UltraGridAction.ToggleEditMode:
                     return PerformAction(IsCurrentCellInEditMode ? UltraGridAction.ExitEditMode : UltraGridAction.EnterEditMode);
             }
@@ -737,6 +744,7 @@ namespace Infragistics.Win.UltraWinGrid
             OnBeforeEnterEditMode(e);
             if (e.Cancel)
                 return false;
+            bool focused = ContainsFocus;
             m_entering = true;
             try
             {
@@ -746,6 +754,9 @@ namespace Infragistics.Win.UltraWinGrid
             {
                 m_entering = false;
             }
+            // Mono's grid hands keys (Enter too) to its editor only while it has the focus itself.
+            if (focused && !Focused)
+                Focus();
             ComboBox combo = EditingControl as ComboBox;
             if (dropDown && null != combo)
                 combo.DroppedDown = true;
@@ -798,16 +809,29 @@ namespace Infragistics.Win.UltraWinGrid
             e.Cancel = !args.RestoreOriginalValue;
         }
 
-        protected override bool ProcessDialogKey(Keys keyData)
+        protected override bool ProcessKeyEventArgs(ref Message m)
         {
-            return ProcessMappedKey(keyData) || base.ProcessDialogKey(keyData);
+            m_keyDone = false;
+            return base.ProcessKeyEventArgs(ref m);
+        }
+
+        /// <summary>Mono passes the editor's keys through here, so key mappings work while editing.</summary>
+        protected override bool ProcessKeyPreview(ref Message m)
+        {
+            if (WM_KEYDOWN == m.Msg && ProcessMappedKey((Keys)m.WParam.ToInt32() | ModifierKeys))
+            {
+                m_keyDone = true;
+                return true;
+            }
+            return base.ProcessKeyPreview(ref m);
         }
 
         protected override bool ProcessDataGridViewKey(KeyEventArgs e)
         {
-            return ProcessMappedKey(e.KeyData) || base.ProcessDataGridViewKey(e);
+            return m_keyDone || ProcessMappedKey(e.KeyData) || base.ProcessDataGridViewKey(e);
         }
 
+        /// <summary>Runs the first key mapping that matches the key and the grid state.</summary>
         private bool ProcessMappedKey(Keys keyData)
         {
             UltraGridState state = CurrentState;
