@@ -1,8 +1,7 @@
 // Stands in for the Infragistics grid library: the UltraWinGrid enums, event arguments, key
 // mappings, the row-walk exporter interface and the grid's string table.
 using System;
-using System.Collections;
-using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Forms;
 
@@ -59,14 +58,12 @@ namespace Infragistics.Win.UltraWinGrid
     public enum AllowColMoving
     {
         Default,
-        NotAllowed,
         WithinBand
     }
 
     public enum AllowColSizing
     {
         Default,
-        None,
         Free
     }
 
@@ -86,7 +83,6 @@ namespace Infragistics.Win.UltraWinGrid
     public enum HeaderClickAction
     {
         Default,
-        SortSingle,
         SortMulti
     }
 
@@ -117,8 +113,7 @@ namespace Infragistics.Win.UltraWinGrid
 
     public enum TabNavigation
     {
-        NextCell,
-        NextControl
+        NextCell
     }
 
     public enum ColumnStyle
@@ -132,14 +127,12 @@ namespace Infragistics.Win.UltraWinGrid
 
     public enum PerformAutoSizeType
     {
-        VisibleRows,
-        AllRowsInBand
+        VisibleRows
     }
 
     public enum VisibleRelation
     {
-        Next,
-        Previous
+        Next
     }
 
     /// <summary>Runs an action when a key is pressed in a given grid state.</summary>
@@ -158,36 +151,12 @@ namespace Infragistics.Win.UltraWinGrid
         public UltraGridState StateDisallowed { get; private set; }
         public UltraGridState StateRequired { get; private set; }
 
-        internal bool Matches(Keys keyData, UltraGridState state)
-        {
-            return keyData == KeyCode && 0 == (state & StateDisallowed) && StateRequired == (state & StateRequired);
-        }
+        internal bool Matches(Keys keyData, UltraGridState state) => keyData == KeyCode && 0 == (state & StateDisallowed) && StateRequired == (state & StateRequired);
     }
 
     /// <summary>The grid's key mappings, tried in the order added.</summary>
-    public class GridKeyActionMappings : IEnumerable<GridKeyActionMapping>
+    public class GridKeyActionMappings : Collection<GridKeyActionMapping>
     {
-        private readonly List<GridKeyActionMapping> m_items = new List<GridKeyActionMapping>();
-
-        public int Count
-        {
-            get { return m_items.Count; }
-        }
-
-        public void Add(GridKeyActionMapping mapping)
-        {
-            m_items.Add(mapping);
-        }
-
-        public IEnumerator<GridKeyActionMapping> GetEnumerator()
-        {
-            return m_items.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return m_items.GetEnumerator();
-        }
     }
 
     public class CellEventArgs : EventArgs

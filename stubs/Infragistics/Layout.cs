@@ -3,8 +3,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Data;
+using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 using Infragistics.Win;
@@ -20,7 +22,7 @@ namespace Infragistics.Win.UltraWinGrid
         {
             Grid = grid;
             Bands = new BandsCollection(this);
-            Override = new UltraGridOverride(grid);
+            Override = new UltraGridOverride();
             GroupByBox = new GroupByBox();
         }
 
@@ -29,10 +31,7 @@ namespace Infragistics.Win.UltraWinGrid
         public BandsCollection Bands { get; private set; }
 
         /// <summary>Designer code adds its bands here before the data is bound.</summary>
-        public BandsCollection BandsSerializer
-        {
-            get { return Bands; }
-        }
+        public BandsCollection BandsSerializer => Bands;
 
         public UltraGridOverride Override { get; private set; }
 
@@ -58,10 +57,7 @@ namespace Infragistics.Win.UltraWinGrid
         public TabNavigation TabNavigation { get; set; }
 
         /// <summary>The grid's whole area, for hit tests.</summary>
-        public UIElement UIElement
-        {
-            get { return new GridUIElement(Grid); }
-        }
+        public UIElement UIElement => new GridUIElement(Grid);
     }
 
     /// <summary>The box users drag columns into to group (never shown by the stand-in).</summary>
@@ -71,29 +67,16 @@ namespace Infragistics.Win.UltraWinGrid
     }
 
     /// <summary>
-    /// Default behaviour of all bands. Settings with a WinForms counterpart are applied to the
-    /// grid when set; the others are kept.
+    /// Default behaviour of all bands. Settings with a WinForms counterpart are applied when data
+    /// is bound or the rows are refreshed; the others are kept.
     /// </summary>
     public class UltraGridOverride
     {
-        private readonly UltraGrid m_grid;
-        private SelectType m_selectTypeCell;
-        private AllowColMoving m_allowColMoving;
-        private DefaultableBoolean m_allowDelete;
-        private DefaultableBoolean m_wrapHeaderText;
-        private AllowColSizing m_allowColSizing;
-        private int m_cellPadding = -1;
-        private int m_minRowHeight;
-        private int m_defaultRowHeight;
-        private DefaultableBoolean m_allowRowFiltering;
-        private int m_maxSelectedRows;
-        private DefaultableBoolean m_rowSelectors;
-
-        internal UltraGridOverride(UltraGrid grid)
+        internal UltraGridOverride()
         {
-            m_grid = grid;
             CellAppearance = new Appearance();
             HeaderAppearance = new Appearance();
+            CellPadding = -1;
         }
 
         public CellClickAction CellClickAction { get; set; }
@@ -104,95 +87,32 @@ namespace Infragistics.Win.UltraWinGrid
         public HeaderStyle HeaderStyle { get; set; }
         public AllowAddNew AllowAddNew { get; set; }
         public SummaryDisplayAreas SummaryDisplayArea { get; set; }
+        public SelectType SelectTypeCell { get; set; }
+        public AllowColMoving AllowColMoving { get; set; }
+        public DefaultableBoolean AllowDelete { get; set; }
+        public DefaultableBoolean WrapHeaderText { get; set; }
+        public AllowColSizing AllowColSizing { get; set; }
+        public int MinRowHeight { get; set; }
+        public int DefaultRowHeight { get; set; }
+        public int MaxSelectedRows { get; set; }
+        public DefaultableBoolean RowSelectors { get; set; }
 
-        public SelectType SelectTypeCell
-        {
-            get { return m_selectTypeCell; }
-            set { m_selectTypeCell = value; m_grid.ApplyOverride(); }
-        }
-
-        public AllowColMoving AllowColMoving
-        {
-            get { return m_allowColMoving; }
-            set { m_allowColMoving = value; m_grid.ApplyOverride(); }
-        }
-
-        public DefaultableBoolean AllowDelete
-        {
-            get { return m_allowDelete; }
-            set { m_allowDelete = value; m_grid.ApplyOverride(); }
-        }
-
-        public DefaultableBoolean WrapHeaderText
-        {
-            get { return m_wrapHeaderText; }
-            set { m_wrapHeaderText = value; m_grid.ApplyOverride(); }
-        }
-
-        public AllowColSizing AllowColSizing
-        {
-            get { return m_allowColSizing; }
-            set { m_allowColSizing = value; m_grid.ApplyOverride(); }
-        }
-
-        /// <summary>Pixels around cell text; negative keeps the default.</summary>
-        public int CellPadding
-        {
-            get { return m_cellPadding; }
-            set { m_cellPadding = value; m_grid.ApplyOverride(); }
-        }
-
-        public int MinRowHeight
-        {
-            get { return m_minRowHeight; }
-            set { m_minRowHeight = value; m_grid.ApplyOverride(); }
-        }
-
-        public int DefaultRowHeight
-        {
-            get { return m_defaultRowHeight; }
-            set { m_defaultRowHeight = value; m_grid.ApplyOverride(); }
-        }
+        /// <summary>Pixels left and right of cell text; negative keeps the default.</summary>
+        public int CellPadding { get; set; }
 
         /// <summary>True shows a filter drop-down in each column header.</summary>
-        public DefaultableBoolean AllowRowFiltering
-        {
-            get { return m_allowRowFiltering; }
-            set { m_allowRowFiltering = value; m_grid.ApplyOverride(); }
-        }
-
-        public int MaxSelectedRows
-        {
-            get { return m_maxSelectedRows; }
-            set { m_maxSelectedRows = value; m_grid.ApplyOverride(); }
-        }
-
-        public DefaultableBoolean RowSelectors
-        {
-            get { return m_rowSelectors; }
-            set { m_rowSelectors = value; m_grid.ApplyOverride(); }
-        }
+        public DefaultableBoolean AllowRowFiltering { get; set; }
     }
 
     /// <summary>The bands of a layout: band 0 is the bound list, the others its child relations.</summary>
-    public class BandsCollection : IEnumerable<UltraGridBand>
+    public class BandsCollection : ReadOnlyCollection<UltraGridBand>
     {
         private readonly UltraGridLayout m_layout;
-        private readonly List<UltraGridBand> m_bands = new List<UltraGridBand>();
 
         internal BandsCollection(UltraGridLayout layout)
+            : base(new List<UltraGridBand>())
         {
             m_layout = layout;
-        }
-
-        public int Count
-        {
-            get { return m_bands.Count; }
-        }
-
-        public UltraGridBand this[int index]
-        {
-            get { return m_bands[index]; }
         }
 
         public UltraGridBand this[string key]
@@ -206,36 +126,20 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        public bool Exists(string key)
-        {
-            return null != Find(key);
-        }
+        public bool Exists(string key) => null != Find(key);
 
         public void Add(UltraGridBand band)
         {
             band.Layout = m_layout;
-            m_bands.Add(band);
+            Items.Add(band);
         }
 
         internal void Clear()
         {
-            m_bands.Clear();
+            Items.Clear();
         }
 
-        private UltraGridBand Find(string key)
-        {
-            return m_bands.Find(b => string.Equals(b.Key, key, StringComparison.OrdinalIgnoreCase));
-        }
-
-        public IEnumerator<UltraGridBand> GetEnumerator()
-        {
-            return m_bands.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return m_bands.GetEnumerator();
-        }
+        private UltraGridBand Find(string key) => this.FirstOrDefault(b => string.Equals(b.Key, key, StringComparison.OrdinalIgnoreCase));
     }
 
     /// <summary>A level of the data: band 0 is the bound list; a child band is a relation of its parent.</summary>
@@ -266,10 +170,7 @@ namespace Infragistics.Win.UltraWinGrid
         /// <summary>The chaptered column of the parent band this band hangs from (null for band 0).</summary>
         internal UltraGridColumn ParentColumn { get; set; }
 
-        internal UltraGrid Grid
-        {
-            get { return null != Layout ? Layout.Grid : null; }
-        }
+        internal UltraGrid Grid => null != Layout ? Layout.Grid : null;
 
         /// <summary>The first column shown, by visible position; the arguments are not used.</summary>
         public UltraGridColumn GetFirstVisibleCol(object colScrollRegion, bool includeNonActivateable)
@@ -279,17 +180,9 @@ namespace Infragistics.Win.UltraWinGrid
         }
 
         /// <summary>Columns ordered by visible position (ties by index).</summary>
-        internal List<UltraGridColumn> OrderedColumns()
-        {
-            List<UltraGridColumn> list = new List<UltraGridColumn>(Columns);
-            list.Sort((a, b) => a.Position != b.Position ? a.Position.CompareTo(b.Position) : a.Index.CompareTo(b.Index));
-            return list;
-        }
+        internal List<UltraGridColumn> OrderedColumns() => Columns.OrderBy(c => c.Position).ThenBy(c => c.Index).ToList();
 
-        internal List<UltraGridColumn> VisibleColumns()
-        {
-            return OrderedColumns().FindAll(c => !c.Hidden && !c.IsChaptered);
-        }
+        internal List<UltraGridColumn> VisibleColumns() => OrderedColumns().FindAll(c => !c.Hidden && !c.IsChaptered);
 
         internal void RenumberPositions()
         {
@@ -320,24 +213,14 @@ namespace Infragistics.Win.UltraWinGrid
     }
 
     /// <summary>The columns of a band, by key or index.</summary>
-    public class ColumnsCollection : IEnumerable<UltraGridColumn>
+    public class ColumnsCollection : ReadOnlyCollection<UltraGridColumn>
     {
         private readonly UltraGridBand m_band;
-        private readonly List<UltraGridColumn> m_columns = new List<UltraGridColumn>();
 
         internal ColumnsCollection(UltraGridBand band)
+            : base(new List<UltraGridColumn>())
         {
             m_band = band;
-        }
-
-        public int Count
-        {
-            get { return m_columns.Count; }
-        }
-
-        public UltraGridColumn this[int index]
-        {
-            get { return m_columns[index]; }
         }
 
         public UltraGridColumn this[string key]
@@ -351,10 +234,7 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        public bool Exists(string key)
-        {
-            return null != Find(key);
-        }
+        public bool Exists(string key) => null != Find(key);
 
         public void AddRange(object[] columns)
         {
@@ -365,74 +245,47 @@ namespace Infragistics.Win.UltraWinGrid
         internal void Add(UltraGridColumn column)
         {
             column.Band = m_band;
-            column.Index = m_columns.Count;
+            column.Index = Count;
             if (column.Position < 0)
                 column.Position = int.MaxValue;
-            m_columns.Add(column);
+            Items.Add(column);
             if (SortIndicator.None != column.InitialSort)
                 m_band.SortedColumns.Add(column.Key, SortIndicator.Descending == column.InitialSort, false);
         }
 
         internal void Clear()
         {
-            m_columns.Clear();
+            Items.Clear();
         }
 
-        internal UltraGridColumn Find(string key)
-        {
-            return m_columns.Find(c => string.Equals(c.Key, key, StringComparison.OrdinalIgnoreCase));
-        }
-
-        public IEnumerator<UltraGridColumn> GetEnumerator()
-        {
-            return m_columns.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return m_columns.GetEnumerator();
-        }
+        internal UltraGridColumn Find(string key) => this.FirstOrDefault(c => string.Equals(c.Key, key, StringComparison.OrdinalIgnoreCase));
     }
 
     /// <summary>
     /// The sort keys of a band, group-by columns first. Any change re-sorts the grid.
     /// </summary>
-    public class SortedColumnsCollection : IEnumerable<UltraGridColumn>
+    public class SortedColumnsCollection : ReadOnlyCollection<UltraGridColumn>
     {
         private readonly UltraGridBand m_band;
-        private readonly List<UltraGridColumn> m_columns = new List<UltraGridColumn>();
 
         internal SortedColumnsCollection(UltraGridBand band)
+            : base(new List<UltraGridColumn>())
         {
             m_band = band;
         }
 
-        public int Count
-        {
-            get { return m_columns.Count; }
-        }
+        public UltraGridColumn this[string key] => this.FirstOrDefault(c => string.Equals(c.Key, key, StringComparison.OrdinalIgnoreCase));
 
-        public UltraGridColumn this[string key]
-        {
-            get { return m_columns.Find(c => string.Equals(c.Key, key, StringComparison.OrdinalIgnoreCase)); }
-        }
-
-        public bool Exists(string key)
-        {
-            return null != this[key];
-        }
+        public bool Exists(string key) => null != this[key];
 
         /// <summary>Adds (or updates) a sort key; a group-by key goes after the other group-by keys.</summary>
         public UltraGridColumn Add(string key, bool descending, bool groupBy)
         {
             UltraGridColumn column = m_band.Columns[key];
-            m_columns.Remove(column);
+            Items.Remove(column);
             column.SortDescending = descending;
             column.IsGroupByColumn = groupBy;
-            if (groupBy)
-                m_columns.Insert(m_columns.FindAll(c => c.IsGroupByColumn).Count, column);
-            else
-                m_columns.Add(column);
+            Items.Insert(groupBy ? this.Count(c => c.IsGroupByColumn) : Count, column);
             Changed();
             return column;
         }
@@ -440,7 +293,7 @@ namespace Infragistics.Win.UltraWinGrid
         public void Remove(string key)
         {
             UltraGridColumn column = this[key];
-            if (null != column && m_columns.Remove(column))
+            if (null != column && Items.Remove(column))
             {
                 column.IsGroupByColumn = false;
                 Changed();
@@ -449,31 +302,23 @@ namespace Infragistics.Win.UltraWinGrid
 
         public void Clear()
         {
-            m_columns.ForEach(c => c.IsGroupByColumn = false);
-            m_columns.Clear();
+            foreach (UltraGridColumn column in this)
+                column.IsGroupByColumn = false;
+            Items.Clear();
             Changed();
         }
 
         /// <summary>Drops every sort key but the group-by ones and keep, without re-sorting.</summary>
         internal void KeepOnly(UltraGridColumn keep)
         {
-            m_columns.RemoveAll(c => c != keep && !c.IsGroupByColumn);
+            foreach (UltraGridColumn column in this.Where(c => c != keep && !c.IsGroupByColumn).ToList())
+                Items.Remove(column);
         }
 
         private void Changed()
         {
             if (null != m_band.Grid)
                 m_band.Grid.SortChanged(m_band);
-        }
-
-        public IEnumerator<UltraGridColumn> GetEnumerator()
-        {
-            return m_columns.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return m_columns.GetEnumerator();
         }
     }
 
@@ -482,10 +327,7 @@ namespace Infragistics.Win.UltraWinGrid
     {
         private readonly List<UltraGridGroup> m_groups = new List<UltraGridGroup>();
 
-        public int Count
-        {
-            get { return m_groups.Count; }
-        }
+        public int Count => m_groups.Count;
 
         public void Clear()
         {
@@ -545,10 +387,7 @@ namespace Infragistics.Win.UltraWinGrid
 
         public UltraGridColumn Column { get; private set; }
 
-        public UltraGridBand Band
-        {
-            get { return Column.Band; }
-        }
+        public UltraGridBand Band => Column.Band;
 
         /// <summary>The caption; the column key until one is set.</summary>
         public override string Caption
@@ -584,10 +423,7 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        public int VisiblePositionWithinBand
-        {
-            get { return VisiblePosition; }
-        }
+        public int VisiblePositionWithinBand => VisiblePosition;
     }
 
     /// <summary>
@@ -628,10 +464,7 @@ namespace Infragistics.Win.UltraWinGrid
         /// <summary>The bound property (null until data is bound).</summary>
         public PropertyDescriptor PropertyDescriptor { get; internal set; }
 
-        public Type DataType
-        {
-            get { return null != PropertyDescriptor ? PropertyDescriptor.PropertyType : typeof(string); }
-        }
+        public Type DataType => null != PropertyDescriptor ? PropertyDescriptor.PropertyType : typeof(string);
 
         public bool Hidden
         {
@@ -711,15 +544,13 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        /// <summary>Sizes the column to its cells (shown rows only, or all rows) and, if asked, its header.</summary>
+        /// <summary>Sizes the column to its shown cells and, if asked, its header.</summary>
         public void PerformAutoResize(PerformAutoSizeType type, bool includeHeader)
         {
             if (null != GridColumn)
             {
-                DataGridViewAutoSizeColumnMode mode = PerformAutoSizeType.VisibleRows == type
-                    ? (includeHeader ? DataGridViewAutoSizeColumnMode.DisplayedCells : DataGridViewAutoSizeColumnMode.DisplayedCellsExceptHeader)
-                    : (includeHeader ? DataGridViewAutoSizeColumnMode.AllCells : DataGridViewAutoSizeColumnMode.AllCellsExceptHeader);
-                GridColumn.DataGridView.AutoResizeColumn(GridColumn.Index, mode);
+                GridColumn.DataGridView.AutoResizeColumn(GridColumn.Index, includeHeader
+                    ? DataGridViewAutoSizeColumnMode.DisplayedCells : DataGridViewAutoSizeColumnMode.DisplayedCellsExceptHeader);
                 m_width = GridColumn.Width;
             }
         }
@@ -727,8 +558,8 @@ namespace Infragistics.Win.UltraWinGrid
         public UltraGridColumn GetRelatedVisibleColumn(VisibleRelation relation)
         {
             List<UltraGridColumn> visible = Band.VisibleColumns();
-            int index = visible.IndexOf(this) + (VisibleRelation.Next == relation ? 1 : -1);
-            return 0 <= index && index < visible.Count ? visible[index] : null;
+            int index = visible.IndexOf(this) + 1;
+            return index < visible.Count ? visible[index] : null;
         }
 
         internal int Index { get; set; }
@@ -741,10 +572,7 @@ namespace Infragistics.Win.UltraWinGrid
         /// <summary>The WinForms column showing this one (null when not shown).</summary>
         internal DataGridViewColumn GridColumn { get; set; }
 
-        internal bool IsChaptered
-        {
-            get { return null != PropertyDescriptor && typeof(IList).IsAssignableFrom(PropertyDescriptor.PropertyType); }
-        }
+        internal bool IsChaptered => null != PropertyDescriptor && typeof(IList).IsAssignableFrom(PropertyDescriptor.PropertyType);
 
         internal void Changed(bool rebuild)
         {

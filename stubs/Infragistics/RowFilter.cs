@@ -48,10 +48,7 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        private bool IsEqual(UltraGridCell cell, string text)
-        {
-            return string.Equals(text, Operand, StringComparison.CurrentCultureIgnoreCase) || 0 == Compare(cell.Value, text);
-        }
+        private bool IsEqual(UltraGridCell cell, string text) => string.Equals(text, Operand, StringComparison.CurrentCultureIgnoreCase) || 0 == Compare(cell.Value, text);
 
         /// <summary>Compares the value with the operand read as the value's type, else the texts.</summary>
         private int Compare(object value, string text)
@@ -111,9 +108,6 @@ namespace Infragistics.Win.UltraWinGrid
             CancelButton = cancel;
         }
 
-        internal RowFilterCondition Condition
-        {
-            get { return new RowFilterCondition((FilterOperator)m_operator.SelectedIndex, m_operand.Text); }
-        }
+        internal RowFilterCondition Condition => new RowFilterCondition((FilterOperator)m_operator.SelectedIndex, m_operand.Text);
     }
 }

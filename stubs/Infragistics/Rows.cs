@@ -45,23 +45,15 @@ namespace Infragistics.Win.UltraWinGrid
         }
 
         /// <summary>Place among the rows shown; -1 when not shown.</summary>
-        public int VisibleIndex
-        {
-            get { return null != Band.Grid ? Band.Grid.ShownIndexOf(this) : -1; }
-        }
+        public int VisibleIndex => null != Band.Grid ? Band.Grid.ShownIndexOf(this) : -1;
 
         public bool Selected
         {
-            get
-            {
-                int index = VisibleIndex;
-                return 0 <= index && Band.Grid.GridRows[index].Selected;
-            }
+            get { return 0 <= VisibleIndex && Band.Grid.GridRows[VisibleIndex].Selected; }
             set
             {
-                int index = VisibleIndex;
-                if (0 <= index)
-                    Band.Grid.GridRows[index].Selected = value;
+                if (0 <= VisibleIndex)
+                    Band.Grid.GridRows[VisibleIndex].Selected = value;
             }
         }
 
@@ -99,15 +91,9 @@ namespace Infragistics.Win.UltraWinGrid
             m_row = row;
         }
 
-        public UltraGridCell this[UltraGridColumn column]
-        {
-            get { return new UltraGridCell(m_row, column); }
-        }
+        public UltraGridCell this[UltraGridColumn column] => new UltraGridCell(m_row, column);
 
-        public UltraGridCell this[string key]
-        {
-            get { return new UltraGridCell(m_row, m_row.Band.Columns[key]); }
-        }
+        public UltraGridCell this[string key] => new UltraGridCell(m_row, m_row.Band.Columns[key]);
     }
 
     /// <summary>A cell: the value of a column's property on a row's list item.</summary>
@@ -122,15 +108,9 @@ namespace Infragistics.Win.UltraWinGrid
         public UltraGridRow Row { get; private set; }
         public UltraGridColumn Column { get; private set; }
 
-        public UltraGridBand Band
-        {
-            get { return Column.Band; }
-        }
+        public UltraGridBand Band => Column.Band;
 
-        private UltraGrid Grid
-        {
-            get { return Column.Band.Grid; }
-        }
+        private UltraGrid Grid => Column.Band.Grid;
 
         /// <summary>The stored value; setting it raises BeforeCellUpdate first.</summary>
         public object Value
@@ -144,10 +124,7 @@ namespace Infragistics.Win.UltraWinGrid
             set { Grid.CommitValue(this, value); }
         }
 
-        public string Text
-        {
-            get { return UltraGrid.FormatValue(Column, Value); }
-        }
+        public string Text => UltraGrid.FormatValue(Column, Value);
 
         public void SetValue(object value, bool storeInUndoStack)
         {
@@ -161,10 +138,7 @@ namespace Infragistics.Win.UltraWinGrid
                 Grid.InvalidateCell(cell);
         }
 
-        public bool IsInEditMode
-        {
-            get { return Grid.IsCurrentCellInEditMode && Grid.GridCellOf(this) == Grid.CurrentCell; }
-        }
+        public bool IsInEditMode => Grid.IsCurrentCellInEditMode && Grid.GridCellOf(this) == Grid.CurrentCell;
 
         public bool CanEnterEditMode
         {
@@ -175,23 +149,15 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        public EmbeddableEditorBase EditorResolved
-        {
-            get { return Column.Editor; }
-        }
+        public EmbeddableEditorBase EditorResolved => Column.Editor;
 
         public bool Selected
         {
-            get
-            {
-                DataGridViewCell cell = Grid.GridCellOf(this);
-                return null != cell && cell.Selected;
-            }
+            get { return null != Grid.GridCellOf(this) && Grid.GridCellOf(this).Selected; }
             set
             {
-                DataGridViewCell cell = Grid.GridCellOf(this);
-                if (null != cell)
-                    cell.Selected = value;
+                if (null != Grid.GridCellOf(this))
+                    Grid.GridCellOf(this).Selected = value;
             }
         }
     }
@@ -235,30 +201,6 @@ namespace Infragistics.Win.UltraWinGrid
         }
     }
 
-    public sealed class SelectedCellsCollection : ReadOnlyCollection<UltraGridCell>
-    {
-        internal SelectedCellsCollection(IList<UltraGridCell> cells)
-            : base(cells)
-        {
-        }
-    }
-
-    public sealed class SelectedRowsCollection : ReadOnlyCollection<UltraGridRow>
-    {
-        internal SelectedRowsCollection(IList<UltraGridRow> rows)
-            : base(rows)
-        {
-        }
-    }
-
-    public sealed class SelectedColsCollection : ReadOnlyCollection<UltraGridColumn>
-    {
-        internal SelectedColsCollection(IList<UltraGridColumn> columns)
-            : base(columns)
-        {
-        }
-    }
-
     /// <summary>
     /// What is selected now. Cells of wholly selected rows count as selected rows only; whole
     /// columns are never selected (a header click sorts).
@@ -272,7 +214,7 @@ namespace Infragistics.Win.UltraWinGrid
             m_grid = grid;
         }
 
-        public SelectedCellsCollection Cells
+        public ReadOnlyCollection<UltraGridCell> Cells
         {
             get
             {
@@ -283,11 +225,11 @@ namespace Infragistics.Win.UltraWinGrid
                         cells.Add(cell);
                 }
                 cells.Sort((a, b) => a.RowIndex != b.RowIndex ? a.RowIndex.CompareTo(b.RowIndex) : a.OwningColumn.DisplayIndex.CompareTo(b.OwningColumn.DisplayIndex));
-                return new SelectedCellsCollection(cells.ConvertAll(c => m_grid.CellAt(c.RowIndex, c.ColumnIndex)));
+                return new ReadOnlyCollection<UltraGridCell>(cells.ConvertAll(c => m_grid.CellAt(c.RowIndex, c.ColumnIndex)));
             }
         }
 
-        public SelectedRowsCollection Rows
+        public ReadOnlyCollection<UltraGridRow> Rows
         {
             get
             {
@@ -295,14 +237,11 @@ namespace Infragistics.Win.UltraWinGrid
                 foreach (DataGridViewRow row in m_grid.SelectedRows)
                     indexes.Add(row.Index);
                 indexes.Sort();
-                return new SelectedRowsCollection(indexes.ConvertAll(i => m_grid.RowAt(i)));
+                return new ReadOnlyCollection<UltraGridRow>(indexes.ConvertAll(i => m_grid.RowAt(i)));
             }
         }
 
-        public SelectedColsCollection Columns
-        {
-            get { return new SelectedColsCollection(new List<UltraGridColumn>()); }
-        }
+        public ReadOnlyCollection<UltraGridColumn> Columns => new ReadOnlyCollection<UltraGridColumn>(new List<UltraGridColumn>());
     }
 
     /// <summary>The grid's whole area; hit tests find cells, check boxes, headers and row selectors.</summary>
@@ -420,15 +359,9 @@ namespace Infragistics.Win.UltraWinGrid
             ResetBindings();
         }
 
-        public PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] listAccessors)
-        {
-            return m_properties;
-        }
+        public PropertyDescriptorCollection GetItemProperties(PropertyDescriptor[] listAccessors) => m_properties;
 
-        public string GetListName(PropertyDescriptor[] listAccessors)
-        {
-            return m_name;
-        }
+        public string GetListName(PropertyDescriptor[] listAccessors) => m_name;
     }
 
     /// <summary>A column's property as the WinForms grid sees it: values are stored through the grid.</summary>
@@ -444,43 +377,25 @@ namespace Infragistics.Win.UltraWinGrid
             m_column = column;
         }
 
-        public override Type ComponentType
-        {
-            get { return m_column.PropertyDescriptor.ComponentType; }
-        }
+        public override Type ComponentType => m_column.PropertyDescriptor.ComponentType;
 
-        public override bool IsReadOnly
-        {
-            get { return m_column.PropertyDescriptor.IsReadOnly; }
-        }
+        public override bool IsReadOnly => m_column.PropertyDescriptor.IsReadOnly;
 
-        public override Type PropertyType
-        {
-            get { return m_column.PropertyDescriptor.PropertyType; }
-        }
+        public override Type PropertyType => m_column.PropertyDescriptor.PropertyType;
 
-        public override object GetValue(object component)
-        {
-            return m_column.PropertyDescriptor.GetValue(component);
-        }
+        public override object GetValue(object component) => m_column.PropertyDescriptor.GetValue(component);
 
         public override void SetValue(object component, object value)
         {
             m_grid.CommitValue(new UltraGridCell(m_column.Band.RowFor(component), m_column), value);
         }
 
-        public override bool CanResetValue(object component)
-        {
-            return false;
-        }
+        public override bool CanResetValue(object component) => false;
 
         public override void ResetValue(object component)
         {
         }
 
-        public override bool ShouldSerializeValue(object component)
-        {
-            return false;
-        }
+        public override bool ShouldSerializeValue(object component) => false;
     }
 }

@@ -58,25 +58,13 @@ namespace Infragistics.Win.UltraWinGrid
             base.DataSource = m_rowList;
         }
 
-        public UltraGridLayout DisplayLayout
-        {
-            get { return m_layout; }
-        }
+        public UltraGridLayout DisplayLayout => m_layout;
 
-        public Selected Selected
-        {
-            get { return new Selected(this); }
-        }
+        public Selected Selected => new Selected(this);
 
-        public GridKeyActionMappings KeyActionMappings
-        {
-            get { return m_keyActionMappings; }
-        }
+        public GridKeyActionMappings KeyActionMappings => m_keyActionMappings;
 
-        public Infragistics.Win.ToolTip TooltipTool
-        {
-            get { return m_tooltip; }
-        }
+        public Infragistics.Win.ToolTip TooltipTool => m_tooltip;
 
         public IUIElementDrawFilter DrawFilter { get; set; }
 
@@ -128,10 +116,7 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        public UltraGridState CurrentState
-        {
-            get { return IsCurrentCellInEditMode ? UltraGridState.InEdit : 0; }
-        }
+        public UltraGridState CurrentState => IsCurrentCellInEditMode ? UltraGridState.InEdit : 0;
 
         public void BeginUpdate()
         {
@@ -224,15 +209,9 @@ namespace Infragistics.Win.UltraWinGrid
 
         #region Binding and rows
 
-        internal UltraGridBand Band0
-        {
-            get { return 0 < m_layout.Bands.Count ? m_layout.Bands[0] : null; }
-        }
+        internal UltraGridBand Band0 => 0 < m_layout.Bands.Count ? m_layout.Bands[0] : null;
 
-        internal DataGridViewRowCollection GridRows
-        {
-            get { return base.Rows; }
-        }
+        internal DataGridViewRowCollection GridRows => base.Rows;
 
         private void Rebind()
         {
@@ -325,7 +304,6 @@ namespace Infragistics.Win.UltraWinGrid
             EndEditSafe();
             m_rowList.SetColumns(this, band);
             RebuildGridColumns(band, false);
-            ApplyOverride();
         }
 
         /// <summary>Sets a band's columns from the properties, keeping the settings of columns already there.</summary>
@@ -528,6 +506,7 @@ namespace Infragistics.Win.UltraWinGrid
         internal void RefreshRows()
         {
             m_refreshPending = false;
+            ApplyOverride();
             UltraGridBand band = Band0;
             m_items = null != m_list && null != band ? SortItems(band, m_list) : new List<object>();
             bool filtering = null != band && (FilteringAllowed || band.Columns.Any(c => null != c.Filter));
@@ -580,15 +559,9 @@ namespace Infragistics.Win.UltraWinGrid
             return index;
         }
 
-        internal UltraGridRow RowAt(int rowIndex)
-        {
-            return 0 <= rowIndex && rowIndex < m_rowList.Count ? Band0.RowFor(m_rowList[rowIndex]) : null;
-        }
+        internal UltraGridRow RowAt(int rowIndex) => 0 <= rowIndex && rowIndex < m_rowList.Count ? Band0.RowFor(m_rowList[rowIndex]) : null;
 
-        internal UltraGridColumn ColumnOf(int columnIndex)
-        {
-            return 0 <= columnIndex && columnIndex < Columns.Count ? Columns[columnIndex].Tag as UltraGridColumn : null;
-        }
+        internal UltraGridColumn ColumnOf(int columnIndex) => 0 <= columnIndex && columnIndex < Columns.Count ? Columns[columnIndex].Tag as UltraGridColumn : null;
 
         internal UltraGridCell CellAt(int rowIndex, int columnIndex)
         {
@@ -647,15 +620,9 @@ namespace Infragistics.Win.UltraWinGrid
         #region Filtering
 
         /// <summary>Where the filter glyph starts in a header: at the right, left of any sort glyph.</summary>
-        private static int FilterGlyphLeft(UltraGridColumn column, int width)
-        {
-            return width - FilterGlyphWidth - (SortIndicator.None == column.SortIndicator ? 0 : FilterGlyphWidth);
-        }
+        private static int FilterGlyphLeft(UltraGridColumn column, int width) => width - FilterGlyphWidth - (SortIndicator.None == column.SortIndicator ? 0 : FilterGlyphWidth);
 
-        private bool FilteringAllowed
-        {
-            get { return DefaultableBoolean.True == m_layout.Override.AllowRowFiltering; }
-        }
+        private bool FilteringAllowed => DefaultableBoolean.True == m_layout.Override.AllowRowFiltering;
 
         internal bool IsFilteredOut(UltraGridRow row)
         {
@@ -709,13 +676,12 @@ namespace Infragistics.Win.UltraWinGrid
 
         #region Settings, editing, keys and mouse
 
-        internal void ApplyOverride()
+        private void ApplyOverride()
         {
             UltraGridOverride settings = m_layout.Override;
             MultiSelect = SelectType.Single != settings.SelectTypeCell && 1 != settings.MaxSelectedRows;
             AllowUserToDeleteRows = DefaultableBoolean.True == settings.AllowDelete;
-            AllowUserToOrderColumns = AllowColMoving.NotAllowed != settings.AllowColMoving;
-            AllowUserToResizeColumns = AllowColSizing.None != settings.AllowColSizing;
+            AllowUserToOrderColumns = AllowColMoving.WithinBand == settings.AllowColMoving;
             RowHeadersVisible = DefaultableBoolean.False != settings.RowSelectors;
             ColumnHeadersDefaultCellStyle.WrapMode = DefaultableBoolean.True == settings.WrapHeaderText ? DataGridViewTriState.True : DataGridViewTriState.False;
             // Left and right only: Mono draws no text in cells with top or bottom padding.
@@ -826,10 +792,7 @@ namespace Infragistics.Win.UltraWinGrid
             return base.ProcessKeyPreview(ref m);
         }
 
-        protected override bool ProcessDataGridViewKey(KeyEventArgs e)
-        {
-            return m_keyDone || ProcessMappedKey(e.KeyData) || base.ProcessDataGridViewKey(e);
-        }
+        protected override bool ProcessDataGridViewKey(KeyEventArgs e) => m_keyDone || ProcessMappedKey(e.KeyData) || base.ProcessDataGridViewKey(e);
 
         /// <summary>Runs the first key mapping that matches the key and the grid state.</summary>
         private bool ProcessMappedKey(Keys keyData)

@@ -1,8 +1,8 @@
 // Stands in for the Infragistics grid library: the shared Infragistics.Win types (appearance,
 // UI elements and draw filters, tooltip, embedded editors, value lists, string customizers).
 using System;
-using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -29,7 +29,6 @@ namespace Infragistics.Win
     {
         Default,
         Standard,
-        Flat,
         XPThemed
     }
 
@@ -37,18 +36,14 @@ namespace Infragistics.Win
     public enum ToolTipImage
     {
         Default,
-        None,
-        Info,
-        Warning,
-        Error
+        None
     }
 
     /// <summary>Tooltip drawing style.</summary>
     public enum ToolTipDisplayStyle
     {
         Default,
-        Standard,
-        BalloonTip
+        Standard
     }
 
     /// <summary>Drawing phases a draw filter can take over.</summary>
@@ -56,8 +51,7 @@ namespace Infragistics.Win
     public enum DrawPhase
     {
         None = 0,
-        BeforeDrawElement = 1,
-        BeforeDrawImageBackground = 2
+        BeforeDrawImageBackground = 1
     }
 
     /// <summary>Appearance settings of cells or headers.</summary>
@@ -108,10 +102,7 @@ namespace Infragistics.Win
             return null;
         }
 
-        public virtual UIElement ElementFromPoint(Point point)
-        {
-            return Rect.Contains(point) ? this : null;
-        }
+        public virtual UIElement ElementFromPoint(Point point) => Rect.Contains(point) ? this : null;
     }
 
     /// <summary>The check box glyph inside a boolean cell.</summary>
@@ -230,15 +221,9 @@ namespace Infragistics.Win
             m_owner = owner;
         }
 
-        internal Control EditControl
-        {
-            get { return m_owner.IsCurrentCellInEditMode ? m_owner.EditingControl : null; }
-        }
+        internal Control EditControl => m_owner.IsCurrentCellInEditMode ? m_owner.EditingControl : null;
 
-        public bool IsInEditMode
-        {
-            get { return null != EditControl; }
-        }
+        public bool IsInEditMode => null != EditControl;
 
         /// <summary>The text being edited.</summary>
         public object Value
@@ -253,14 +238,15 @@ namespace Infragistics.Win
 
         public int SelectionStart
         {
-            get { return EditorTextBox.GetSelection(EditControl, false); }
-            set { EditorTextBox.SetSelection(EditControl, value, -1); }
+            get { return EditControl is TextBoxBase ? ((TextBoxBase)EditControl).SelectionStart : 0; }
+            set
+            {
+                if (EditControl is TextBoxBase)
+                    ((TextBoxBase)EditControl).SelectionStart = value;
+            }
         }
 
-        public int TextLength
-        {
-            get { return null != EditControl ? EditControl.Text.Length : 0; }
-        }
+        public int TextLength => null != EditControl ? EditControl.Text.Length : 0;
     }
 
     /// <summary>Text editor of a grid column.</summary>
@@ -271,10 +257,7 @@ namespace Infragistics.Win
         {
         }
 
-        public string CurrentEditText
-        {
-            get { return null != EditControl ? EditControl.Text : null; }
-        }
+        public string CurrentEditText => null != EditControl ? EditControl.Text : null;
     }
 
     /// <summary>Drop-down editor of a grid column with a value list.</summary>
@@ -300,57 +283,31 @@ namespace Infragistics.Win
             m_editor = editor;
         }
 
+        private ComboBox Combo => m_editor.EditControl as ComboBox;
+
         public string Text
         {
-            get { return null != m_editor.EditControl ? m_editor.EditControl.Text : string.Empty; }
+            get { return null != Combo ? Combo.Text : string.Empty; }
             set
             {
-                if (null != m_editor.EditControl)
-                    m_editor.EditControl.Text = value;
+                if (null != Combo)
+                    Combo.Text = value;
             }
         }
 
         public int SelectionStart
         {
-            get { return GetSelection(m_editor.EditControl, false); }
-            set { SetSelection(m_editor.EditControl, value, -1); }
+            get { return null != Combo ? Combo.SelectionStart : 0; }
+            set
+            {
+                if (null != Combo)
+                    Combo.SelectionStart = value;
+            }
         }
 
-        public int SelectionLength
-        {
-            get { return GetSelection(m_editor.EditControl, true); }
-            set { SetSelection(m_editor.EditControl, -1, value); }
-        }
+        public int SelectionLength => null != Combo ? Combo.SelectionLength : 0;
 
-        public int TextLength
-        {
-            get { return Text.Length; }
-        }
-
-        internal static int GetSelection(Control control, bool length)
-        {
-            TextBoxBase text = control as TextBoxBase;
-            if (null != text)
-                return length ? text.SelectionLength : text.SelectionStart;
-            ComboBox combo = control as ComboBox;
-            if (null != combo)
-                return length ? combo.SelectionLength : combo.SelectionStart;
-            return 0;
-        }
-
-        internal static void SetSelection(Control control, int start, int length)
-        {
-            TextBoxBase text = control as TextBoxBase;
-            ComboBox combo = control as ComboBox;
-            if (null != text && 0 <= start)
-                text.SelectionStart = start;
-            if (null != text && 0 <= length)
-                text.SelectionLength = length;
-            if (null != combo && 0 <= start)
-                combo.SelectionStart = start;
-            if (null != combo && 0 <= length)
-                combo.SelectionLength = length;
-        }
+        public int TextLength => Text.Length;
     }
 
     /// <summary>A list of values a column offers in its drop-down.</summary>
@@ -365,30 +322,13 @@ namespace Infragistics.Win
     }
 
     /// <summary>The items of a value list.</summary>
-    public class ValueListItemsCollection : IEnumerable
+    public class ValueListItemsCollection : Collection<ValueListItem>
     {
-        private readonly List<ValueListItem> m_items = new List<ValueListItem>();
-
-        public int Count
-        {
-            get { return m_items.Count; }
-        }
-
-        public ValueListItem this[int index]
-        {
-            get { return m_items[index]; }
-        }
-
         public ValueListItem Add(object dataValue, string displayText)
         {
             ValueListItem item = new ValueListItem(dataValue, displayText);
-            m_items.Add(item);
+            Add(item);
             return item;
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return m_items.GetEnumerator();
         }
     }
 
@@ -405,10 +345,7 @@ namespace Infragistics.Win
 
         public string DisplayText { get; set; }
 
-        public override string ToString()
-        {
-            return DisplayText;
-        }
+        public override string ToString() => DisplayText;
     }
 
     /// <summary>A table of replacement strings for the texts a control shows, keyed by name.</summary>
@@ -428,10 +365,7 @@ namespace Infragistics.Win
             return m_strings.TryGetValue(name, out value) ? value : null;
         }
 
-        internal string Get(string name, string fallback)
-        {
-            return GetCustomizedString(name) ?? fallback;
-        }
+        internal string Get(string name, string fallback) => GetCustomizedString(name) ?? fallback;
     }
 }
 
