@@ -364,7 +364,10 @@ namespace Infragistics.Win.UltraWinGrid
         public string GetListName(PropertyDescriptor[] listAccessors) => m_name;
     }
 
-    /// <summary>A column's property as the WinForms grid sees it: values are stored through the grid.</summary>
+    /// <summary>
+    /// A column's property as the WinForms grid sees it: values are stored through the grid, and
+    /// a value-list column deals in item texts (Mono's drop-down cells do not map values).
+    /// </summary>
     internal sealed class GridPropertyDescriptor : PropertyDescriptor
     {
         private readonly UltraGrid m_grid;
@@ -381,12 +384,27 @@ namespace Infragistics.Win.UltraWinGrid
 
         public override bool IsReadOnly => m_column.PropertyDescriptor.IsReadOnly;
 
-        public override Type PropertyType => m_column.PropertyDescriptor.PropertyType;
+        /// <summary>A value-list column shows and takes the item texts.</summary>
+        public override Type PropertyType => null != m_column.ValueList ? typeof(string) : m_column.PropertyDescriptor.PropertyType;
 
-        public override object GetValue(object component) => m_column.PropertyDescriptor.GetValue(component);
+        public override TypeConverter Converter => TypeDescriptor.GetConverter(PropertyType);
+
+        public override object GetValue(object component)
+        {
+            object value = m_column.PropertyDescriptor.GetValue(component);
+            return null != m_column.ValueList ? UltraGrid.FormatValue(m_column, value) : value;
+        }
 
         public override void SetValue(object component, object value)
         {
+            if (null != m_column.ValueList)
+            {
+                foreach (ValueListItem item in m_column.ValueList.ValueListItems)
+                {
+                    if (Equals(item.DisplayText, value))
+                        value = item.DataValue;
+                }
+            }
             m_grid.CommitValue(new UltraGridCell(m_column.Band.RowFor(component), m_column), value);
         }
 

@@ -140,9 +140,8 @@ namespace Infragistics.Win.UltraWinGrid
                 case UltraGridAction.ExitEditMode:
                     if (!IsCurrentCellInEditMode)
                         return false;
-                    // Mono can miss text put into the editor by code: mark the cell changed.
-                    if (EditingControl is TextBoxBase && EditingControl.Text != Convert.ToString(CurrentCell.FormattedValue))
-                        NotifyCurrentCellDirty(true);
+                    if (EditingControl.Text != Convert.ToString(CurrentCell.FormattedValue))
+                        OnEditorChanged(EditingControl, EventArgs.Empty);
                     return EndEdit() && !IsCurrentCellInEditMode;
                 case UltraGridAction.ToggleEditMode:
                     return PerformAction(IsCurrentCellInEditMode ? UltraGridAction.ExitEditMode : UltraGridAction.EnterEditMode);
@@ -344,9 +343,7 @@ namespace Infragistics.Win.UltraWinGrid
             else if (null != column.ValueList)
             {
                 DataGridViewComboBoxColumn combo = new DataGridViewComboBoxColumn();
-                combo.DataSource = column.ValueList.ValueListItems.Cast<ValueListItem>().ToList();
-                combo.ValueMember = "DataValue";
-                combo.DisplayMember = "DisplayText";
+                combo.Items.AddRange(column.ValueList.ValueListItems.Select(item => (object)item.DisplayText).ToArray());
                 gridColumn = combo;
             }
             else if (typeof(bool) == column.DataType || typeof(bool?) == column.DataType)
@@ -748,6 +745,19 @@ namespace Infragistics.Win.UltraWinGrid
             {
                 combo.DropDownClosed -= OnEditorListClosed;
                 combo.DropDownClosed += OnEditorListClosed;
+                combo.SelectionChangeCommitted -= OnEditorChanged;
+                combo.SelectionChangeCommitted += OnEditorChanged;
+            }
+        }
+
+        /// <summary>Marks the edit changed: Mono misses text set by code and picks in a drop-down, and then stores nothing.</summary>
+        private void OnEditorChanged(object sender, EventArgs e)
+        {
+            IDataGridViewEditingControl editor = EditingControl as IDataGridViewEditingControl;
+            if (null != editor)
+            {
+                editor.EditingControlValueChanged = true;
+                NotifyCurrentCellDirty(true);
             }
         }
 
