@@ -9,131 +9,65 @@ namespace Infragistics.Win.UltraWinGrid
 {
     /// <summary>What the grid is doing now.</summary>
     [Flags]
-    public enum UltraGridState
-    {
-        InEdit = 1,
-        Dragging = 2
-    }
+    public enum UltraGridState { InEdit = 1, Dragging = 2 }
 
     /// <summary>Actions the grid performs on request or on a mapped key.</summary>
-    public enum UltraGridAction
-    {
-        EnterEditMode,
-        EnterEditModeAndDropdown,
-        ExitEditMode,
-        ToggleEditMode
-    }
+    public enum UltraGridAction { EnterEditMode, EnterEditModeAndDropdown, ExitEditMode, ToggleEditMode }
 
-    public enum ViewStyleBand
-    {
-        Vertical,
-        OutlookGroupBy
-    }
+    /// <summary>How rows are laid out: plainly or grouped by the group-by columns.</summary>
+    public enum ViewStyleBand { Vertical, OutlookGroupBy }
 
-    public enum ViewStyle
-    {
-        MultiBand,
-        SingleBand
-    }
+    /// <summary>Whether child bands are shown.</summary>
+    public enum ViewStyle { MultiBand, SingleBand }
 
-    public enum SortIndicator
-    {
-        None,
-        Ascending,
-        Descending
-    }
+    /// <summary>Sort direction of a column.</summary>
+    public enum SortIndicator { None, Ascending, Descending }
 
-    public enum Activation
-    {
-        AllowEdit,
-        NoEdit
-    }
+    /// <summary>Whether a column's cells can be edited.</summary>
+    public enum Activation { AllowEdit, NoEdit }
 
-    public enum AllowAddNew
-    {
-        Default,
-        No
-    }
+    /// <summary>Whether users can add rows (the stand-in never offers it).</summary>
+    public enum AllowAddNew { Default, No }
 
-    public enum AllowColMoving
-    {
-        Default,
-        WithinBand
-    }
+    /// <summary>Whether users can drag columns to new places.</summary>
+    public enum AllowColMoving { Default, WithinBand }
 
-    public enum AllowColSizing
-    {
-        Default,
-        Free
-    }
+    /// <summary>How users can resize columns (kept; they always can).</summary>
+    public enum AllowColSizing { Default, Free }
 
-    public enum CellClickAction
-    {
-        Default,
-        CellSelect,
-        EditAndSelectText
-    }
+    /// <summary>What a click on a cell does.</summary>
+    public enum CellClickAction { Default, CellSelect, EditAndSelectText }
 
-    public enum ColumnSizingArea
-    {
-        Default,
-        EntireColumn
-    }
+    /// <summary>Where column sizing can start (kept).</summary>
+    public enum ColumnSizingArea { Default, EntireColumn }
 
-    public enum HeaderClickAction
-    {
-        Default,
-        SortMulti
-    }
+    /// <summary>What a click on a column header does.</summary>
+    public enum HeaderClickAction { Default, SortMulti }
 
-    public enum SelectType
-    {
-        Default,
-        Single
-    }
+    /// <summary>How many cells can be selected.</summary>
+    public enum SelectType { Default, Single }
 
+    /// <summary>Where summaries go (kept; no summaries are shown).</summary>
     [Flags]
-    public enum SummaryDisplayAreas
-    {
-        Default = 0,
-        BottomFixed = 1
-    }
+    public enum SummaryDisplayAreas { Default = 0, BottomFixed = 1 }
 
-    public enum ScrollBounds
-    {
-        ScrollToLastItem,
-        ScrollToFill
-    }
+    /// <summary>How far the grid scrolls (kept).</summary>
+    public enum ScrollBounds { ScrollToLastItem, ScrollToFill }
 
-    public enum ScrollStyle
-    {
-        Default,
-        Immediate
-    }
+    /// <summary>How the grid scrolls (kept).</summary>
+    public enum ScrollStyle { Default, Immediate }
 
-    public enum TabNavigation
-    {
-        NextCell
-    }
+    /// <summary>Where Tab moves.</summary>
+    public enum TabNavigation { NextCell }
 
-    public enum ColumnStyle
-    {
-        Default,
-        URL,
-        DropDown,
-        DropDownList,
-        DropDownValidate
-    }
+    /// <summary>Editor style of a column.</summary>
+    public enum ColumnStyle { Default, URL, DropDown, DropDownList, DropDownValidate }
 
-    public enum PerformAutoSizeType
-    {
-        VisibleRows
-    }
+    /// <summary>Which rows a column is sized to.</summary>
+    public enum PerformAutoSizeType { VisibleRows }
 
-    public enum VisibleRelation
-    {
-        Next
-    }
+    /// <summary>Which neighbouring visible column to find.</summary>
+    public enum VisibleRelation { Next }
 
     /// <summary>Runs an action when a key is pressed in a given grid state.</summary>
     public class GridKeyActionMapping
@@ -159,6 +93,7 @@ namespace Infragistics.Win.UltraWinGrid
     {
     }
 
+    /// <summary>Names the cell an event is about.</summary>
     public class CellEventArgs : EventArgs
     {
         public CellEventArgs(UltraGridCell cell)
@@ -213,6 +148,7 @@ namespace Infragistics.Win.UltraWinGrid
         public bool RowFilteredOut { get; private set; }
     }
 
+    /// <summary>Handles FilterRow.</summary>
     public delegate void FilterRowEventHandler(object sender, FilterRowEventArgs e);
 
     /// <summary>Raised before the custom filter dialog of a column is shown.</summary>
@@ -226,6 +162,7 @@ namespace Infragistics.Win.UltraWinGrid
         public Form CustomRowFiltersDialog { get; private set; }
     }
 
+    /// <summary>Handles BeforeCustomRowFilterDialog.</summary>
     public delegate void BeforeCustomRowFilterDialogEventHandler(object sender, BeforeCustomRowFilterDialogEventArgs e);
 
     /// <summary>Per-row options of an export walk (none are offered).</summary>

@@ -352,6 +352,7 @@ namespace Infragistics.Win.UltraWinGrid
         public abstract string Caption { get; set; }
     }
 
+    /// <summary>The header of a band.</summary>
     public class BandHeader : HeaderBase
     {
         private string m_caption;
@@ -370,6 +371,7 @@ namespace Infragistics.Win.UltraWinGrid
         }
     }
 
+    /// <summary>The header of a column group.</summary>
     public class GroupHeader : HeaderBase
     {
         public override string Caption { get; set; }

@@ -286,6 +286,7 @@ namespace Infragistics.Win.UltraWinGrid
         }
     }
 
+    /// <summary>The area of a cell.</summary>
     public class CellUIElement : UIElement
     {
         internal CellUIElement(UIElement parent, Rectangle rect, UltraGridCell cell)
@@ -297,6 +298,7 @@ namespace Infragistics.Win.UltraWinGrid
         public UltraGridCell Cell { get; private set; }
     }
 
+    /// <summary>The area of a column header.</summary>
     public class HeaderUIElement : UIElement
     {
         internal HeaderUIElement(UIElement parent, Rectangle rect, HeaderBase header)
@@ -308,6 +310,7 @@ namespace Infragistics.Win.UltraWinGrid
         public HeaderBase Header { get; private set; }
     }
 
+    /// <summary>The row selector (row header) area of a row.</summary>
     public class RowSelectorUIElement : UIElement
     {
         internal RowSelectorUIElement(UIElement parent, Rectangle rect, UltraGridRow row)

@@ -214,17 +214,7 @@ namespace Infragistics.Win.UltraWinGrid
 
         private void Rebind()
         {
-            foreach (BindingSource old in m_sources)
-            {
-                old.DataSourceChanged -= OnSourceChanged;
-                old.DataMemberChanged -= OnSourceChanged;
-            }
-            m_sources.Clear();
-            IBindingList oldList = m_list as IBindingList;
-            if (null != oldList)
-                oldList.ListChanged -= OnListChanged;
-            m_list = null;
-
+            Unbind();
             object source = m_dataSource;
             string member = m_dataMember;
             while (source is BindingSource)
@@ -249,6 +239,21 @@ namespace Infragistics.Win.UltraWinGrid
                     ((IBindingList)m_list).ListChanged += OnListChanged;
             }
             RefreshRows();
+        }
+
+        /// <summary>Stops listening to the bound sources.</summary>
+        private void Unbind()
+        {
+            foreach (BindingSource old in m_sources)
+            {
+                old.DataSourceChanged -= OnSourceChanged;
+                old.DataMemberChanged -= OnSourceChanged;
+            }
+            m_sources.Clear();
+            IBindingList list = m_list as IBindingList;
+            if (null != list)
+                list.ListChanged -= OnListChanged;
+            m_list = null;
         }
 
         private void OnSourceChanged(object sender, EventArgs e)
@@ -924,7 +929,10 @@ namespace Infragistics.Win.UltraWinGrid
         protected override void Dispose(bool disposing)
         {
             if (disposing)
+            {
+                Unbind();
                 m_tooltip.Dispose();
+            }
             base.Dispose(disposing);
         }
 

@@ -9,50 +9,23 @@ using System.Windows.Forms;
 namespace Infragistics.Win
 {
     /// <summary>A boolean with a "not set" state.</summary>
-    public enum DefaultableBoolean
-    {
-        Default,
-        True,
-        False
-    }
+    public enum DefaultableBoolean { Default, True, False }
 
     /// <summary>How text that does not fit is cut.</summary>
-    public enum TextTrimming
-    {
-        Default,
-        Word,
-        EllipsisCharacter
-    }
+    public enum TextTrimming { Default, Word, EllipsisCharacter }
 
     /// <summary>Look of column headers (kept; the stand-in draws WinForms headers).</summary>
-    public enum HeaderStyle
-    {
-        Default,
-        Standard,
-        XPThemed
-    }
+    public enum HeaderStyle { Default, Standard, XPThemed }
 
     /// <summary>Image shown in a tooltip.</summary>
-    public enum ToolTipImage
-    {
-        Default,
-        None
-    }
+    public enum ToolTipImage { Default, None }
 
     /// <summary>Tooltip drawing style.</summary>
-    public enum ToolTipDisplayStyle
-    {
-        Default,
-        Standard
-    }
+    public enum ToolTipDisplayStyle { Default, Standard }
 
     /// <summary>Drawing phases a draw filter can take over.</summary>
     [Flags]
-    public enum DrawPhase
-    {
-        None = 0,
-        BeforeDrawImageBackground = 1
-    }
+    public enum DrawPhase { None = 0, BeforeDrawImageBackground = 1 }
 
     /// <summary>Appearance settings of cells or headers.</summary>
     public class Appearance
@@ -427,6 +400,7 @@ namespace Infragistics.Win.FormattedLinkLabel
         }
     }
 
+    /// <summary>Handles FormattedLinkEditor.LinkClicked.</summary>
     public delegate void LinkClickedEventHandler(object sender, LinkClickedEventArgs e);
 
     /// <summary>A clicked link: Context is the grid cell, LinkText its text.</summary>
