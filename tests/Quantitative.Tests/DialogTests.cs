@@ -1,6 +1,8 @@
+using System;
 using System.Data;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using Agilent.MassSpectrometry.Compliance;
 using Agilent.MassSpectrometry.DataAnalysis;
@@ -144,6 +146,45 @@ namespace Quantitative.Tests
                 }
                 Assert.Equal("Ann", item.GridItems["AnalystName"].Value);
                 Assert.Equal(true, item.GridItems["AuditTrail"].Value);
+            }
+        }
+    
+        [Fact]
+        public void SystemInfo_ListsTheLoadedAssembliesAndExportsThem()
+        {
+            using (SystemInfoDialog dialog = new SystemInfoDialog())
+            {
+                // ShowSystemInfo shows the dialog in a domain of its own; here it is shown in this one.
+                object loader = Activator.CreateInstance(typeof(SystemInfoDialog).Assembly.GetType(
+                    "Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs.SystemInfoLoader"),
+                    BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { dialog }, null);
+                typeof(SystemInfoDialog).GetProperty("Loader", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dialog, loader, null);
+                dialog.Show();
+                string file = Path.Combine(TestUtil.NewTempDir(), "system.txt");
+                FormDriver.OnNextFileDialog(file);
+                FormDriver.Click(dialog, "m_buttonExport");
+                string[] lines = File.ReadAllLines(file);
+                Assert.StartsWith("Name\tFile Version\t", lines[0]);
+                Assert.Equal(FormDriver.Get<DataGridView>(dialog, "m_gridView").Columns.Count, lines[0].Split('\t').Length);
+                Assert.Contains(lines, line => line.StartsWith("Quantitative\t" + typeof(SystemInfoDialog).Assembly.GetName().Version + "\t"));
+            }
+        }
+    
+        [Fact]
+        public void ExportFileDialog_ReturnsThePathChosen()
+        {
+            using (Form owner = new Form())
+            using (ExportFileDialog dialog = new ExportFileDialog())
+            {
+                owner.Show();
+                string file = Path.Combine(TestUtil.NewTempDir(), "results.csv");
+                dialog.Title = "Export";
+                dialog.Filter = "CSV files (*.csv)|*.csv|All files (*.*)|*.*|";
+                dialog.FilterIndex = 1;
+                FormDriver.OnNextFileDialog(file);
+                Assert.True(dialog.ShowDialog(owner));
+                Assert.Equal(file, dialog.FileName);
+                Assert.Equal(1, dialog.FilterIndex);
             }
         }
     }

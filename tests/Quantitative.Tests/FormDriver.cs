@@ -55,5 +55,30 @@ namespace Quantitative.Tests
             };
             Application.Idle += idle;
         }
+    
+        /// <summary>
+        /// Answers the next file dialog (Mono's open and save dialogs) with the given path.
+        /// </summary>
+        public static void OnNextFileDialog(string path)
+        {
+            OnNextDialog(dialog =>
+            {
+                foreach (Control control in dialog.Controls)
+                {
+                    ComboBox box = control as ComboBox;
+                    if (box != null && box.GetType() == typeof(ComboBox) && box.DropDownStyle == ComboBoxStyle.DropDown)
+                    {
+                        box.Text = path;
+                    }
+                }
+                foreach (Control control in dialog.Controls)
+                {
+                    if (control is Button && (control.Text == "Save" || control.Text == "Open"))
+                    {
+                        ((Button)control).PerformClick();
+                    }
+                }
+            });
+        }
     }
 }

@@ -462,7 +462,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs
             //
             // IsPathced
             //
-            this.IsPathced.DataPropertyName = "IsPathced";
+            this.IsPathced.DataPropertyName = "IsPatched";
             resources.ApplyResources(this.IsPathced, "IsPathced");
             this.IsPathced.Name = "IsPathced";
             this.IsPathced.ReadOnly = true;
