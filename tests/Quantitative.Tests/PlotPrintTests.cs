@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.Drawing.Printing;
 using System.IO;
 using System.Windows.Forms;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils;
@@ -56,11 +55,14 @@ namespace Quantitative.Tests
                 Assert.Equal(PrintGraphicsDialogResult.Apply, window.PrintPlot());
                 Assert.Equal(PrintPlotZoomType.FitToSheetWidth, window.PageSettings.Zoom);
 
-                using (PlotPrintDocument document = window.NewPrintDocument())
+                Bitmap page = null;
+                FormDriver.OnNextDialog(dialog =>
                 {
-                    Bitmap page = Preview(document);
-                    Assert.True(Count(page, IsBlue) > 100);
-                }
+                    page = ShownPage(dialog);
+                    dialog.Close();
+                });
+                window.PreviewPlot();
+                Assert.True(Count(page, IsBlue) > 100);
             }
         }
 
@@ -81,20 +83,22 @@ namespace Quantitative.Tests
                 Bitmap page = null;
                 FormDriver.OnNextDialog(dialog =>
                 {
-                    page = Preview(((System.Windows.Forms.PrintPreviewDialog)dialog).Document);
+                    page = ShownPage(dialog);
                     dialog.Close();
                 });
                 PrintDataGridViewUtil.PrintPreview(grid, "Samples");
-                // The borders of the header and the twelve rows, down the first column.
-                int x = 0;
-                while (!IsRed(page.GetPixel(x, page.Height / 10)) && x < page.Width - 1)
+                // The borders of the header and the twelve rows, down the row header column
+                // from the table's top left corner.
+                int corner = 0;
+                while (!IsRed(page.GetPixel(corner % page.Width, corner / page.Width)))
                 {
-                    x++;
+                    corner++;
                 }
+                int x = corner % page.Width + grid.RowHeadersWidth / 2;
                 int lines = 0;
-                for (int y = 1; y < page.Height; y++)
+                for (int y = corner / page.Width; y < page.Height; y++)
                 {
-                    if (IsRed(page.GetPixel(x + grid.RowHeadersWidth / 2, y)) && !IsRed(page.GetPixel(x + grid.RowHeadersWidth / 2, y - 1)))
+                    if (IsRed(page.GetPixel(x, y)) && !IsRed(page.GetPixel(x, y - 1)))
                     {
                         lines++;
                     }
@@ -108,13 +112,17 @@ namespace Quantitative.Tests
             return new PlotWindow(Path.Combine(DataAccessTests.ExampleBatchFolder, "Cal_L4.d"), (table ?? new DataTable()).DefaultView);
         }
 
-        /// <summary>The first page of the document as a print preview draws it.</summary>
-        private static Bitmap Preview(PrintDocument document)
+        /// <summary>A copy of the first page a print preview dialog shows.</summary>
+        private static Bitmap ShownPage(Form dialog)
         {
-            PreviewPrintController preview = new PreviewPrintController();
-            document.PrintController = preview;
-            document.Print();
-            return (Bitmap)preview.GetPreviewPageInfo()[0].Image;
+            foreach (Control pages in dialog.Controls)
+            {
+                foreach (Control page in pages.Controls)
+                {
+                    return new Bitmap(((PictureBox)page).Image);
+                }
+            }
+            return null;
         }
 
         private static int Count(Bitmap bitmap, Func<Color, bool> test)

@@ -369,7 +369,6 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
 
         private void DrawCellText(Graphics graphics, DataGridViewCell cell, int x, int y, int w, int h)
         {
-            // Mono's header cells throw on FormattedValue; their Value is the caption.
             object text = cell is DataGridViewHeaderCell ? cell.Value : cell.FormattedValue;
             DataGridViewCellStyle style = cell.InheritedStyle;
             DrawCellBackground(graphics, cell, x, y, w, h);
