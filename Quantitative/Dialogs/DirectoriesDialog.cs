@@ -86,7 +86,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs
                     }
                     folder.Text = m_folder;
                     items.Items.Add(Up);
-                    foreach (string dir in Directory.GetDirectories(m_folder))
+                    string[] dirs = Directory.GetDirectories(m_folder);
+                    Array.Sort(dirs, StringComparer.OrdinalIgnoreCase);
+                    foreach (string dir in dirs)
                     {
                         items.Items.Add(Path.GetFileName(dir));
                     }
