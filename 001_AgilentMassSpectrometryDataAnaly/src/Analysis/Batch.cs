@@ -1489,7 +1489,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
             }
             switch (sampleType)
             {
-                case SampleType.CalibrationVial:
+                case SampleType.Calibration:
                 case SampleType.QC:
                 case SampleType.QCCheck:
                     CalibrationSample calSample = new CalibrationSample(this, sampleRow);
@@ -1627,7 +1627,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                 {
                     Compound.ClearResults(cmpRow);
                     if(clearCalibration)
-                        CompoundCalibration.ClearCalibration(cmpRow);
+                        CompoundCalibration.ClearCalibration(cmpRow, null, null);
                 }
                 sampleRow.QuantitationMessage = null;
             }

@@ -730,7 +730,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
 
                     if (calCompoundRow.IsCompoundNameNull())
                     {
-                        if (Compound.ts.TraceWarning)
+                        if (ts.TraceWarning)
                         {
                             Trace.WriteLine((calCompound.IsISTD ? "ISTD " : "") + "Calibration compound name is null" + calCompound.TraceString, CatWarning);
                         }
@@ -738,7 +738,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                     }
                     else if (calCompoundRow.CompoundName != targetCompoundRow.CompoundName)
                     {
-                        if (Compound.ts.TraceWarning)
+                        if (ts.TraceWarning)
                         {
                             Trace.WriteLine((calCompound.IsISTD ? "ISTD " : "") + "Calibration compound name doesn't match target compound name = " + targetCompoundRow.CompoundName + calCompound.TraceString, CatWarning);
                         }
@@ -747,7 +747,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                 }
                 catch (Exception)
                 {
-                    Trace.WriteLineIf(Compound.ts.TraceWarning, "Calibration compound not found for target compound" + targetCompound.TraceString, CatWarning);
+                    Trace.WriteLineIf(ts.TraceWarning, "Calibration compound not found for target compound" + targetCompound.TraceString, CatWarning);
 
                 }
             }

@@ -5,7 +5,6 @@ using System.Text;
 using System.Globalization;
 using Agilent.MassSpectrometry.DataAnalysis;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative;
-using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Enums;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Properties;
 
 namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis

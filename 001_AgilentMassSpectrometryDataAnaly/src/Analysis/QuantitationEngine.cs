@@ -109,7 +109,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
             if (gotCalibrationResponses)
             {
                 // compound is a sample compound
-                if (compound.Sample.SampleType == BatchSampleType.Sample)
+                if (compound.Sample.SampleType == SampleType.Sample)
                 {
                     compound.Quantifier.QuantitateUsingStandardAddition();
                 }
@@ -421,16 +421,16 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                 throw new ApplicationException(Resources.Msg_CalibrationTableError);
             }
             
-            // Delete calibration rows that have different type than that of level 1 (usually type point)
+            // Delete calibration rows that have different type than that of level 1 (calibration)
             // Calibration rows are guaranteed to be sorted by type and then level
-            string typeStr = Quantitative.CalibrationType.Point.ToString();
+            string typeStr = Quantitative.CalibrationType.Calibration.ToString();
             int numCalRows = calRows.Length;
             for (int i = 0; i < calRows.Length; i++)
             {
                 QuantitationDataSet.CalibrationRow calRow = calRows[i];
                 QuantitationDataSet.CalibrationRow istdCalRow = istdCalRows[i];
 
-                // Each pair is removed when either side isn't a point type, which keeps the two
+                // Each pair is removed when either side isn't a calibration type, which keeps the two
                 // lists paired with each other.
                 if (calRow.CalibrationType != typeStr || istdCalRow.CalibrationType != typeStr)
                 {
@@ -440,7 +440,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                 }
             }
 
-            // If no point-type rows are left there is nothing to fit, so this throws. The
+            // If no calibration rows are left there is nothing to fit, so this throws. The
             // single-compound overload below does not check for this.
             if (numCalRows == 0)
             {
@@ -451,10 +451,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
 
          private void FilterCalibrationRows(QuantitationDataSet.TargetCompoundRow compoundRow)
          {
-            // Delete calibration rows that have different type than that of level 1 (usually type point)
+            // Delete calibration rows that have different type than that of level 1 (calibration)
             // Calibration rows are guaranteed to be sorted by type and then level
             QuantitationDataSet.CalibrationRow[] calRows = compoundRow.GetCalibrationRows();
-            string typeStr = Quantitative.CalibrationType.Point.ToString();
+            string typeStr = Quantitative.CalibrationType.Calibration.ToString();
             for (int i = 0; i < calRows.Length; i++)
             {
                 QuantitationDataSet.CalibrationRow calRow = calRows[i];
