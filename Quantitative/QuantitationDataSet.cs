@@ -194,7 +194,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             {
                 QuantitationDataSet dataSet = DataSet as QuantitationDataSet;
                 DataColumnChangeEventHandler handlers;
-                if ((dataSet == null || !dataSet.ColumnEventsDisabled) &&
+                // A detached row (a copy being filled) is no edit of the table.
+                if ((dataSet == null || !dataSet.ColumnEventsDisabled) && e.Row.RowState != DataRowState.Detached &&
                     m_columnHandlers.TryGetValue(e.Column.ColumnName, out handlers) && handlers != null)
                 {
                     handlers(this, e);
@@ -467,6 +468,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 columnGraphicPeakChromatogram = AddColumn("GraphicPeakChromatogram", typeof(string), false);
                 columnGraphicPeakSpectrum = AddColumn("GraphicPeakSpectrum", typeof(string), false);
                 columnGraphicPeakQualifiers = AddColumn("GraphicPeakQualifiers", typeof(string), false);
+                AddColumn("NoiseRegions", typeof(string), false);
                 PrimaryKey = new DataColumn[] { columnBatchID, columnSampleID, columnCompoundID };
             }
 

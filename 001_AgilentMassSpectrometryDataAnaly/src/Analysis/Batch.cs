@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Text;
 using System.Data;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Scripting;
-using ScriptableInterfaces;
 using System.Diagnostics;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.QuantTargets;
 

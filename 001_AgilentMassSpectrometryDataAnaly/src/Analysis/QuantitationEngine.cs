@@ -351,7 +351,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                     {                   
                         // Curve fit status, formula and R2 are written only after CpdAnalyze has
                         // completed, because they come from the engine's last run.
-                        PostProcessCurveFitResults(compoundRow, quantEngine.GetCurveFitStatus, quantEngine.Formula, quantEngine.Rho);
+                        PostProcessCurveFitResults(compoundRow, quantEngine.GetCurveFitStatus, quantEngine.Formula, quantEngine.Rho * quantEngine.Rho);
                     }
 
                     // This runs on failure too, so no dummy batch row or compound copy is left
