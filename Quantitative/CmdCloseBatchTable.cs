@@ -1,7 +1,10 @@
+using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis;
+
 namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 {
     /// <summary>
-    /// Closes an open batch without saving it; the context is left with an empty data set.
+    /// Closes an open batch, for analysis too, without saving it; the context is left with an empty
+    /// data set.
     /// </summary>
     public class CmdCloseBatchTable : BatchCommandBase
     {
@@ -15,6 +18,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         public override object Execute()
         {
             GetBatchFile(m_batchId);
+            BatchAnalysisContext.CloseBatch();
             Context.BatchFiles.Remove(m_batchId);
             Context.BatchDataSet = new BatchDataSet();
             return null;

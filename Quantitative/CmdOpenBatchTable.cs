@@ -1,13 +1,17 @@
 using System;
 using System.Data;
+using System.Diagnostics;
 using System.IO;
 using System.Xml;
+using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis;
 
 namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 {
     /// <summary>
     /// Opens a batch file (.batch.xml): reads its rows into a new data set and its attributes
-    /// from the root, checks its hash when it has one, and makes it the context's open batch.
+    /// from the root, checks its hash when it has one, and makes it the context's open batch, open
+    /// for analysis too (BatchAnalysisContext.CurrentBatch) unless its samples or method do not
+    /// allow that.
     /// Execute returns the batch ID (a boxed short).
     /// </summary>
     public class CmdOpenBatchTable : BatchCommandBase
@@ -63,7 +67,18 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             }
             dataSet.AcceptChanges();
             short batchId = dataSet.Batch.Count > 0 ? dataSet.Batch[0].BatchID : (short)1;
+            BatchAnalysisContext.CloseBatch();
             OpenInContext(batchId, new BatchFile(path, attributes, m_readOnly), dataSet);
+            try
+            {
+                BatchAnalysisContext.OpenBatch(Context, batchId);
+            }
+            catch (ApplicationCommandException e)
+            {
+                // The batch stays open to be viewed and its method mended; analysis reports the
+                // reason when it opens the batch again.
+                Trace.WriteLine("The batch cannot be opened for analysis: " + e, "[WARNING] CmdOpenBatchTable");
+            }
             return batchId;
         }
     }

@@ -97,6 +97,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         /// Analyzes the working copy of the compound: the primary peak gets PeakID 0, the other
         /// peaks of the quantifier list follow; with computeConcentration (non-ISTD compounds) the
         /// curve is fitted on the copy's calibration rows and every peak gets its concentration.
+        /// The results table is left as it is: the results are the copy's rows.
         /// </summary>
         public void CpdAnalyze(QuantitationDataSet ds, DataTable results, short compoundId, bool isotopeRatio, bool computeConcentration)
         {

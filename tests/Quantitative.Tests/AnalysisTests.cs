@@ -1,0 +1,254 @@
+using System;
+using System.Linq;
+using System.Resources;
+using Agilent.MassSpectrometry.DataAnalysis.Quantitative;
+using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis;
+using Xunit;
+
+// The analysis keeps its open batch in a static context, so no two tests may run at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Quantitative.Tests
+{
+    /// <summary>
+    /// The batch analysis jobs (JOBS.md 1-8) on the example batch, whose samples were made with
+    /// the amounts the README lists.
+    /// </summary>
+    public class AnalysisTests
+    {
+        private const string Unknown1 = "Unknown_1.d";
+        private const string Unknown2 = "Unknown_2.d";
+        private const string Unknown3 = "Unknown_3.d";
+
+        [Fact]
+        public void OpenBatch_GivesSamplesCompoundsAndQualifiers_CloseReleasesIt()
+        {
+            using (ExampleBatch example = new ExampleBatch())
+            {
+                Assert.Same(example.Batch, BatchAnalysisContext.CurrentBatch);
+                Assert.Equal(8, example.Batch.SampleCount);
+                Assert.Equal("Analyte B", example.Compound(Unknown2, ExampleBatch.AnalyteB).CompoundRow.CompoundName);
+                QualifierIon qualifier = BatchAnalysisContext.GetQualifier(
+                    new TargetQualifierRowId(example.BatchId, example.SampleId(Unknown2), ExampleBatch.AnalyteA, 1));
+                Assert.Equal(114.0, qualifier.TargetQualifierRow.MZ);
+                Assert.Throws<ApplicationCommandException>(() => BatchAnalysisContext.GetCompound(
+                    new TargetCompoundRowId(example.BatchId, example.SampleId(Unknown2), 9)));
+
+                new CmdCloseBatchTable(example.Context, example.BatchId).Execute();
+                Assert.Null(BatchAnalysisContext.CurrentBatch);
+                Assert.Throws<ApplicationException>(() => BatchAnalysisContext.GetActiveBatch());
+            }
+        }
+
+        [Fact]
+        public void Analyze_FitsCurvesAndGivesTheAmountsTheSamplesWereMadeWith()
+        {
+            using (ExampleBatch example = new ExampleBatch())
+            {
+                example.Batch.Analyze();
+
+                foreach (short compoundId in new[] { ExampleBatch.AnalyteA, ExampleBatch.AnalyteB })
+                {
+                    QuantitationDataSet.TargetCompoundRow row = example.Compound(Unknown1, compoundId).CompoundRow;
+                    Assert.Equal(CurveFitStatus.Ok.ToString(), row.CurveFitStatus);
+                    Assert.True(row.CurveFitR2 > 0.999, "R2 " + row.CurveFitR2);
+                    QuantitationDataSet.CalibrationRow[] levels = example.DataSet.GetCalibrationRows(row);
+                    Assert.Equal(4, levels.Count(l => l.CalibrationType == "Calibration" && !l.IsLevelResponseNull()));
+                }
+                AssertNear(25, example.Concentration(Unknown1, ExampleBatch.AnalyteA));
+                AssertNear(80, example.Concentration(Unknown2, ExampleBatch.AnalyteA));
+                AssertNear(250, example.Concentration(Unknown3, ExampleBatch.AnalyteA));
+                AssertNear(400, example.Concentration(Unknown1, ExampleBatch.AnalyteB));
+                AssertNear(30, example.Concentration(Unknown2, ExampleBatch.AnalyteB));
+                AssertNear(150, example.Concentration(Unknown3, ExampleBatch.AnalyteB));
+                AssertNear(100, example.Peak("Cal_L2.d", ExampleBatch.AnalyteA).Accuracy);
+
+                QuantitationDataSet.PeakRow peak = example.Peak(Unknown3, ExampleBatch.AnalyteB);
+                AssertNear(60, peak.GetPeakQualifierRows().Single().QualifierResponseRatio);
+                AssertNear(peak.TargetResponse / example.Peak(Unknown3, ExampleBatch.Istd).TargetResponse, peak.ResponseRatio);
+                Assert.True(example.DataSet.Batch.FindByBatchIDSampleID(example.BatchId, example.SampleId(Unknown3)).IsQuantitationMessageNull());
+            }
+        }
+
+        [Fact]
+        public void Analyze_CompoundWithoutPeak_GetsNoPeaksMessageAndTheOthersTheirAmounts()
+        {
+            using (ExampleBatch example = new ExampleBatch())
+            {
+                // No ion of m/z 150 was recorded, so its chromatogram has no peak.
+                example.Compound(Unknown2, ExampleBatch.AnalyteA).CompoundRow.MZ = 150;
+
+                example.Batch.Analyze();
+
+                QuantitationDataSet.TargetCompoundRow row = example.Compound(Unknown2, ExampleBatch.AnalyteA).CompoundRow;
+                Assert.Null(example.Peak(Unknown2, ExampleBatch.AnalyteA));
+                Assert.Contains(EngineMessage("Msg_NoPeaksFound"), row.QuantitationMessage);
+                Assert.StartsWith("Analyte A: ", row.QuantitationMessage);
+                AssertNear(30, example.Concentration(Unknown2, ExampleBatch.AnalyteB));
+                AssertNear(25, example.Concentration(Unknown1, ExampleBatch.AnalyteA));
+            }
+        }
+
+        [Fact]
+        public void Analyze_UnknownCurveFitName_IsRefusedByTheMethodValidation()
+        {
+            using (ExampleBatch example = new ExampleBatch())
+            {
+                example.Compound(Unknown2, ExampleBatch.AnalyteB).CompoundRow.CurveFit = "Cubic";
+
+                ApplicationCommandException ex = Assert.Throws<ApplicationCommandException>(() => example.Batch.Analyze());
+
+                Assert.Contains("CurveFit", ex.InnerException.Message);
+                Assert.Equal(0, example.DataSet.Peak.Count);
+            }
+        }
+
+        [Fact]
+        public void Steps_IntegrateCalibrateThenQuantitateOneSampleAndOneCompound()
+        {
+            using (ExampleBatch example = new ExampleBatch())
+            {
+                example.Batch.Integrate();
+                QuantitationDataSet.PeakRow peak = example.Peak(Unknown1, ExampleBatch.AnalyteA);
+                Assert.True(peak.Area > 0);
+                Assert.True(peak.IsCalculatedConcentrationNull());
+                Assert.Throws<ApplicationCommandException>(() => example.Batch.Quantitate());
+
+                example.Batch.Calibrate(false);
+                example.Batch.GetSample(example.SampleId(Unknown1)).Quantitate();
+                example.Compound(Unknown3, ExampleBatch.AnalyteB).Quantitate();
+
+                AssertNear(25, example.Concentration(Unknown1, ExampleBatch.AnalyteA));
+                AssertNear(400, example.Concentration(Unknown1, ExampleBatch.AnalyteB));
+                AssertNear(150, example.Concentration(Unknown3, ExampleBatch.AnalyteB));
+                Assert.True(example.Peak(Unknown3, ExampleBatch.AnalyteA).IsCalculatedConcentrationNull());
+            }
+        }
+
+        [Fact]
+        public void ClearResults_ThenClearAndRemoveCalibration()
+        {
+            using (ExampleBatch example = new ExampleBatch())
+            {
+                example.Batch.Analyze();
+                example.Batch.ClearResults();
+                Assert.Equal(0, example.DataSet.Peak.Count);
+                Assert.Equal(0, example.DataSet.PeakQualifier.Count);
+
+                example.Batch.Analyze();
+                AssertNear(80, example.Concentration(Unknown2, ExampleBatch.AnalyteA));
+
+                example.Batch.ClearCalibration();
+                QuantitationDataSet.TargetCompoundRow row = example.Compound(Unknown2, ExampleBatch.AnalyteA).CompoundRow;
+                QuantitationDataSet.CalibrationRow[] levels = example.DataSet.GetCalibrationRows(row);
+                Assert.Equal(4, levels.Length);
+                Assert.All(levels, l => Assert.Equal("Method", l.CalibrationType));
+                Assert.Throws<ApplicationCommandException>(() => example.Batch.Quantitate());
+
+                example.Batch.RemoveCalibration(new[] { ExampleBatch.AnalyteA, ExampleBatch.AnalyteB }, new[] { "L1" }, new[] { "Method" });
+                Assert.Equal(new[] { "L2", "L3", "L4" }, example.DataSet.GetCalibrationRows(row).Select(l => l.LevelName).OrderBy(n => n));
+            }
+        }
+
+        [Fact]
+        public void ManualIntegration_ChangesAreaAndConcentration_ClearingRestoresThem()
+        {
+            using (ExampleBatch example = new ExampleBatch())
+            {
+                example.Batch.Analyze();
+                QuantifierIon quantifier = example.Compound(Unknown1, ExampleBatch.AnalyteA).Quantifier;
+                QuantitationDataSet.PeakRow peak = quantifier.PeakRow;
+                double area = peak.Area, concentration = peak.CalculatedConcentration, rt = peak.RetentionTime;
+
+                // Half the peak's width: about two thirds of its area.
+                quantifier.ManualIntegrate(rt - 0.02, peak.BaselineStart, rt + 0.02, peak.BaselineEnd);
+                peak = quantifier.PeakRow;
+                Assert.True(peak.ManuallyIntegrated);
+                Assert.InRange(peak.Area / area, 0.5, 0.85);
+                AssertNear(concentration * peak.Area / area, peak.CalculatedConcentration, 0.05);
+                Assert.Equal(example.Compound("Cal_L1.d", ExampleBatch.AnalyteA).CompoundRow.CurveFitR2,
+                    example.Compound(Unknown1, ExampleBatch.AnalyteA).CompoundRow.CurveFitR2, 12);
+
+                quantifier.ClearManualIntegration();
+                peak = quantifier.PeakRow;
+                Assert.False(peak.ManuallyIntegrated);
+                Assert.Equal(area, peak.Area, 6);
+                Assert.Equal(concentration, peak.CalculatedConcentration, 6);
+
+                quantifier.ZeroOutPeak();
+                Assert.Equal(0.0, quantifier.PeakRow.CalculatedConcentration);
+            }
+        }
+
+        [Fact]
+        public void ResponseStatisticsByLevel_GiveEachLevelsReplicates()
+        {
+            using (ExampleBatch example = new ExampleBatch())
+            {
+                example.Batch.Analyze();
+                Compound compound = example.Compound(Unknown1, ExampleBatch.AnalyteB);
+                Compound reference = example.Batch.GetCalibrationReferenceCompound(compound);
+
+                CalibrationLevel[] levels = CompoundCalibration.GetResponseStatisticsByLevel(
+                    new TargetCompoundRowId(example.BatchId, reference.Sample.SampleID, ExampleBatch.AnalyteB));
+
+                Assert.Equal(4, levels.Length);
+                Assert.All(levels, l => Assert.Equal(1, l.EnabledReplicateCount));
+                double[] responses = reference.CompoundRow.GetCalibrationRows().OrderBy(r => r.LevelConcentration).Select(r => r.LevelResponse).ToArray();
+                Assert.Equal(responses, levels.Select(l => l.AverageResponse).OrderBy(r => r));
+                AssertNear(example.Peak("Cal_L3.d", ExampleBatch.AnalyteB).TargetResponse, responses[2]);
+            }
+        }
+
+        [Fact]
+        public void Edits_LevelEnableAndCurveFitRefitAndDilutionSetsTheMultiplier()
+        {
+            using (ExampleBatch example = new ExampleBatch())
+            {
+                example.Batch.Analyze();
+                QuantitationDataSet.TargetCompoundRow row = example.Batch.GetCalibrationReferenceCompound(
+                    example.Compound(Unknown3, ExampleBatch.AnalyteA)).CompoundRow;
+                string formula = row.CurveFitFormula;
+                QuantitationDataSet.CalibrationRow top = row.GetCalibrationRows().Single(l => l.LevelName == "L4");
+
+                top.LevelEnable = false;
+                Assert.NotEqual(formula, row.CurveFitFormula);
+                Assert.Equal(100.0, row.CurveFitLimitHigh);
+                example.Batch.Quantitate();
+                AssertNear(250, example.Concentration(Unknown3, ExampleBatch.AnalyteA));
+
+                row.CurveFit = "Quadratic";
+                Assert.Contains("x^2", row.CurveFitFormula);
+
+                example.DataSet.Batch.FindByBatchIDSampleID(example.BatchId, example.SampleId(Unknown1)).Dilution = 2.5;
+                Assert.Equal(2.5, example.Compound(Unknown1, ExampleBatch.AnalyteB).CompoundRow.Multiplier);
+            }
+        }
+
+        [Fact]
+        public void CancelBatchProcessing_StopsAnalysisAtTheNextSample()
+        {
+            using (ExampleBatch example = new ExampleBatch())
+            {
+                example.Context.AnalysisStep += (sender, e) => example.Batch.CancelBatchProcessing();
+
+                ApplicationCommandException ex = Assert.Throws<ApplicationCommandException>(() => example.Batch.Analyze());
+
+                Assert.IsType<ApplicationCommandCancelledException>(ex.InnerException);
+                Assert.Equal(1, example.DataSet.Batch.Count(s => s.GetTargetCompoundRows().Any(c => !c.IsPrimaryHitPeakIDNull())));
+                Assert.Equal(0, example.DataSet.Calibration.Count(l => !l.IsLevelResponseNull()));
+            }
+        }
+
+        private static string EngineMessage(string name)
+        {
+            return new ResourceManager("Agilent.MassSpectrometry.DataAnalysis.Quantitative.Properties.Resources",
+                typeof(Batch).Assembly).GetString(name);
+        }
+
+        private static void AssertNear(double expected, double actual, double relative = 0.03)
+        {
+            Assert.InRange(actual, expected * (1 - relative), expected * (1 + relative));
+        }
+    }
+}
