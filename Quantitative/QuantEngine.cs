@@ -18,6 +18,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         /// <summary>BatchID and SampleID of the working copies.</summary>
         private const short WorkingCopyId = -1;
 
+        /// <summary>
+        /// Half width (minutes) of the retention time window a compound's peaks are taken from:
+        /// the chromatograms span the whole run and the method has no window of its own.
+        /// </summary>
+        private const double RetentionTimeWindow = 0.5;
+
         private readonly CurveFitSettings curveFitSettings = new CurveFitSettings();
         private readonly List<PeakSet> peakSets = new List<PeakSet>();
         private double correlationWindow = 5000 / 60000.0;
@@ -94,10 +100,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         }
 
         /// <summary>
-        /// Analyzes the working copy of the compound: the primary peak gets PeakID 0, the other
-        /// peaks of the quantifier list follow; with computeConcentration (non-ISTD compounds) the
-        /// curve is fitted on the copy's calibration rows and every peak gets its concentration.
-        /// The results table is left as it is: the results are the copy's rows.
+        /// Analyzes the working copy of the compound: of the quantifier's peaks within the
+        /// retention time window, the primary peak (the user's, else the one the compound's
+        /// criterion picks) gets PeakID 0 and the others follow; with computeConcentration
+        /// (non-ISTD compounds) the curve is fitted on the copy's calibration rows and every peak
+        /// gets its concentration. The results table is left as it is: the results are the copy's
+        /// rows.
         /// </summary>
         public void CpdAnalyze(QuantitationDataSet ds, DataTable results, short compoundId, bool isotopeRatio, bool computeConcentration)
         {
@@ -111,8 +119,15 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             rho = 0.0;
             bool isIstd = !cpd.IsISTDFlagNull() && cpd.ISTDFlag;
 
-            List<IChromPeak> peaks = ToList(peakSets[0].Peaks);
-            IChromPeak primary = SelectPrimaryPeak(cpd, peaks, peakSets[0].UserSelectedPeak);
+            List<IChromPeak> allPeaks = ToList(peakSets[0].Peaks);
+            int userSelectedPeak = peakSets[0].UserSelectedPeak;
+            IChromPeak primary = userSelectedPeak >= 0 && userSelectedPeak < allPeaks.Count ? allPeaks[userSelectedPeak] : null;
+            List<IChromPeak> peaks = allPeaks.FindAll(p => p == primary || cpd.IsRetentionTimeNull()
+                || Math.Abs(p.CenterX - cpd.RetentionTime) <= RetentionTimeWindow);
+            if (primary == null)
+            {
+                primary = SelectPrimaryPeak(cpd, peaks);
+            }
             if (primary != null)
             {
                 QuantitationDataSet.TargetQualifierRow[] qualifiers = cpd.GetTargetQualifierRows();
@@ -141,16 +156,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         }
 
         /// <summary>
-        /// The user's peak if one was chosen, else by the compound's PeakSelectionCriterion: the
-        /// greatest area or height, or the apex closest to the retention time; without a
-        /// criterion the greatest response (height or area as the compound quantitates).
+        /// The peak the compound's PeakSelectionCriterion picks: the greatest area or height, or
+        /// the apex closest to the retention time; without a criterion the greatest response
+        /// (height or area as the compound quantitates).
         /// </summary>
-        private static IChromPeak SelectPrimaryPeak(QuantitationDataSet.TargetCompoundRow cpd, List<IChromPeak> peaks, int userSelectedPeak)
+        private static IChromPeak SelectPrimaryPeak(QuantitationDataSet.TargetCompoundRow cpd, List<IChromPeak> peaks)
         {
-            if (userSelectedPeak >= 0 && userSelectedPeak < peaks.Count)
-            {
-                return peaks[userSelectedPeak];
-            }
             bool byHeight = !cpd.IsQuantitateByHeightNull() && cpd.QuantitateByHeight;
             PeakSelectionCriterion criterion = byHeight ? PeakSelectionCriterion.GreatestHeight : PeakSelectionCriterion.GreatestArea;
             if (!cpd.IsPeakSelectionCriterionNull())
