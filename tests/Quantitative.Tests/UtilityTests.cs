@@ -35,14 +35,14 @@ namespace Quantitative.Tests
         [Fact]
         public void CompoundKeysAndFilters_OfTheExampleBatch()
         {
-            using (AppCommandContext context = new AppCommandContext())
+            using (ExampleBatch batch = new ExampleBatch())
             {
-                new CmdOpenBatchTable(context, DataAccessTests.ExampleBatchFolder, "Example.batch.xml", true).Execute();
-                QuantitationDataSet.TargetCompoundRow analyte = context.BatchDataSet.TargetCompound.FindByBatchIDSampleIDCompoundID(1, 1, 1);
-                QuantitationDataSet.TargetCompoundRow istd = context.BatchDataSet.TargetCompound.FindByBatchIDSampleIDCompoundID(1, 1, 2);
+                QuantitationDataSet.TargetCompoundDataTable compounds = batch.DataSet.TargetCompound;
+                QuantitationDataSet.TargetCompoundRow analyte = compounds.FindByBatchIDSampleIDCompoundID(batch.BatchId, 1, ExampleBatch.AnalyteA);
+                QuantitationDataSet.TargetCompoundRow istd = compounds.FindByBatchIDSampleIDCompoundID(batch.BatchId, 1, ExampleBatch.Istd);
                 CompoundKey key = new CompoundKey(analyte);
                 Assert.Equal(5.5, key.IstdRetentionTime);
-                Assert.True(key.Matches(context.BatchDataSet.TargetCompound.FindByBatchIDSampleIDCompoundID(1, 2, 1)));
+                Assert.True(key.Matches(compounds.FindByBatchIDSampleIDCompoundID(batch.BatchId, 2, ExampleBatch.AnalyteA)));
 
                 ISTDFilterInfo byIstd = new ISTDFilterInfo(istd);
                 Assert.True(byIstd.Matches(key));
