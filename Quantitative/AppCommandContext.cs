@@ -60,6 +60,15 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             get { return m_batchFiles; }
         }
 
+        /// <summary>
+        /// The method being edited: a data set holding the method's sample row with its compounds,
+        /// qualifiers and calibration levels; null while no method is edited.
+        /// </summary>
+        public QuantitationDataSet MethodDataSet { get; set; }
+
+        /// <summary>The file the edited method was last saved to; null if none.</summary>
+        public string MethodFilePathName { get; set; }
+
         /// <summary>Number formats; handed on to the data set.</summary>
         public INumericFormat NumberFormat
         {
@@ -111,6 +120,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         {
             m_batchFiles.Clear();
             m_batchDataSet.Dispose();
+            if (MethodDataSet != null)
+            {
+                MethodDataSet.Dispose();
+            }
         }
 
         private void Raise(EventHandler<AnalysisEventArgs> handler, AnalysisEventArgs e)

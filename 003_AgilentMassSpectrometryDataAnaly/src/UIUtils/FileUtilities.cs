@@ -5,7 +5,6 @@ using System.Globalization;
 using System.IO;
 using System.Reflection;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils.Properties;
-using Agilent.MassSpectrometry.DataAnalysis.QuantitativeAnalysisViews.Filtering;
 
 namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
 {
