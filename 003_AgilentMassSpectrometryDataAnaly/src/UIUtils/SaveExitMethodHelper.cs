@@ -141,8 +141,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
 
             if (m_save)
             {
-                // With a batch open, validation problems are only a prompt; with no batch, errors
-                // block the save.
+                // With a batch open, errors block applying the method to the batch; with no batch,
+                // the user may save a method file that has errors.
                 if (!Validate(!m_uiState.HasBatch))
                 {
                     return false;
