@@ -1,6 +1,7 @@
 // Managed stand-in for the native custom dialogs DLL: the plain form its dialogs are built on,
 // rows of label, control and an optional extra control, with a row of buttons.
 using System;
+using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 
@@ -23,17 +24,13 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.CustomDialogs
             MaximizeBox = false;
             ShowInTaskbar = false;
             StartPosition = FormStartPosition.CenterParent;
-            AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
             Padding = new Padding(8);
             m_table = new TableLayoutPanel();
             m_table.ColumnCount = 3;
             m_table.AutoSize = true;
-            m_table.Dock = DockStyle.Top;
             m_buttons = new FlowLayoutPanel();
             m_buttons.FlowDirection = FlowDirection.RightToLeft;
             m_buttons.AutoSize = true;
-            m_buttons.Dock = DockStyle.Bottom;
             Controls.Add(m_table);
             Controls.Add(m_buttons);
         }
@@ -99,6 +96,30 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.CustomDialogs
         {
             path = path.Trim();
             return Path.IsPathRooted(path) || string.IsNullOrEmpty(initialDir) ? path : Path.Combine(initialDir, path);
+        }
+
+        /// <summary>Sizes the dialog to its rows and buttons (Mono does not size an AutoSize form).</summary>
+        protected override void OnLoad(EventArgs e)
+        {
+            Fit();
+            m_table.SizeChanged += delegate { Fit(); };
+            base.OnLoad(e);
+        }
+
+        protected override void OnShown(EventArgs e)
+        {
+            Fit();
+            base.OnShown(e);
+        }
+
+        private void Fit()
+        {
+            Size rows = m_table.Size;
+            Size buttons = m_buttons.GetPreferredSize(Size.Empty);
+            int width = Math.Max(rows.Width, buttons.Width);
+            m_table.Location = new Point(Padding.Left, Padding.Top);
+            m_buttons.SetBounds(Padding.Left + width - buttons.Width, Padding.Top + rows.Height, buttons.Width, buttons.Height);
+            ClientSize = new Size(width + Padding.Horizontal, rows.Height + buttons.Height + Padding.Vertical);
         }
 
         protected override void OnFormClosing(FormClosingEventArgs e)

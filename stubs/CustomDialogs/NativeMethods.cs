@@ -4,6 +4,7 @@ using System;
 using System.Drawing.Printing;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Windows.Forms;
@@ -56,7 +57,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.CustomDialogs
         {
             OPENBATCHDIALOG d = obd;
             bool open = 0 != (d.Flags & OFNX_CREATE_EXISTING);
-            string filter = TrimFilter(d.lpstrFilter);
+            // The program writes XML batches only: the save modes offer and add the last batch
+            // file extension (the XML one) whatever the caller's filter names.
+            string xml = (d.lpstrBatchFileExtensions ?? string.Empty).Split('|').Last();
+            string filter = TrimFilter(open || xml.Length == 0 ? d.lpstrFilter : "Batch Files (*." + xml + ")|*." + xml);
             using (DialogForm form = new DialogForm(d.lpstrTitle))
             {
                 TextBox file = new TextBox();

@@ -254,7 +254,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs {
             obd.lpstrFile = null;
             obd.lpstrResultsFolder = FileUtilities.ResultsFolderName;
             obd.lpstrTitle = Title;
-            obd.lpstrHelpFile = String.IsNullOrEmpty( m_helpFile ) ? Utilities.HelpFilePath : m_helpFile;
+            obd.lpstrHelpFile = String.IsNullOrEmpty( m_helpFile ) ? UIUtils.Utilities.HelpFilePath : m_helpFile;
             // The native dialog calls back through this delegate to fill in batch details for the
             // files it lists. The delegate must stay reachable while ShowOpenBatchDialog runs.
             obd.lpfnGetBatchFileInfo = this.GetBatchInfo;
