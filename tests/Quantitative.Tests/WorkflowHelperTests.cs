@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -7,6 +8,7 @@ using Xunit;
 
 namespace Quantitative.Tests
 {
+    [Collection("Forms")]
     public class WorkflowHelperTests
     {
         private const string TwoSampleBatch =

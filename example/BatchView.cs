@@ -1,0 +1,76 @@
+using System.Windows.Forms;
+using Agilent.MassSpectrometry.DataAnalysis.Quantitative;
+
+namespace QuantExample
+{
+    /// <summary>
+    /// The open batch: its samples above, the compounds of its samples below (the edited
+    /// method's compounds while a method is edited). Both grids are editable.
+    /// </summary>
+    public class BatchView : SplitContainer
+    {
+        private readonly DataGridView m_sampleGrid = NewGrid();
+        private readonly DataGridView m_compoundGrid = NewGrid();
+        private readonly Label m_compoundLabel = NewLabel("Compounds");
+        private readonly BindingSource m_samples = new BindingSource();
+        private readonly BindingSource m_compounds = new BindingSource();
+
+        public BatchView()
+        {
+            Dock = DockStyle.Fill;
+            Orientation = Orientation.Horizontal;
+            m_sampleGrid.Name = "Samples";
+            m_compoundGrid.Name = "Compounds";
+            m_sampleGrid.DataSource = m_samples;
+            m_compoundGrid.DataSource = m_compounds;
+            Panel1.Controls.Add(m_sampleGrid);
+            Panel1.Controls.Add(NewLabel("Samples"));
+            Panel2.Controls.Add(m_compoundGrid);
+            Panel2.Controls.Add(m_compoundLabel);
+        }
+
+        /// <summary>Shows the context's batch, or its edited method's compounds while one is edited.</summary>
+        public void Bind(AppCommandContext context)
+        {
+            Unbind();
+            m_samples.DataSource = context.BatchDataSet.Batch;
+            bool method = context.MethodDataSet != null;
+            m_compoundLabel.Text = method ? "Method compounds (editing)" : "Compounds";
+            m_compounds.DataSource = method ? context.MethodDataSet.TargetCompound : context.BatchDataSet.TargetCompound;
+        }
+
+        /// <summary>Lets go of the data sets, before a command replaces or changes them.</summary>
+        public void Unbind()
+        {
+            EndEdit();
+            m_compounds.DataSource = null;
+            m_samples.DataSource = null;
+        }
+
+        /// <summary>Commits the edit in progress to the data set.</summary>
+        public void EndEdit()
+        {
+            m_compoundGrid.EndEdit();
+            m_compounds.EndEdit();
+            m_sampleGrid.EndEdit();
+            m_samples.EndEdit();
+        }
+
+        private static DataGridView NewGrid()
+        {
+            DataGridView grid = new DataGridView();
+            grid.Dock = DockStyle.Fill;
+            grid.AllowUserToAddRows = false;
+            return grid;
+        }
+
+        private static Label NewLabel(string text)
+        {
+            Label label = new Label();
+            label.Text = text;
+            label.Dock = DockStyle.Top;
+            label.Height = 20;
+            return label;
+        }
+    }
+}
