@@ -33,7 +33,10 @@ namespace QuantExample
             MainMenuStrip = m_menu;
 
             ToolStripMenuItem file = new ToolStripMenuItem("&File");
+            file.DropDownItems.Add("&New...", null, (s, e) => Run(() => NewBatchHelper.Do(m_uiState)));
+            file.DropDownItems.Add("&Open...", null, (s, e) => Run(() => OpenBatchHelper.Do(m_uiState)));
             AddItem(file, "&Save", () => SaveCloseBatchHelper.Save(m_uiState));
+            AddItem(file, "Save &As...", () => SaveBatchAsHelper.Do(m_uiState));
             AddItem(file, "&Close", () => SaveCloseBatchHelper.AskSaveClose(m_uiState));
             file.DropDownItems.Add(new ToolStripSeparator());
             file.DropDownItems.Add("E&xit", null, (s, e) => Close());

@@ -62,6 +62,77 @@ namespace Quantitative.Tests
         }
 
         [Fact]
+        public void OpenBatch_WithFolderAndFile_ClosesTheOpenBatchAndOpensTheOther()
+        {
+            string dir = TestUtil.NewTempDir();
+            using (TestUIState ui = OpenBatch(dir))
+            {
+                File.Copy(Path.Combine(dir, "two.batch.xml"), Path.Combine(dir, "other.batch.xml"));
+                Assert.True(OpenBatchHelper.Do(ui, dir, "other.batch.xml"));
+                Assert.Equal(new[] { "CmdCloseBatchTable", "CmdOpenBatchTable" }, ui.Commands);
+                Assert.Equal(Path.Combine(dir, "other.batch.xml"), ui.Context.BatchFiles[ui.CurrentBatchId].BatchFilePath);
+                Assert.Equal(2, ui.Context.BatchDataSet.Batch.Count);
+            }
+        }
+
+        /// <summary>Answers the next batch file dialog with the file typed in and OK.</summary>
+        internal static void AnswerBatchDialog(Action<Form> fill)
+        {
+            EventHandler idle = null;
+            idle = delegate
+            {
+                Form form = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Modal && f.Visible && f.Controls.Find("File", true).Length > 0);
+                if (form != null)
+                {
+                    Application.Idle -= idle;
+                    fill(form);
+                    ((Button)form.Controls.Find("OK", true)[0]).PerformClick();
+                }
+            };
+            Application.Idle += idle;
+        }
+
+        internal static void TypeFile(Form form, string path)
+        {
+            form.Controls.Find("File", true)[0].Text = path;
+        }
+
+        [Fact]
+        public void NewBatch_ClosesTheOpenBatchAndCreatesTheNamedOneAsXml()
+        {
+            string dir = TestUtil.NewTempDir();
+            using (TestUIState ui = OpenBatch(dir))
+            {
+                AnswerBatchDialog(form => TypeFile(form, Path.Combine(dir, "fresh")));
+                Assert.True(NewBatchHelper.Do(ui));
+                Assert.Equal(new[] { "CmdCloseBatchTable", "CmdNewBatchTable" }, ui.Commands);
+                Assert.Equal(Path.Combine(dir, "fresh.batch.xml"), ui.Context.BatchFiles[ui.CurrentBatchId].BatchFilePath);
+                Assert.True(File.Exists(Path.Combine(dir, "fresh.batch.xml")));
+                Assert.Equal(0, ui.Context.BatchDataSet.Batch.Count);
+            }
+        }
+
+        [Fact]
+        public void SaveBatchAs_RefusesAnotherFolder_SavesInTheSameOne()
+        {
+            string dir = TestUtil.NewTempDir();
+            string other = TestUtil.NewTempDir();
+            using (TestUIState ui = OpenBatch(dir))
+            {
+                AnswerBatchDialog(form => TypeFile(form, Path.Combine(other, "copy.batch.xml")));
+                Assert.False(SaveBatchAsHelper.Do(ui));
+                Assert.Equal(new[] { "Please save batch in same location as library." }, ui.Messages);
+                Assert.Empty(ui.Commands);
+                Assert.Empty(Directory.GetFiles(other));
+
+                AnswerBatchDialog(form => TypeFile(form, Path.Combine(dir, "copy.batch.xml")));
+                Assert.True(SaveBatchAsHelper.Do(ui));
+                Assert.Equal(Path.Combine(dir, "copy.batch.xml"), ui.Context.BatchFiles[ui.CurrentBatchId].BatchFilePath);
+                Assert.True(File.Exists(Path.Combine(dir, "copy.batch.xml")));
+            }
+        }
+
+        [Fact]
         public void SaveExitMethod_Validate_ErrorsBlockUnlessTheCallerCanContinue()
         {
             using (TestUIState ui = new TestUIState())

@@ -10,12 +10,8 @@ using System.Data;
 using Agilent.MassSpectrometry.DataAnalysis;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.CoreDataTypes;
-using Agilent.MassSpectrometry.DataAnalysis.Quantitative.ApplicationData;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils.Properties;
-using Agilent.MassSpectrometry.DataAnalysis.Quantitative.UnknownsAnalysis;
-using Agilent.MassSpectrometry.DataAnalysis.Quantitative.BaseData;
-using Agilent.MassSpectrometry.DataAnalysis.Quantitative.CalibrationCurveFitting;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Configuration;
 
 namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
