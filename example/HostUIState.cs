@@ -150,11 +150,12 @@ namespace QuantExample
         }
 
         /// <summary>
-        /// The reason and user validation asked before an audited command belong to the compliance
-        /// service's dialogs; without a compliance service there is nothing to do.
+        /// Asks for the user and the reason of an audited command, through the configured
+        /// compliance service (<see cref="ComplianceHost"/>); without one there is nothing to do.
         /// </summary>
         public void PerformCompliancePreCommand(IWin32Window owner, string commandName, string actionText)
         {
+            ComplianceHost.PerformPreCommand(owner, commandName, actionText);
         }
 
         private void OnMainThread(EventHandler handler)

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using Agilent.MassSpectrometry.Compliance;
 using Agilent.MassSpectrometry.DataAnalysis;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative;
+using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Configuration;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Controls2;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs;
 using Xunit;
@@ -186,6 +187,39 @@ namespace Quantitative.Tests
                 Assert.Equal(file, dialog.FileName);
                 Assert.Equal(1, dialog.FilterIndex);
             }
+        }
+    
+        [Fact]
+        public void SampleFolderAndLibraryPickers_ReturnThePickedPaths()
+        {
+            string folder = DataAccessTests.ExampleBatchFolder;
+            using (Form owner = new Form())
+            {
+                owner.Show();
+                SampleDirectoriesDialog samples = new SampleDirectoriesDialog();
+                samples.InitialDir = folder;
+                samples.AllowMultiSelect = true;
+                FormDriver.OnNextDialog(dialog => Pick(dialog, "Cal_L1.d", "Cal_L2.d"));
+                Assert.True(samples.ShowDialog(owner));
+                Assert.Equal(Path.Combine(folder, "Cal_L1.d") + ";" + Path.Combine(folder, "Cal_L2.d"), samples.Directories);
+
+                LibraryDialog library = new LibraryDialog();
+                library.InitialDir = folder;
+                FormDriver.OnNextDialog(dialog => Pick(dialog, "Example.mslibrary"));
+                Assert.True(library.ShowDialog(owner));
+                Assert.Equal(Path.Combine(folder, "Example.mslibrary"), library.Directories);
+                Assert.Equal(library.Directories, UIConfiguration.LastLibraryPath);
+            }
+        }
+
+        private static void Pick(Form dialog, params string[] names)
+        {
+            ListBox items = FormDriver.Find<ListBox>(dialog, "Items");
+            foreach (string name in names)
+            {
+                items.SetSelected(items.FindStringExact(name), true);
+            }
+            FormDriver.Find<Button>(dialog, "OK").PerformClick();
         }
     }
 }
