@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Diagnostics;
 using System.Drawing;
 using System.Globalization;
 using System.Text;
@@ -12,13 +11,12 @@ using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Compliance;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Configuration.Reporting;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils;
-using Agilent.MassSpectrometry.Utilities;
 
 namespace QuantExample
 {
     /// <summary>
     /// The Dialogs menu: the program's dialogs and UI utilities, on the open batch where they need
-    /// one. Creating it also sets up the handling of unhandled exceptions, with a memory log.
+    /// one; the last item throws an exception no code handles.
     /// </summary>
     public class DialogsMenu : ToolStripMenuItem
     {
@@ -33,8 +31,6 @@ namespace QuantExample
         public DialogsMenu(MainForm form) : base("&Dialogs")
         {
             m_form = form;
-            Trace.Listeners.Add(new MemoryTraceListener());
-            UnhandledExceptionHandler.Setup(true, form.Text, string.Empty, false, true);
             ComplianceHost.Track(form.UIState);
 
             Add("&Validate User...", ValidateUser);
