@@ -24,6 +24,7 @@ namespace QuantExample
         private readonly ComponentPerceptionParams m_deconvolution = new ComponentPerceptionParams();
         private readonly LibrarySearchParams m_librarySearch = new LibrarySearchParams();
         private readonly CompoundIdentificationParams m_identification = new CompoundIdentificationParams();
+        private readonly INumericFormat m_numberFormat = new NumericFormat(InstrumentType.Unknown);
         private Color? m_markerColor = Color.Red;
         private bool m_markerFill;
         private int? m_markerSize = 6;
@@ -85,7 +86,7 @@ namespace QuantExample
             using (ValidateUserReasonDialog dialog = new ValidateUserReasonDialog())
             {
                 dialog.Compliance = ComplianceFactory.Instance;
-                dialog.ActionString = Text.Replace("&", string.Empty);
+                dialog.ActionString = "Validate user";
                 dialog.ValidateUserEnabled = ComplianceFactory.IsInstalled;
                 dialog.ReasonEnabled = ComplianceFactory.IsInstalled;
                 return DialogResult.OK == dialog.ShowDialog(m_form);
@@ -130,8 +131,8 @@ namespace QuantExample
                     string.Format(CultureInfo.InvariantCulture, "BatchID={0} AND SampleID={1}", sample.BatchID, sample.SampleID),
                     "CompoundID", DataViewRowState.CurrentRows));
                 dialog.AddColumn("CompoundName", "Compound");
-                dialog.AddColumn("MZ", "m/z", ((INumericFormat)new NumericFormat(InstrumentType.Unknown)).GetFormat(NumericColumnCategory.Mass));
-                dialog.AddColumn("RetentionTime", "RT", ((INumericFormat)new NumericFormat(InstrumentType.Unknown)).GetFormat(NumericColumnCategory.Time));
+                dialog.AddColumn("MZ", "m/z", m_numberFormat.GetFormat(NumericColumnCategory.Mass));
+                dialog.AddColumn("RetentionTime", "RT", m_numberFormat.GetFormat(NumericColumnCategory.Time));
                 dialog.MultiSelect = true;
                 if (DialogResult.OK != dialog.ShowDialog(m_form))
                 {
@@ -230,7 +231,7 @@ namespace QuantExample
                 }
             }
             keys.Sort(CompoundKey.Compare);
-            string time = ((INumericFormat)new NumericFormat(InstrumentType.Unknown)).GetFormat(NumericColumnCategory.Time);
+            string time = m_numberFormat.GetFormat(NumericColumnCategory.Time);
             StringBuilder text = new StringBuilder();
             foreach (ISTDFilterInfo filter in filters)
             {
