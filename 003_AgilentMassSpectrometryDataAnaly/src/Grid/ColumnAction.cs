@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using Infragistics.Win;
 using Infragistics.Win.UltraWinGrid;
 using Infragistics.Win.FormattedLinkLabel;
+using ColumnStyle = Infragistics.Win.UltraWinGrid.ColumnStyle;
 using System.Diagnostics;
 using System.Security.Permissions;
 using System.ComponentModel;

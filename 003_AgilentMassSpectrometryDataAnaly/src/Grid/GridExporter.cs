@@ -67,9 +67,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Grid
 				grid.Exporting = true;
 				using (UltraGridExcelExporter exporter = new UltraGridExcelExporter())
 				{
-					// Always written in the macro-enabled 2007 workbook format, whatever the file
+					// Always written in the 2007 workbook format (.xlsx), whatever the file
 					// name's extension.
-					exporter.Export(grid, _file, Infragistics.Excel.WorkbookFormat.Excel2007MacroEnabled);
+					exporter.Export(grid, _file, Infragistics.Excel.WorkbookFormat.Excel2007);
 				}
 				return true;
 			}
