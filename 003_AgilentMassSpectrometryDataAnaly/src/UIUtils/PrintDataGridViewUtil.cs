@@ -369,7 +369,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
 
         private void DrawCellText(Graphics graphics, DataGridViewCell cell, int x, int y, int w, int h)
         {
-            object text = cell.FormattedValue;
+            object text = cell is DataGridViewHeaderCell ? cell.Value : cell.FormattedValue;
             DataGridViewCellStyle style = cell.InheritedStyle;
             DrawCellBackground(graphics, cell, x, y, w, h);
 
@@ -557,7 +557,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
 
         private static float GetTextCellWidth(DataGridViewCell cell, Graphics g)
         {
-            object text = cell.FormattedValue;
+            object text = cell is DataGridViewHeaderCell ? cell.Value : cell.FormattedValue;
             DataGridViewCellStyle style = cell.InheritedStyle;
 
             // A null value or style counts as zero width.
