@@ -414,6 +414,9 @@ namespace Infragistics.Win.UltraWinGrid
             UltraGridCell current = keepCurrent ? ActiveCell : null;
             EndEditSafe();
             m_syncing = true;
+            // Unbound meanwhile: Mono's DataGridView rebinds on the first column added and then
+            // fails to move to the current row.
+            base.DataSource = null;
             Columns.Clear();
             foreach (UltraGridColumn column in band.OrderedColumns())
             {
@@ -421,6 +424,7 @@ namespace Infragistics.Win.UltraWinGrid
                 if (null != column.PropertyDescriptor && !column.IsChaptered)
                     Columns.Add(CreateGridColumn(column));
             }
+            base.DataSource = m_rowList;
             m_syncing = false;
             if (null != current && null != current.Column.GridColumn)
                 ActiveCell = current;
