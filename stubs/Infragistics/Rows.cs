@@ -63,6 +63,9 @@ namespace Infragistics.Win.UltraWinGrid
             if (IsGroupByRow)
                 return GroupRows;
             List<UltraGridRow> children = new List<UltraGridRow>();
+            // A single-band view has band 0 alone.
+            if (ViewStyle.SingleBand == Band.Layout.ViewStyle)
+                return children;
             foreach (UltraGridBand band in Band.Layout.Bands)
             {
                 if (null == band.ParentColumn || band.ParentColumn.Band != Band)
