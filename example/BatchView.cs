@@ -9,7 +9,7 @@ namespace QuantExample
     /// </summary>
     public class BatchView : SplitContainer
     {
-        private readonly DataGridView m_sampleGrid = NewGrid();
+        private readonly BatchGrid m_sampleGrid = new BatchGrid();
         private readonly DataGridView m_compoundGrid = NewGrid();
         private readonly Label m_compoundLabel = NewLabel("Compounds");
         private readonly BindingSource m_samples = new BindingSource();

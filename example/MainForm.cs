@@ -44,6 +44,7 @@ namespace QuantExample
             AddMenu(file);
             AddMenu(new MethodMenu(this));
             AddMenu(new AnalyzeMenu(m_context, RefreshView));
+            AddMenu(BatchGrid.CreateMenu(this));
             RefreshView();
         }
 
