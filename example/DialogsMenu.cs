@@ -34,6 +34,7 @@ namespace QuantExample
             m_form = form;
             ComplianceHost.Track(form.UIState);
 
+            Add("Au&dit Trail...", ShowAuditTrail);
             Add("&Validate User...", ValidateUser);
             form.AddItem(this, "Batch &Attributes...", ShowBatchAttributes);
             form.AddItem(this, "&Select Samples...", SelectSamples);
@@ -79,6 +80,21 @@ namespace QuantExample
         private void Show(string message)
         {
             Utilities.ShowMessage(m_form, message, null, MessageBoxButtons.OK, MessageBoxIcon.Information);
+        }
+
+        /// <summary>The audit trail of the open batch, when it has one.</summary>
+        private bool ShowAuditTrail()
+        {
+            if (!ComplianceFactory.IsInstalled)
+            {
+                Show("No compliance service is configured.");
+                return false;
+            }
+            using (AuditTrailDialog dialog = new AuditTrailDialog(ComplianceFactory.Instance))
+            {
+                dialog.ShowDialog(m_form);
+                return true;
+            }
         }
 
         private bool ValidateUser()

@@ -39,7 +39,7 @@ namespace Quantitative.Tests
                 Form plot = Application.OpenForms[Application.OpenForms.Count - 1];
                 Assert.IsType<PlotWindow>(plot);
                 plot.Close();
-                Assert.Equal(10, shown);
+                Assert.Equal(11, shown);
             }
         }
     }

@@ -36,33 +36,44 @@ namespace Quantitative.Tests
         }
 
         /// <summary>
-        /// Runs the action on the next form that is shown modally while the caller waits for it.
+        /// Runs the action on the next form that is shown modally while the caller waits for it
+        /// (looked for by a timer, which ticks in every message loop, nested ones included).
         /// </summary>
         public static void OnNextDialog(Action<Form> action)
         {
-            EventHandler idle = null;
-            idle = delegate
+            Timer timer = new Timer();
+            timer.Interval = 20;
+            timer.Tick += delegate
             {
                 foreach (Form form in Application.OpenForms)
                 {
                     if (form.Modal && form.Visible)
                     {
-                        Application.Idle -= idle;
+                        timer.Dispose();
                         action(form);
                         return;
                     }
                 }
             };
-            Application.Idle += idle;
+            timer.Start();
         }
-    
+
         /// <summary>
-        /// Answers the next file dialog (Mono's open and save dialogs) with the given path.
+        /// Answers the next file dialog (Mono's open and save dialogs) with the given path, and the
+        /// given file type (1-based) where there is one.
         /// </summary>
-        public static void OnNextFileDialog(string path)
+        public static void OnNextFileDialog(string path, int filterIndex = 0)
         {
             OnNextDialog(dialog =>
             {
+                foreach (Control control in dialog.Controls)
+                {
+                    ComboBox box = control as ComboBox;
+                    if (box != null && box.GetType() == typeof(ComboBox) && box.DropDownStyle == ComboBoxStyle.DropDownList && filterIndex > 0)
+                    {
+                        box.SelectedIndex = filterIndex - 1;
+                    }
+                }
                 foreach (Control control in dialog.Controls)
                 {
                     ComboBox box = control as ComboBox;

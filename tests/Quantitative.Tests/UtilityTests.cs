@@ -109,29 +109,29 @@ namespace Quantitative.Tests
             MemoryTraceListener memory = new MemoryTraceListener();
             Trace.Listeners.Add(memory);
             string report = null;
-            try
+            // The handler ends with Application.Exit; a form that stays open cancels the exit,
+            // whose quit message would end the next tests' dialogs at once.
+            using (Form keep = new Form())
             {
-                Trace.WriteLine("before the failure");
-                UnhandledExceptionHandler.Setup(true, "QuantTest", "support@example.org", false, true);
-                FormDriver.OnNextDialog(form =>
+                keep.FormClosing += (sender, e) => e.Cancel = CloseReason.ApplicationExitCall == e.CloseReason;
+                keep.Show();
+                try
                 {
-                    report = FormDriver.Find<TextBox>(form, "Report").Text;
-                    form.Close();
-                });
-                Application.OnThreadException(new InvalidOperationException("boom"));
-            }
-            finally
-            {
-                // The handler ends with Application.Exit, whose quit message would end the next
-                // dialog at once: a throwaway modal form takes it.
-                using (Form quit = new Form())
-                {
-                    quit.Shown += delegate { quit.Close(); };
-                    quit.ShowDialog();
+                    Trace.WriteLine("before the failure");
+                    UnhandledExceptionHandler.Setup(true, "QuantTest", "support@example.org", false, true);
+                    FormDriver.OnNextDialog(form =>
+                    {
+                        report = FormDriver.Find<TextBox>(form, "Report").Text;
+                        form.Close();
+                    });
+                    Application.OnThreadException(new InvalidOperationException("boom"));
                 }
-                UnhandledExceptionHandler.Cleanup();
-                Trace.Listeners.Remove(memory);
-                memory.Dispose();
+                finally
+                {
+                    UnhandledExceptionHandler.Cleanup();
+                    Trace.Listeners.Remove(memory);
+                    memory.Dispose();
+                }
             }
             string log = MemoryTraceListener.LastWrittenCompressedLogFile;
             Assert.Contains("System.InvalidOperationException: boom", report);

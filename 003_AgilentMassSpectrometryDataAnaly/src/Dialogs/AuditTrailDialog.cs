@@ -18,6 +18,8 @@ using Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils.Properties;
 
 namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs
 {
+    using Resources = UIUtils.Properties.Resources; // Infragistics.Win.UltraWinGrid.Resources made it ambiguous
+    using Utilities = UIUtils.Utilities; // the namespace Agilent.MassSpectrometry.Utilities would hide it
     /// <summary>
     /// Displays the audit trail.
     /// </summary>
@@ -97,8 +99,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs
         private void ExecuteTool(string tag)
         {
             // Posts the work to the message queue, so the tool runs only after the ItemClicked
-            // handler has returned, not inside it. The tag travels as the sender argument.
-            BeginInvoke(new EventHandler(_ExecuteTool), tag);
+            // handler has returned, not inside it. The tag travels as the sender argument; the
+            // EventArgs is passed too, as Mono (unlike .NET) does not supply it for a lone sender.
+            BeginInvoke(new EventHandler(_ExecuteTool), tag, EventArgs.Empty);
         }
 
         private void _ExecuteTool(object sender, EventArgs e)
