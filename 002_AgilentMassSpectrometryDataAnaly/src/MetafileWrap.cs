@@ -35,53 +35,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
       else
         m_stream = new FileStream(outputFile,FileMode.CreateNew,FileAccess.Write);
 
-      PrinterSettings settings = new PrinterSettings();
-      using(Graphics referenceGraphics = referenceControl.CreateGraphics())
-      {
-        float referenceGraphicsDpiY = referenceGraphics.DpiY;
-        float referenceGraphicsDpiX = referenceGraphics.DpiX;
-        IntPtr referenceGraphicsHdc = referenceGraphics.GetHdc();
-
-        // Modify resolution to get text to render at the correct size.
-        // The incoming size in inches is converted into hi metric units to be compatible with GdiPlus.
-        // Also 1 metafile width unit will be one hundredth of a millimeter.
-        float resolution = _res(referenceGraphicsHdc);
-        try
-        {
-          // Frame units are hundredths of a millimetre, so 2540 per inch; an 8 x 6 inch plot gives
-          // a 20320 x 15240 frame.
-          m_metafile = new Metafile(
-              m_stream,
-              referenceGraphicsHdc,
-              new RectangleF(0.0f, 0.0f, sizeInches.Width * 2540.0f, sizeInches.Height * 2540.0f),
-              MetafileFrameUnit.GdiCompatible);
-
-          MetafileHeader header = m_metafile.GetMetafileHeader();
-          m_graphics = Graphics.FromImage(m_metafile);
-          // Bounds are in the metafile's device pixels; 8 inches at a header DpiX of 96 gives a
-          // width of 768.
-          m_bounds = new Rectangle(0,0,(int)Math.Round(sizeInches.Width * header.DpiX),
-            (int)Math.Round(sizeInches.Height * header.DpiY));
-
-          //scale the Font
-          IntPtr newGraphicsHdc = m_graphics.GetHdc();
-          float modifiedGraphicsDpiY = _res(newGraphicsHdc);
-          // While the HDC is held, drawing on m_graphics fails, so it is released at once.
-          m_graphics.ReleaseHdc(newGraphicsHdc);
-
-          m_font = referenceControl.Font;
-          // Ratio of the device's measured DPI to the DPI GDI+ reports; font sizes are scaled by
-          // it so text renders at its intended physical size.
-          float ratio = modifiedGraphicsDpiY/m_graphics.DpiY;
-          referenceControl.Font = new Font(m_font.FontFamily,m_font.Size*ratio);
-        }
-        finally
-        {
-          // Released in finally so the reference Graphics is unlocked before disposal even if the
-          // metafile cannot be created.
-          referenceGraphics.ReleaseHdc(referenceGraphicsHdc);
-        }
-      }
+      // Mono records no Metafile, so the picture is drawn into a bitmap of 96 dots per inch and
+      // saved as PNG when this object is disposed.
+      m_bounds = new Rectangle(0,0,(int)Math.Round(sizeInches.Width * 96),(int)Math.Round(sizeInches.Height * 96));
+      m_metafile = new Bitmap(m_bounds.Width, m_bounds.Height);
+      m_metafile.SetResolution(96, 96);
+      m_graphics = Graphics.FromImage(m_metafile);
       // Empty or transparent colours leave the background unpainted.
       if(Color.Empty != backColor && Color.Transparent != backColor)
       {
@@ -102,8 +61,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
       return (float)hres/(float)(hsize/25.4f);
     }
 		/// <summary>
-		/// Graphics is disposed before the metafile so its records are written before the stream is
-		/// closed.
+		/// Graphics is disposed before the picture is saved, so all drawing is in it before the
+		/// stream is closed.
 		/// </summary>
 		public void Dispose()
 		{
@@ -114,6 +73,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
       }
       if(null != m_metafile)
       {
+        m_metafile.Save(m_stream, ImageFormat.Png);
         m_metafile.Dispose();
         m_metafile = null;
       }
@@ -140,7 +100,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
     }
 		# region Private Fields
     private Stream m_stream;
-    private Metafile m_metafile;
+    private Bitmap m_metafile;
     private Graphics m_graphics;
     private Rectangle m_bounds;
     private PlotControl m_control; // keep this to restore its font

@@ -507,8 +507,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
                 StringBuilder fileName = new StringBuilder();
                 // Invariant culture keeps the name independent of the user's culture, so BatchID 3
-                // and SampleID 12 give "IonTraces\SampleChromatogram.3.12.xml".
-                fileName.AppendFormat(CultureInfo.InvariantCulture, "IonTraces\\{0}.{1}.{2}.xml",
+                // and SampleID 12 give "IonTraces/SampleChromatogram.3.12.xml".
+                fileName.AppendFormat(CultureInfo.InvariantCulture, Path.Combine("IonTraces", "{0}.{1}.{2}.xml"),
                     ResultGraphicsType.SampleChromatogram,
                     batchRow.BatchID,
                     batchRow.SampleID);
@@ -517,7 +517,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
                 // compute output file name
                 StringBuilder sb = new StringBuilder();
-                sb.AppendFormat("{0}\\{1}", outputDir, fileName);
+                sb.Append(Path.Combine(outputDir, fileName.ToString()));
 
                 WriteLogInfo("Generating Sample Chromatogram Ion Trace - BatchID={0}, SampleID={1}, OutputFile={2}",
                     batchRow.BatchID,
@@ -549,8 +549,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
                 StringBuilder fileName = new StringBuilder();
                 // BatchID 3, SampleID 12 and CompoundID 7 give
-                // "IonTraces\PeakChromatogram.3.12.7.xml".
-                fileName.AppendFormat(CultureInfo.InvariantCulture, "IonTraces\\{0}.{1}.{2}.{3}.xml",
+                // "IonTraces/PeakChromatogram.3.12.7.xml".
+                fileName.AppendFormat(CultureInfo.InvariantCulture, Path.Combine("IonTraces", "{0}.{1}.{2}.{3}.xml"),
                     ResultGraphicsType.PeakChromatogram,
                     compoundRow.BatchID,
                     compoundRow.SampleID,
@@ -560,7 +560,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
                 // compute output file name
                 StringBuilder sb = new StringBuilder();
-                sb.AppendFormat("{0}\\{1}", outputDir, fileName);
+                sb.Append(Path.Combine(outputDir, fileName.ToString()));
 
                 WriteLogInfo("Generating Compound Ion Trace - BatchID={0}, SampleID={1}, CompoundID={2}, OutputFile={3}",
                     compoundRow.BatchID,
@@ -593,8 +593,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
                 StringBuilder fileName = new StringBuilder();
                 // A QualifierID of 2 extends the compound example to
-                // "IonTraces\PeakQualifierChromatogram.3.12.7.2.xml".
-                fileName.AppendFormat(CultureInfo.InvariantCulture, "IonTraces\\{0}.{1}.{2}.{3}.{4}.xml",
+                // "IonTraces/PeakQualifierChromatogram.3.12.7.2.xml".
+                fileName.AppendFormat(CultureInfo.InvariantCulture, Path.Combine("IonTraces", "{0}.{1}.{2}.{3}.{4}.xml"),
                     ResultGraphicsType.PeakQualifierChromatogram.ToString(),
                     qualifierRow.BatchID,
                     qualifierRow.SampleID,
@@ -605,7 +605,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
                 // compute output file name
                 StringBuilder sb = new StringBuilder();
-                sb.AppendFormat("{0}\\{1}", outputDir, fileName);
+                sb.Append(Path.Combine(outputDir, fileName.ToString()));
 
                 WriteLogInfo("Generating Qualifier Ion Trace - BatchID={0}, SampleID={1}, CompoundID={2}, QualifierID={3}, OutputFile={4}",
                     qualifierRow.BatchID,
@@ -639,9 +639,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
                 StringBuilder fileName = new StringBuilder();
                 // Folder and file prefix share the type name, as in
-                // "SampleChromatogram/SampleChromatogram.3.12.emf". This relative path is what the
+                // "SampleChromatogram/SampleChromatogram.3.12.png". This relative path is what the
                 // map stores.
-                fileName.AppendFormat("{0}/{1}.{2}.{3}.emf",
+                fileName.AppendFormat("{0}/{1}.{2}.{3}.png",
                     ResultGraphicsType.SampleChromatogram.ToString(),
                     ResultGraphicsType.SampleChromatogram.ToString(),
                     batchRow.BatchID,
@@ -706,7 +706,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 {
                     // compute image file name
                     StringBuilder fileName = new StringBuilder();
-                    fileName.AppendFormat("{0}/{1}.{2}.{3}.{4}.emf",
+                    fileName.AppendFormat("{0}/{1}.{2}.{3}.{4}.png",
                         ResultGraphicsType.TargetCompoundCalibration.ToString(),
                         ResultGraphicsType.TargetCompoundCalibration.ToString(),
                         compoundRow.BatchID,
@@ -746,14 +746,14 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         {
             // compute image file name
             StringBuilder fileName = new StringBuilder();
-            fileName.AppendFormat("{0}.{1}.{2}.{3}.emf",
+            fileName.AppendFormat("{0}.{1}.{2}.{3}.png",
                 ResultGraphicsType.PeakChromatogram.ToString(),
                 compoundRow.BatchID,
                 compoundRow.SampleID,
                 compoundRow.CompoundID);
 
             // For BatchID 3, SampleID 12 and CompoundID 7 this is
-            // "PeakChromatogram\PeakChromatogram.3.12.7.emf". The image is rendered at its full
+            // "PeakChromatogram\PeakChromatogram.3.12.7.png". The image is rendered at its full
             // path, but only this relative path is recorded.
             string relPath = Path.Combine(
                 ResultGraphicsType.PeakChromatogram.ToString(),
@@ -783,7 +783,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         {
             // compute image file name
             StringBuilder fileName = new StringBuilder();
-            fileName.AppendFormat("{0}.{1}.{2}.{3}.emf",
+            fileName.AppendFormat("{0}.{1}.{2}.{3}.png",
                 ResultGraphicsType.PeakSpectrum.ToString(),
                 compoundRow.BatchID,
                 compoundRow.SampleID,
@@ -868,7 +868,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
                 // compute image file name
                 StringBuilder fileName = new StringBuilder();
-                fileName.AppendFormat("{0}.{1}.{2}.{3}.emf",
+                fileName.AppendFormat("{0}.{1}.{2}.{3}.png",
                 ResultGraphicsType.PeakQualifiers.ToString(),
                 compoundRow.BatchID,
                 compoundRow.SampleID,
@@ -920,7 +920,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
                 // compute image file name
                 StringBuilder fileName = new StringBuilder();
-                fileName.AppendFormat("{0}.{1}.{2}.{3}.{4}.emf",
+                fileName.AppendFormat("{0}.{1}.{2}.{3}.{4}.png",
                     ResultGraphicsType.PeakQualifierChromatogram.ToString(),
                     qualifierRow.BatchID,
                     qualifierRow.SampleID,
@@ -928,7 +928,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                     qualifierRow.QualifierID);
 
                 // For the same keys plus QualifierID 2 this is
-                // "PeakQualifierChromatogram\PeakQualifierChromatogram.3.12.7.2.emf".
+                // "PeakQualifierChromatogram\PeakQualifierChromatogram.3.12.7.2.png".
                 string relPath = Path.Combine(ResultGraphicsType.PeakQualifierChromatogram.ToString(), fileName.ToString());
 
                 if (m_progress != null) m_progress.SetMessage(fileName.ToString());
