@@ -34,6 +34,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.ChromSpecData
         /// <summary>Retention time of the compound's primary peak; null when it has none.</summary>
         public double? PeakRetentionTime { get; private set; }
 
+        /// <summary>Integration start and end of the compound's primary peak; null when not integrated.</summary>
+        public double? PeakStart { get; private set; }
+
+        public double? PeakEnd { get; private set; }
+
         /// <summary>The qualifier's response as a percentage of the quantifier's at the primary peak.</summary>
         public double? ResponseRatio { get; private set; }
 
@@ -45,6 +50,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.ChromSpecData
                 return;
             }
             PeakRetentionTime = peak.RetentionTime;
+            PeakStart = peak.IsIntegrationStartTimeNull() ? (double?)null : peak.IntegrationStartTime;
+            PeakEnd = peak.IsIntegrationEndTimeNull() ? (double?)null : peak.IntegrationEndTime;
             if (qualifierRow == null)
             {
                 return;

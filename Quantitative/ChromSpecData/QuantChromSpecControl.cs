@@ -33,10 +33,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.ChromSpecData
         }
 
         /// <summary>
-        /// Draws a compound's chromatogram and its peaks. The y axis fits the compound's peak in
-        /// the lowest (fitToLowestLevel) or highest calibration level when levelRow is given, else
-        /// the tallest peak when fitToPeak is set, else the whole trace; rangeX and rangeY, when
-        /// given, fix the axes.
+        /// Draws a compound's chromatogram and its peaks. With fitToPeak the axes fit the peaks:
+        /// x their integrated span with as much room on each side, y the tallest. The y axis fits
+        /// instead the compound's peak in the lowest (fitToLowestLevel) or highest calibration
+        /// level when levelRow is given. rangeX and rangeY, when given, fix the axes.
         /// </summary>
         public void DrawChromatogramTo(IFXData chromatogram, TargetCompoundRowId rowId, List<CachedPeak> peaks,
             IEnumerable<Component> components, Graphics g, Rectangle rect, bool fitToPeak,
@@ -58,11 +58,16 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.ChromSpecData
             SetTimeAxes(pane);
             PlotTraces.Add(pane, SeriesType.Line, chromatogram, TraceColor);
 
-            double top = 0;
+            double top = 0, first = double.MaxValue, last = double.MinValue;
             foreach (CachedPeak peak in peaks)
             {
                 AddPeak(pane, chromatogram, peak);
                 top = Math.Max(top, peak.Height);
+                if (peak.Base1Start.HasValue && peak.Base2End.HasValue)
+                {
+                    first = Math.Min(first, peak.Base1Start.Value);
+                    last = Math.Max(last, peak.Base2End.Value);
+                }
             }
             if (levelRow != null)
             {
@@ -72,7 +77,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.ChromSpecData
             {
                 top = 0;
             }
-            pane.XRange = rangeX;
+            pane.XRange = rangeX.HasValue ? rangeX : fitToPeak ? AroundPeak(first, last) : null;
             pane.YRange = rangeY.HasValue ? rangeY : top > 0 ? new PlotRange(0, top * LabelRoom) : (PlotRange?)null;
             DrawPageTo(g, rect, 0, 0, true);
         }
@@ -133,7 +138,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.ChromSpecData
         /// <summary>
         /// Draws the quantifier trace and the qualifier traces over each other, each in its colour
         /// with its m/z (and a qualifier's response ratio) in the title, a line at the primary
-        /// peak, and with fitToPeak the y axis fitted to the traces' heights at that peak.
+        /// peak, and with fitToPeak the axes fitted to that peak: x as for a chromatogram, y the
+        /// traces' heights at its apex.
         /// </summary>
         public void DrawQualifiersTo(QualifierChromatogram quantifier, List<QualifierChromatogram> qualifiers, Graphics g, Rectangle rect,
             bool fitToPeak, PlotRange? rangeX, PlotRange? rangeY)
@@ -172,9 +178,15 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.ChromSpecData
                 line.DashStyle = DashStyle.Dash;
                 pane.Annotations.Add(line);
             }
-            pane.XRange = rangeX;
+            pane.XRange = rangeX.HasValue ? rangeX : fitToPeak ? AroundPeak(quantifier.PeakStart ?? 0, quantifier.PeakEnd ?? 0) : null;
             pane.YRange = rangeY.HasValue ? rangeY : fitToPeak && top > 0 ? new PlotRange(0, top * LabelRoom) : (PlotRange?)null;
             DrawPageTo(g, rect, 0, 0, true);
+        }
+
+        /// <summary>The span first..last with as much room on each side; null when it is empty.</summary>
+        private static PlotRange? AroundPeak(double first, double last)
+        {
+            return first < last ? new PlotRange(first - (last - first), last + (last - first)) : (PlotRange?)null;
         }
 
         /// <summary>A shaded area between the trace and the baseline, the baseline, and a label at the apex.</summary>

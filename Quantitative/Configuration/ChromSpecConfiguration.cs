@@ -3,8 +3,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Configuration
     /// <summary>
     /// Settings of the chromatogram and spectrum plots, from the section
     /// <c>ChromSpecConfiguration</c> of the program's configuration (<see cref="AppConfiguration"/>).
-    /// "Fit to peak" scales the y axis to the peaks found rather than to the whole trace; "fit to
-    /// lowest/highest level" scales it to the compound's peak in the lowest/highest calibration level.
+    /// "Fit to peak" fits the axes to the peaks found rather than to the whole trace; "fit to
+    /// lowest/highest level" scales the y axis to the compound's peak in the lowest/highest
+    /// calibration level.
     /// </summary>
     public static class ChromSpecConfiguration
     {
