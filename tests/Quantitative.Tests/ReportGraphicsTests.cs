@@ -1,0 +1,170 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Threading;
+using System.Xml;
+using Agilent.MassSpectrometry.DataAnalysis.Quantitative;
+using Agilent.MassSpectrometry.DataAnalysis.Quantitative.QueuedTask;
+using Xunit;
+
+namespace Quantitative.Tests
+{
+    /// <summary>
+    /// Report graphics of a small analyzed batch (Data/ReportGraphics: two calibration levels and an
+    /// unknown, one compound with one qualifier).
+    /// </summary>
+    public class ReportGraphicsTests
+    {
+        private const string BatchFile = "small.batch.xml";
+        private const string ResultsFile = "report.results.xml";
+
+        private static readonly string[] GraphicColumns =
+        {
+            "GraphicSampleChromatogram", "GraphicTargetCompoundCalibration", "GraphicPeakChromatogram",
+            "GraphicPeakSpectrum", "GraphicPeakQualifiers", "GraphicPeakQualifierChromatogram"
+        };
+
+        private sealed class Progress : IReportGraphicsProgress
+        {
+            public int Maximum;
+            public int Steps;
+            public Action OnStep;
+
+            public void SetMaxSteps(int maximum)
+            {
+                Maximum = maximum;
+            }
+
+            public void Step()
+            {
+                Steps++;
+                if (OnStep != null)
+                {
+                    OnStep();
+                }
+            }
+
+            public void SetMessage(string message)
+            {
+            }
+        }
+
+        private static string CopyBatch()
+        {
+            string source = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "ReportGraphics");
+            string dir = TestUtil.NewTempDir();
+            foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(dir, file.Substring(source.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            return dir;
+        }
+
+        [Fact]
+        public void Generate_WritesPicturesResultsSchemaIonTracesAndLog_AndCancelStopsIt()
+        {
+            string dir = CopyBatch();
+            string output = Path.Combine(dir, "report");
+            Progress progress = new Progress();
+            using (ReportGraphicsGeneratorProxy proxy = new ReportGraphicsGeneratorProxy())
+            {
+                proxy.Log = new ReportGraphicsLog(dir);
+                proxy.Progress = progress;
+                proxy.IonTraceFiles = true;
+                proxy.Generate(dir, BatchFile, output, ResultsFile);
+            }
+
+            // 3 samples, 3 compounds, 3 qualifiers: 5 x 3 picture steps and 3 x 3 ion trace steps.
+            Assert.Equal(24, progress.Maximum);
+            Assert.Equal(24, progress.Steps);
+            XmlDocument results = new XmlDocument();
+            results.Load(Path.Combine(output, ResultsFile));
+            using (FileStream stream = File.OpenRead(Path.Combine(output, ResultsFile)))
+            {
+                Assert.True(XmlHashWriter.CheckHashCode(stream, "HashCode"));
+            }
+            foreach (string column in GraphicColumns)
+            {
+                XmlNodeList pictures = results.GetElementsByTagName(column);
+                Assert.Equal(3, pictures.Count);
+                foreach (XmlNode picture in pictures)
+                {
+                    Assert.EndsWith(".png", picture.InnerText);
+                    using (Bitmap bitmap = new Bitmap(Path.Combine(output, picture.InnerText)))
+                    {
+                        Assert.Equal(240, bitmap.Width);
+                    }
+                }
+            }
+            Assert.True(File.Exists(Path.Combine(output, "batch.results.xsd")));
+            Assert.Equal(9, Directory.GetFiles(Path.Combine(output, "IonTraces"), "*.xml").Length);
+            XmlDocument trace = new XmlDocument();
+            trace.Load(Path.Combine(output, "IonTraces", "PeakQualifierChromatogram.1.3.1.1.xml"));
+            Assert.Equal(41, trace.GetElementsByTagName("Point").Count);
+            Assert.Contains("Finish - Generate", File.ReadAllText(Path.Combine(dir, "graphics.log")));
+
+            // Cancel: the named event is set at the first step, and the run stops at the next check.
+            string eventName = "QuantReportTest" + Guid.NewGuid().ToString("N");
+            using (EventWaitHandle cancel = new EventWaitHandle(false, EventResetMode.ManualReset, eventName))
+            using (ReportGraphicsGeneratorProxy proxy = new ReportGraphicsGeneratorProxy())
+            {
+                Progress cancelling = new Progress();
+                cancelling.OnStep = () => cancel.Set();
+                proxy.Progress = cancelling;
+                proxy.CancelEventName = eventName;
+                string cancelled = Path.Combine(dir, "cancelled");
+                Assert.Throws<CancelSignalDetectedException>(() => proxy.Generate(dir, BatchFile, cancelled, ResultsFile));
+                Assert.Equal(1, cancelling.Steps);
+                Assert.False(File.Exists(Path.Combine(cancelled, ResultsFile)));
+            }
+        }
+
+        [Fact]
+        public void SettingsFile_SetsSizesColourSkippedTypeAndFixedRanges()
+        {
+            string dir = CopyBatch();
+            string output = Path.Combine(dir, "report");
+            string settings = Path.Combine(dir, "settings.exe");
+            File.WriteAllText(settings, string.Empty);
+            string section = "<section name=\"{0}\" type=\"System.Configuration.AppSettingsSection, System.Configuration, " +
+                "Version=4.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a\" />";
+            File.WriteAllText(settings + ".config",
+                "<configuration><configSections><sectionGroup name=\"ReportGraphics\">" +
+                string.Format(section, "General") + string.Format(section, "GraphicsSize") + string.Format(section, "SkipGraphics") +
+                "</sectionGroup></configSections><ReportGraphics>" +
+                "<General><add key=\"BackColor\" value=\"#FFFF00\" /></General>" +
+                "<GraphicsSize><add key=\"PeakChromatogram.Width\" value=\"50.8mm\" />" +
+                "<add key=\"PeakChromatogram.Height\" value=\"[Paper.Height] / 5\" /></GraphicsSize>" +
+                "<SkipGraphics><add key=\"PeakSpectrum.Skip\" value=\"true\" /></SkipGraphics>" +
+                "</ReportGraphics></configuration>");
+            string fixedRanges = Path.Combine(dir, "small.quantfixedgr.xml");
+            File.WriteAllText(fixedRanges, "<ReportFixedGraphicsDataSet><Compound><CompoundName>Analyte A</CompoundName>" +
+                "<MinX>4.9</MinX><MaxX>5.1</MaxX></Compound></ReportFixedGraphicsDataSet>");
+
+            using (ReportGraphicsParameters parameters = new ReportGraphicsParameters(settings, fixedRanges))
+            using (ReportGraphicsGeneratorProxy proxy = new ReportGraphicsGeneratorProxy())
+            {
+                proxy.Parameters = parameters;
+                proxy.Generate(dir, BatchFile, output, ResultsFile);
+                IReportGraphicsParameters read = parameters;
+                Assert.Equal(4.9, read.GetCompoundRangeX("Analyte A").Value.Min);
+                Assert.Null(read.GetCompoundRangeY("Analyte A"));
+                Assert.Null(read.GetSampleRangeX(string.Empty));
+            }
+
+            Assert.Empty(Directory.GetFiles(Path.Combine(output, "PeakSpectrum")));
+            XmlDocument results = new XmlDocument();
+            results.Load(Path.Combine(output, ResultsFile));
+            Assert.Equal(0, results.GetElementsByTagName("GraphicPeakSpectrum").Count);
+            using (Bitmap bitmap = new Bitmap(Path.Combine(output, "PeakChromatogram", "PeakChromatogram.1.3.1.png")))
+            {
+                // 50.8 mm and 10 in / 5 are 2 in, at 96 dots per inch.
+                Assert.Equal(192, bitmap.Width);
+                Assert.Equal(192, bitmap.Height);
+                Assert.Equal(Color.FromArgb(255, 255, 0).ToArgb(), bitmap.GetPixel(0, 0).ToArgb());
+            }
+        }
+    }
+}
