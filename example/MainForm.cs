@@ -21,6 +21,7 @@ namespace QuantExample
         public MainForm()
         {
             Text = Title;
+            m_context.NumberFormat = new NumericFormat(InstrumentType.Unknown);
             Width = 1000;
             Height = 700;
             MethodErrorListPane errorListPane = new MethodErrorListPane();
@@ -38,6 +39,7 @@ namespace QuantExample
             AddItem(file, "&Save", () => SaveCloseBatchHelper.Save(m_uiState));
             AddItem(file, "Save &As...", () => SaveBatchAsHelper.Do(m_uiState));
             AddItem(file, "&Close", () => SaveCloseBatchHelper.AskSaveClose(m_uiState));
+            ReportMenu.AddTo(file, () => m_uiState.HasBatch ? m_context.BatchFiles[m_uiState.CurrentBatchId].BatchFilePath : null);
             file.DropDownItems.Add(new ToolStripSeparator());
             file.DropDownItems.Add("E&xit", null, (s, e) => Close());
             file.DropDownOpening += delegate { EnableItems(file, m_uiState.HasBatch); };
