@@ -5,7 +5,8 @@ namespace QuantExample
 {
     /// <summary>
     /// The open batch: its samples above, the compounds of its samples below (the edited
-    /// method's compounds while a method is edited). Both grids are editable.
+    /// method's compounds while a method is edited), and the peaks the analysis found with their
+    /// results at the bottom. The sample and compound grids are editable.
     /// </summary>
     public class BatchView : SplitContainer
     {
@@ -14,6 +15,8 @@ namespace QuantExample
         private readonly Label m_compoundLabel = NewLabel("Compounds");
         private readonly BindingSource m_samples = new BindingSource();
         private readonly BindingSource m_compounds = new BindingSource();
+        private readonly DataGridView m_peakGrid = NewGrid();
+        private readonly BindingSource m_peaks = new BindingSource();
 
         public BatchView()
         {
@@ -25,8 +28,17 @@ namespace QuantExample
             m_compoundGrid.DataSource = m_compounds;
             Panel1.Controls.Add(m_sampleGrid);
             Panel1.Controls.Add(NewLabel("Samples"));
-            Panel2.Controls.Add(m_compoundGrid);
-            Panel2.Controls.Add(m_compoundLabel);
+            m_peakGrid.Name = "Peaks";
+            m_peakGrid.ReadOnly = true;
+            m_peakGrid.DataSource = m_peaks;
+            SplitContainer lower = new SplitContainer();
+            lower.Dock = DockStyle.Fill;
+            lower.Orientation = Orientation.Horizontal;
+            lower.Panel1.Controls.Add(m_compoundGrid);
+            lower.Panel1.Controls.Add(m_compoundLabel);
+            lower.Panel2.Controls.Add(m_peakGrid);
+            lower.Panel2.Controls.Add(NewLabel("Peaks (results)"));
+            Panel2.Controls.Add(lower);
         }
 
         /// <summary>Shows the context's batch, or its edited method's compounds while one is edited.</summary>
@@ -37,12 +49,14 @@ namespace QuantExample
             bool method = context.MethodDataSet != null;
             m_compoundLabel.Text = method ? "Method compounds (editing)" : "Compounds";
             m_compounds.DataSource = method ? context.MethodDataSet.TargetCompound : context.BatchDataSet.TargetCompound;
+            m_peaks.DataSource = context.BatchDataSet.Peak;
         }
 
         /// <summary>Lets go of the data sets, before a command replaces or changes them.</summary>
         public void Unbind()
         {
             EndEdit();
+            m_peaks.DataSource = null;
             m_compounds.DataSource = null;
             m_samples.DataSource = null;
         }
