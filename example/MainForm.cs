@@ -47,6 +47,7 @@ namespace QuantExample
             AddMenu(new MethodMenu(this));
             AddMenu(new AnalyzeMenu(m_context, RefreshView));
             AddMenu(BatchGrid.CreateMenu(this));
+            AddMenu(new DialogsMenu(this));
             RefreshView();
         }
 
