@@ -610,6 +610,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs
                 System.Reflection.Assembly[] assems = System.AppDomain.CurrentDomain.GetAssemblies();
                 foreach (System.Reflection.Assembly assem in assems)
                 {
+                    // A dynamic assembly (e.g. an XmlSerializer's) has no file and its Location throws.
+                    if (assem.IsDynamic) continue;
                     // Assemblies with no location are keyed by FullName, so they can never match a
                     // module path and always end up in the remaining-assemblies pass. If two
                     // assemblies give the same key, Add throws and the empty catch ends the load
