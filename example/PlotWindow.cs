@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Agilent.MassSpectrometry.DataAnalysis;
+using Agilent.MassSpectrometry.DataAnalysis.Quantitative.ChromSpecData;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils;
 using Agilent.MassSpectrometry.GUI.Plot;
@@ -13,12 +14,12 @@ using Agilent.MassSpectrometry.GUI.Plot;
 namespace QuantExample
 {
     /// <summary>
-    /// A plot of a sample (its TIC over the spectrum of its highest scan) above a table; its menu
-    /// exports and prints the plot, prints the table and takes a snapshot of the spectrum.
+    /// A plot of a sample (the spectrum of its highest scan) above a table; its menu exports and
+    /// prints the plot, prints the table and takes a snapshot of the spectrum.
     /// </summary>
     public class PlotWindow : Form
     {
-        private readonly PlotControl m_plot = new PlotControl();
+        private readonly QuantChromSpecControl m_plot = new QuantChromSpecControl();
         private readonly DataGridView m_table = new DataGridView();
         private readonly PlotPageSettings m_pageSettings = new PlotPageSettings();
         private readonly ExportPlotParameters m_exportParameters = new ExportPlotParameters();
@@ -30,21 +31,17 @@ namespace QuantExample
             Size = new Size(700, 600);
             PreviewPrinter.RegisterWhereNoPrinter();
 
+            // The spectrum of the sample's highest scan, its base peak marked, in the report
+            // graphics' plot; drawing it into a scratch bitmap fills the plot's pane.
             SampleDataFile sample = SampleDataFile.Open(samplePath);
             Chromatogram tic = sample.GetTic();
-            int top = Array.IndexOf(tic.YValues, tic.YValues.Max());
-            m_spectrum = sample.GetSpectrum(tic.XValues[top]);
-            m_plot.Panes.SetSize(2, 1);
-            Pane pane = m_plot.Panes[0, 0];
-            pane.Title = "TIC " + Text;
-            pane.XAxisTitle = "Acquisition time (min)";
-            pane.YAxisTitle = "Counts";
-            pane.AddSeries(SeriesType.Line, tic.XValues, tic.YValues, Color.Blue);
-            pane = m_plot.Panes[1, 0];
-            pane.Title = string.Format(CultureInfo.CurrentCulture, "Spectrum at {0:F2} min", tic.XValues[top]);
-            pane.XAxisTitle = "m/z";
-            pane.YAxisTitle = "Counts";
-            pane.AddSeries(SeriesType.Sticks, m_spectrum.XValues, m_spectrum.YValues, Color.DarkGreen);
+            m_spectrum = sample.GetSpectrum(tic.XValues[Array.IndexOf(tic.YValues, tic.YValues.Max())]);
+            using (Bitmap scratch = new Bitmap(1, 1))
+            using (Graphics graphics = Graphics.FromImage(scratch))
+            {
+                m_plot.DrawSpectrumTo(m_spectrum, m_spectrum.XValues[Array.IndexOf(m_spectrum.YValues, m_spectrum.YValues.Max())],
+                    0, 0, graphics, new Rectangle(0, 0, 1, 1), null, null, null, Text, null);
+            }
             m_plot.Dock = DockStyle.Fill;
 
             m_table.DataSource = table;

@@ -36,7 +36,7 @@ namespace Quantitative.Tests
                 {
                     Assert.Equal(ImageFormat.Png.Guid, png.RawFormat.Guid);
                     Assert.Equal(new Size(400, 300), png.Size);
-                    Assert.True(Count(png, IsBlue) > 100);
+                    Assert.True(Count(png, IsRed) > 100);
                 }
             }
         }
@@ -62,7 +62,7 @@ namespace Quantitative.Tests
                     dialog.Close();
                 });
                 window.PreviewPlot();
-                Assert.True(Count(page, IsBlue) > 100);
+                Assert.True(Count(page, IsRed) > 100);
             }
         }
 
@@ -136,11 +136,6 @@ namespace Quantitative.Tests
                 }
             }
             return count;
-        }
-
-        private static bool IsBlue(Color c)
-        {
-            return c.B > 200 && c.R < 100 && c.G < 100;
         }
 
         private static bool IsRed(Color c)
