@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 {
@@ -6,6 +7,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
     /// A command or analysis step failed for a reason the user can be told about; the message is
     /// shown as it is.
     /// </summary>
+    [Serializable]
     public class ApplicationCommandException : ApplicationException
     {
         public ApplicationCommandException(string message) : base(message)
@@ -16,7 +18,18 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         {
         }
 
+        protected ApplicationCommandException(SerializationInfo info, StreamingContext context) : base(info, context)
+        {
+            HelpId = info.GetInt32("HelpId");
+        }
+
         /// <summary>Help topic shown with the message; 0 for none.</summary>
         public int HelpId { get; set; }
+
+        public override void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+            base.GetObjectData(info, context);
+            info.AddValue("HelpId", HelpId);
+        }
     }
 }

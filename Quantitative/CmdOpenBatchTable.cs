@@ -65,7 +65,6 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 dataSet.Dispose();
                 throw new ApplicationCommandException(Format("The batch file '{0}' cannot be read: {1}", path, e.Message), e);
             }
-            dataSet.AcceptChanges();
             short batchId = dataSet.Batch.Count > 0 ? dataSet.Batch[0].BatchID : (short)1;
             BatchAnalysisContext.CloseBatch();
             OpenInContext(batchId, new BatchFile(path, attributes, m_readOnly), dataSet);
@@ -79,6 +78,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 // reason when it opens the batch again.
                 Trace.WriteLine("The batch cannot be opened for analysis: " + e, "[WARNING] CmdOpenBatchTable");
             }
+            // The defaults that opening fills into the rows are not the user's changes.
+            dataSet.AcceptChanges();
             return batchId;
         }
     }

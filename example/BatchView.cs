@@ -1,3 +1,5 @@
+using System;
+using System.Data;
 using System.Windows.Forms;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative;
 
@@ -75,7 +77,23 @@ namespace QuantExample
             DataGridView grid = new DataGridView();
             grid.Dock = DockStyle.Fill;
             grid.AllowUserToAddRows = false;
+            grid.DataError += OnDataError;
             return grid;
+        }
+
+        /// <summary>
+        /// A number cell the user emptied holds no value (DBNull), as in the grid on Windows; Mono's
+        /// grid fails to parse the empty text instead, and the cell only looks empty.
+        /// </summary>
+        private static void OnDataError(object sender, DataGridViewDataErrorEventArgs e)
+        {
+            DataGridView grid = (DataGridView)sender;
+            DataGridViewCell cell = grid[e.ColumnIndex, e.RowIndex];
+            if (cell.IsInEditMode && string.Empty.Equals(cell.EditedFormattedValue) && cell.OwningRow.DataBoundItem is DataRowView row)
+            {
+                grid.CancelEdit();
+                row[cell.OwningColumn.DataPropertyName] = DBNull.Value;
+            }
         }
 
         private static Label NewLabel(string text)

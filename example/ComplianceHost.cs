@@ -25,7 +25,7 @@ namespace QuantExample
 
         /// <summary>
         /// Asks for the user and the reason of an audited command (on the owner's thread); throws
-        /// ApplicationCommandCancelledException when the user cancels.
+        /// ApplicationCommandCancelledException when the user cancels or is not validated.
         /// </summary>
         public static void PerformPreCommand(IWin32Window owner, string commandName, string actionText)
         {
@@ -44,7 +44,9 @@ namespace QuantExample
             {
                 dialog.Compliance = compliance;
                 dialog.ActionString = actionText;
-                if (DialogResult.OK != dialog.ShowDialog(owner))
+                // The dialog closes with OK also when it gave up after its last wrong password.
+                if (DialogResult.OK != dialog.ShowDialog(owner)
+                    || (compliance is LocalCompliance local && local.UserValidationExecuted))
                 {
                     throw new ApplicationCommandCancelledException(actionText);
                 }

@@ -43,7 +43,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.QuantTargets
 
         private static void Require(List<MethodValidationMessage> messages, DataRow row, string column, string name)
         {
-            if (row.IsNull(column))
+            // A cell the grid emptied holds a blank string.
+            if (row.IsNull(column) || (row[column] is string text && text.Trim().Length == 0))
             {
                 Add(messages, column, "Compound {0}: {1} is missing.", name, column);
             }

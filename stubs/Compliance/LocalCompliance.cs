@@ -51,7 +51,7 @@ namespace Agilent.MassSpectrometry.Compliance
         /// <summary>Set by the validation dialog when it gave up; cleared by a successful <see cref="Validate"/>.</summary>
         public bool UserValidationExecuted { get; set; }
 
-        /// <summary>The user last accepted by <see cref="Validate"/>, or null.</summary>
+        /// <summary>The user accepted by the last <see cref="Validate"/>, or null when it failed.</summary>
         public string User { get; private set; }
 
         public string CommandReason
@@ -131,6 +131,7 @@ namespace Agilent.MassSpectrometry.Compliance
 
         public void Validate(string user, string password)
         {
+            User = null;
             if (!File.Exists(UsersFile))
             {
                 throw new AuditTrailException("The user list " + UsersFile + " does not exist.");

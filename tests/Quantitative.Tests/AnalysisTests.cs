@@ -26,6 +26,8 @@ namespace Quantitative.Tests
             using (ExampleBatch example = new ExampleBatch())
             {
                 Assert.Same(example.Batch, BatchAnalysisContext.CurrentBatch);
+                // The defaults that opening fills in are not changes that Close asks to save.
+                Assert.False(example.DataSet.HasChanges());
                 Assert.Equal(8, example.Batch.SampleCount);
                 Assert.Equal("Analyte B", example.Compound(Unknown2, ExampleBatch.AnalyteB).CompoundRow.CompoundName);
                 QualifierIon qualifier = BatchAnalysisContext.GetQualifier(
@@ -94,12 +96,20 @@ namespace Quantitative.Tests
         {
             using (ExampleBatch example = new ExampleBatch())
             {
-                example.Compound(Unknown2, ExampleBatch.AnalyteB).CompoundRow.CurveFit = "Cubic";
+                QuantitationDataSet.TargetCompoundRow compound = example.Compound(Unknown2, ExampleBatch.AnalyteB).CompoundRow;
+                string curveFit = compound.CurveFit;
+                compound.CurveFit = "Cubic";
 
                 ApplicationCommandException ex = Assert.Throws<ApplicationCommandException>(() => example.Batch.Analyze());
 
                 Assert.Contains("CurveFit", ex.InnerException.Message);
                 Assert.Equal(0, example.DataSet.Peak.Count);
+
+                // A name emptied in a grid is a blank string, as missing as no name.
+                compound.CurveFit = curveFit;
+                compound.CompoundName = " ";
+                ex = Assert.Throws<ApplicationCommandException>(() => example.Batch.Analyze());
+                Assert.Contains("CompoundName is missing", ex.InnerException.Message);
             }
         }
 

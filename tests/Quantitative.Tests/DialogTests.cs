@@ -9,7 +9,9 @@ using Agilent.MassSpectrometry.DataAnalysis;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Configuration;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Controls2;
+using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Compliance;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs;
+using QuantExample;
 using Xunit;
 
 namespace Quantitative.Tests
@@ -63,38 +65,38 @@ namespace Quantitative.Tests
         [Fact]
         public void ValidateUserReason_AcceptsConfiguredUserAndGivesUpAfterThreeWrongPasswords()
         {
-            LocalCompliance compliance = new LocalCompliance();
-            compliance.UsersFile = Path.Combine(TestUtil.NewTempDir(), "users.xml");
-            // SHA-256 of "secret".
-            File.WriteAllText(compliance.UsersFile, "<Users><User Name=\"ann\" " +
-                "PasswordSha256=\"2bb80d537b1da3e38bd30361aa855686bde0eacd7162fef6a25fe97bf527a25b\"/></Users>");
-            using (ValidateUserReasonDialog dialog = new ValidateUserReasonDialog())
+            // The service the start configures (App.config), with the start's users.xml.
+            LocalCompliance compliance = (LocalCompliance)ComplianceFactory.Instance;
+            PreCommand("analyst");
+            Assert.Equal("analyst", compliance.User);
+
+            // After the third wrong password the dialog closes with OK, but the command is cancelled.
+            Assert.Throws<ApplicationCommandCancelledException>(() => PreCommand("bad1", "bad2", "bad3"));
+            Assert.True(compliance.UserValidationExecuted);
+            Assert.Null(compliance.User);
+
+            PreCommand("analyst");
+            Assert.False(compliance.UserValidationExecuted);
+            Assert.Equal("analyst", compliance.User);
+        }
+
+        /// <summary>The start's pre-command of an audited command, answered with user analyst and the passwords in turn.</summary>
+        private static void PreCommand(params string[] passwords)
+        {
+            FormDriver.OnNextDialog(dialog =>
             {
-                dialog.Compliance = compliance;
-                dialog.Show();
-                FormDriver.Get<TextBox>(dialog, "m_textBoxUser").Text = "ann";
-                FormDriver.Get<TextBox>(dialog, "m_textBoxPassword").Text = "wrong";
-                for (int trial = 1; trial <= 3; trial++)
+                FormDriver.Get<TextBox>(dialog, "m_textBoxUser").Text = "analyst";
+                foreach (string password in passwords)
                 {
-                    Assert.Equal(DialogResult.None, dialog.DialogResult);
-                    FormDriver.OnNextDialog(box => box.Close());
+                    FormDriver.Get<TextBox>(dialog, "m_textBoxPassword").Text = password;
+                    if (password != "analyst")
+                    {
+                        FormDriver.OnNextDialog(box => box.Close());
+                    }
                     FormDriver.Click(dialog, "m_buttonOk");
                 }
-                Assert.Equal(DialogResult.OK, dialog.DialogResult);
-                Assert.True(compliance.UserValidationExecuted);
-                Assert.Null(compliance.User);
-            }
-            using (ValidateUserReasonDialog dialog = new ValidateUserReasonDialog())
-            {
-                dialog.Compliance = compliance;
-                dialog.Show();
-                FormDriver.Get<TextBox>(dialog, "m_textBoxUser").Text = "ann";
-                FormDriver.Get<TextBox>(dialog, "m_textBoxPassword").Text = "secret";
-                FormDriver.Click(dialog, "m_buttonOk");
-                Assert.Equal(DialogResult.OK, dialog.DialogResult);
-                Assert.False(compliance.UserValidationExecuted);
-                Assert.Equal("ann", compliance.User);
-            }
+            });
+            ComplianceHost.PerformPreCommand(null, "CmdOpenBatchTable", "Opened Existing Batch");
         }
     
         [Fact]

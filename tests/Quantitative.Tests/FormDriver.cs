@@ -36,7 +36,8 @@ namespace Quantitative.Tests
         }
 
         /// <summary>
-        /// Runs the action on the next form that is shown modally while the caller waits for it
+        /// Runs the action on the next form that is shown modally while the caller waits for it, the
+        /// newest where one is shown over another
         /// (looked for by a timer, which ticks in every message loop, nested ones included).
         /// </summary>
         public static void OnNextDialog(Action<Form> action)
@@ -45,8 +46,9 @@ namespace Quantitative.Tests
             timer.Interval = 20;
             timer.Tick += delegate
             {
-                foreach (Form form in Application.OpenForms)
+                for (int i = Application.OpenForms.Count - 1; i >= 0; i--)
                 {
+                    Form form = Application.OpenForms[i];
                     if (form.Modal && form.Visible)
                     {
                         timer.Dispose();

@@ -119,6 +119,21 @@ namespace Quantitative.Tests
                 Assert.Equal(1, cancelling.Steps);
                 Assert.False(File.Exists(Path.Combine(cancelled, ResultsFile)));
             }
+
+            // In a domain of its own, as the start runs it: a batch file that is not there is told.
+            AppDomain domain = AppDomain.CreateDomain("Report", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                ReportGraphicsGeneratorProxy remote = (ReportGraphicsGeneratorProxy)domain.CreateInstanceAndUnwrap(
+                    typeof(ReportGraphicsGeneratorProxy).Assembly.FullName, typeof(ReportGraphicsGeneratorProxy).FullName);
+                ApplicationCommandException missing = Assert.Throws<ApplicationCommandException>(
+                    () => remote.Generate(dir, "missing.batch.xml", Path.Combine(dir, "missing"), ResultsFile));
+                Assert.Contains("missing.batch.xml' does not exist.", missing.Message);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
         }
 
         [Fact]

@@ -121,7 +121,7 @@ namespace Quantitative.Tests
             {
                 AnswerBatchDialog(form => TypeFile(form, Path.Combine(other, "copy.batch.xml")));
                 Assert.False(SaveBatchAsHelper.Do(ui));
-                Assert.Equal(new[] { "Please save batch in same location as library." }, ui.Messages);
+                Assert.Equal(new[] { "Please save the batch in the same folder as the open batch." }, ui.Messages);
                 Assert.Empty(ui.Commands);
                 Assert.Empty(Directory.GetFiles(other));
 

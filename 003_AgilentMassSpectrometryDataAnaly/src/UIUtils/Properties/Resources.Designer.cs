@@ -635,7 +635,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils.Properties 
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Please save batch in same location as library..
+        ///   Looks up a localized string similar to Please save the batch in the same folder as the open batch..
         /// </summary>
         internal static string Msg_PleaseSaveBatchInSameFolder {
             get {
