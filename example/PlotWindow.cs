@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Drawing;
+using System.Drawing.Printing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -53,10 +54,10 @@ namespace QuantExample
             MenuStrip menu = new MenuStrip();
             ToolStripMenuItem file = new ToolStripMenuItem("&File");
             file.DropDownItems.Add("&Export Plot...", null, delegate { ExportPlot(); });
-            file.DropDownItems.Add("&Print Plot...", null, delegate { PrintPlot(); });
+            file.DropDownItems.Add("&Print Plot...", null, delegate { Print(() => PrintPlot()); });
             file.DropDownItems.Add("Print Pre&view of Plot...", null, delegate { PreviewPlot(); });
             file.DropDownItems.Add(new ToolStripSeparator());
-            file.DropDownItems.Add("Print &Table...", null, delegate { PrintDataGridViewUtil.Print(m_table, true, Text); });
+            file.DropDownItems.Add("Print &Table...", null, delegate { Print(() => PrintDataGridViewUtil.Print(m_table, true, Text)); });
             file.DropDownItems.Add("Print Preview of T&able...", null, delegate { PrintDataGridViewUtil.PrintPreview(m_table, Text); });
             file.DropDownItems.Add(new ToolStripSeparator());
             file.DropDownItems.Add("&Spectrum Snapshot", null, delegate { ShowSnapshot(); });
@@ -101,9 +102,31 @@ namespace QuantExample
                 PrintGraphicsDialogResult result = document.ShowPrintDialog(RegionInfo.CurrentRegion.IsMetric);
                 if (result == PrintGraphicsDialogResult.Print)
                 {
+                    // The stand-in printer takes prints to a file only, whose name Mono's print
+                    // status asks for, as after its print dialog.
+                    if (document.PrinterSettings.PrinterName == PreviewPrinter.Name)
+                    {
+                        document.PrinterSettings.PrintToFile = true;
+                        document.PrintController = new PrintControllerWithStatusDialog(new StandardPrintController());
+                    }
                     document.Print();
                 }
                 return result;
+            }
+        }
+
+        /// <summary>
+        /// Runs a print. Where the user cancels the name of the file to print to, Mono's print
+        /// status throws; the print is cancelled, as it is on Windows.
+        /// </summary>
+        private static void Print(Action print)
+        {
+            try
+            {
+                print();
+            }
+            catch (Exception e) when (e.TargetSite != null && e.TargetSite.DeclaringType == typeof(PrintControllerWithStatusDialog))
+            {
             }
         }
 

@@ -35,6 +35,20 @@ namespace Quantitative.Tests
             return (T)form.Controls.Find(name, true)[0];
         }
 
+        /// <summary>The control with the given text anywhere on the form, or null.</summary>
+        public static Control FindByText(Control parent, string text)
+        {
+            foreach (Control control in parent.Controls)
+            {
+                Control found = control.Text == text ? control : FindByText(control, text);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
+        }
+
         /// <summary>
         /// Runs the action on the next form that is shown modally while the caller waits for it, the
         /// newest where one is shown over another

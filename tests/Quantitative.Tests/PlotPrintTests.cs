@@ -42,7 +42,7 @@ namespace Quantitative.Tests
         }
 
         [Fact]
-        public void PrintPlot_DialogSetsTheZoomAndPreviewDrawsThePlot()
+        public void PrintPlot_DialogSetsTheZoom_PreviewDrawsThePlot_PrintGoesToTheFileNamed()
         {
             using (PlotWindow window = NewWindow())
             {
@@ -63,11 +63,21 @@ namespace Quantitative.Tests
                 });
                 window.PreviewPlot();
                 Assert.True(Count(page, IsRed) > 100);
+
+                // The stand-in printer prints to the file whose name is asked for.
+                string file = Path.Combine(TestUtil.NewTempDir(), "plot.ps");
+                FormDriver.OnNextDialog(dialog =>
+                {
+                    FormDriver.OnNextFileDialog(file);
+                    FormDriver.Find<Button>(dialog, "Print").PerformClick();
+                });
+                Assert.Equal(PrintGraphicsDialogResult.Print, window.PrintPlot());
+                AssertPages(file, 1);
             }
         }
 
         [Fact]
-        public void PrintPreview_OfADataGridView_DrawsItsRows()
+        public void PrintPreview_OfADataGridView_DrawsItsRows_PrintToFileWritesThePage()
         {
             DataTable table = new DataTable();
             table.Columns.Add("Sample", typeof(string));
@@ -104,7 +114,26 @@ namespace Quantitative.Tests
                     }
                 }
                 Assert.Equal(14, lines);
+
+                // Mono's print dialog, with the stand-in printer and the dialog's "Print to file".
+                string file = Path.Combine(TestUtil.NewTempDir(), "table.ps");
+                FormDriver.OnNextDialog(dialog =>
+                {
+                    ((CheckBox)FormDriver.FindByText(dialog, "Print to fil&e")).Checked = true;
+                    FormDriver.OnNextFileDialog(file);
+                    ((Button)FormDriver.FindByText(dialog, "OK")).PerformClick();
+                });
+                PrintDataGridViewUtil.Print(grid, true, "Samples");
+                AssertPages(file, 1);
             }
+        }
+
+        /// <summary>The file is PostScript of the given number of pages.</summary>
+        private static void AssertPages(string file, int pages)
+        {
+            string postScript = File.ReadAllText(file);
+            Assert.StartsWith("%!PS-Adobe", postScript);
+            Assert.Contains("%%Pages: " + pages + "\n", postScript);
         }
 
         private static PlotWindow NewWindow(DataTable table = null)

@@ -65,6 +65,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs
                         // This blocks until the dialog closes, so the loader is disposed only
                         // after its last use.
                         dlg.ShowDialog(parent);
+                        // The dialog's domain handles what closing left queued (on Mono, taking
+                        // its window off the screen) before the domain is unloaded.
+                        ad.DoCallBack(Application.DoEvents);
                     }
                 }
             }
