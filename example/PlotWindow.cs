@@ -103,7 +103,7 @@ namespace QuantExample
                 if (result == PrintGraphicsDialogResult.Print)
                 {
                     // The stand-in printer takes prints to a file only, whose name Mono's print
-                    // status asks for, as after its print dialog.
+                    // status asks for (as it does after Mono's own print dialog).
                     if (document.PrinterSettings.PrinterName == PreviewPrinter.Name)
                     {
                         document.PrinterSettings.PrintToFile = true;
@@ -117,7 +117,7 @@ namespace QuantExample
 
         /// <summary>
         /// Runs a print. Where the user cancels the name of the file to print to, Mono's print
-        /// status throws; the print is cancelled, as it is on Windows.
+        /// status throws: the print is cancelled, which is no error.
         /// </summary>
         private static void Print(Action print)
         {
