@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative;
+using Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils;
 
 namespace QuantExample
 {
@@ -66,7 +67,12 @@ namespace QuantExample
         /// <summary>Commits the edit in progress to the data set.</summary>
         public void EndEdit()
         {
-            m_compoundGrid.EndEdit();
+            if (!m_compoundGrid.EndEdit() && m_compoundGrid.IsCurrentCellInEditMode)
+            {
+                // An entry the grid cannot parse is refused as the samples grid refuses one.
+                m_compoundGrid.CancelEdit();
+                Utilities.ShowMessage(this, "Please enter a valid number.", null, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            }
             m_compounds.EndEdit();
             m_sampleGrid.EndEdit();
             m_samples.EndEdit();

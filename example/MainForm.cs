@@ -82,7 +82,7 @@ namespace QuantExample
             }
             catch (Exception e)
             {
-                m_uiState.ShowMessage(e.Message, null, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                Utilities.ShowExceptionMessage(this, e);
             }
             RefreshView();
         }

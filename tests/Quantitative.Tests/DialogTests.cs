@@ -11,6 +11,7 @@ using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Configuration;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Controls2;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Compliance;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs;
+using Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils;
 using QuantExample;
 using Xunit;
 
@@ -78,6 +79,39 @@ namespace Quantitative.Tests
             PreCommand("analyst");
             Assert.False(compliance.UserValidationExecuted);
             Assert.Equal("analyst", compliance.User);
+        }
+
+        [Fact]
+        public void CancelledUserValidation_OfAnAuditedOpen_IsShownAsACancellation()
+        {
+            string folder = TestUtil.NewTempDir();
+            string batch = File.ReadAllText(Path.Combine(DataAccessTests.ExampleBatchFolder, "Example.batch.xml"));
+            File.WriteAllText(Path.Combine(folder, "Example.batch.xml"), batch.Replace("AuditTrail=\"false\"", "AuditTrail=\"true\""));
+            using (MainForm form = new MainForm())
+            {
+                form.Show();
+                // The open's progress dialog comes first, then the user validation over it, then the message.
+                string message = null;
+                Action<Form> answer = null;
+                answer = dialog =>
+                {
+                    if (dialog.GetType().Name == "MessageBoxForm")
+                    {
+                        message = FormDriver.Get<string>(dialog, "msgbox_text");
+                        dialog.Close();
+                        return;
+                    }
+                    if (dialog is ValidateUserReasonDialog)
+                    {
+                        FormDriver.Click(dialog, "m_buttonCancel");
+                    }
+                    FormDriver.OnNextDialog(answer);
+                };
+                FormDriver.OnNextDialog(answer);
+                form.Run(() => OpenBatchHelper.Do(form.UIState, folder, "Example.batch.xml"));
+                Assert.Equal("Opened Existing Batch", message);
+                Assert.False(form.UIState.HasBatch);
+            }
         }
 
         /// <summary>The start's pre-command of an audited command, answered with user analyst and the passwords in turn.</summary>

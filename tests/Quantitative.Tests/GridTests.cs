@@ -14,6 +14,7 @@ using Xunit;
 
 namespace Quantitative.Tests
 {
+    [Collection("Forms")]
     public class GridTests
     {
         static GridTests()
@@ -43,6 +44,28 @@ namespace Quantitative.Tests
                 Select(grid, grid.Rows[2].Cells["LevelName"]);
                 grid.Paste();
                 Assert.Equal("L2", grid.Rows[2].Cells["LevelName"].Value);
+            }
+        }
+
+        [Fact]
+        public void CompoundGrid_RefusesLettersInANumberCell_AndTheCommandRuns()
+        {
+            using (MainForm form = new MainForm())
+            {
+                form.Show();
+                form.UIState.ExecuteCommand(null, typeof(CmdOpenBatchTable), DataAccessTests.ExampleBatchFolder, "Example.batch.xml", true);
+                DataGridView grid = FormDriver.Find<DataGridView>(form, "Compounds");
+                grid.CurrentCell = grid[grid.Columns["TimeSegment"].Index, 0];
+                grid.BeginEdit(true);
+                grid.EditingControl.Text = "abc";
+                string message = null;
+                FormDriver.OnNextDialog(box => { message = FormDriver.Get<string>(box, "msgbox_text"); box.Close(); });
+                bool ran = false;
+                form.Run(() => ran = true);
+                Assert.Equal("Please enter a valid number.", message);
+                Assert.True(ran);
+                Assert.False(grid.IsCurrentCellInEditMode);
+                Assert.Equal(DBNull.Value, grid[grid.Columns["TimeSegment"].Index, 0].Value);
             }
         }
 
