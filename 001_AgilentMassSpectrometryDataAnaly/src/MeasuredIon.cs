@@ -43,13 +43,13 @@ void FindSpectralComponentsImpl(out IChromPeak targetPeak){targetPeak=null;Quant
 // Each spectral flag is tested on its own, so any one of them set enables deconvolution.
 ScanType scanType=Enums.ParseScanType(compound.ScanType);if((scanType&ScanType.Quant_Spectral_Uncalibrated_No_ISTD)>0||(scanType&ScanType.Quant_Spectral_Calibration_Using_Known_Conc)>0||(scanType&ScanType.Quant_Spectral_Calibration_Using_Known_Mass)>0||(scanType&ScanType.Quant_Spectral_Calibration_Using_QCheck_Standard)>0){if(peakList==null){FindPeaks();}targetPeak=GetTargetPeakFromPeakList();if(targetPeak!=null){spectralComponents=this.Compound.Sample.Deconvolution.GetSpectralComponents(targetPeak,compound,ref targetComponent);}}}
 /// <summary>
-/// Handlers run only if ManualIntegrationChanged has subscribers; the timestamp is updated either
-/// way. ManualIntegrationCleared is raised under the same check.
+/// Handlers run only if the event raised (ManualIntegrationChanged while manually integrated, else
+/// ManualIntegrationCleared) has subscribers; the timestamp is updated either way.
 /// </summary>
-protected virtual void OnManualIntegrationChanged(){if(ManualIntegrationChanged!=null){
+protected virtual void OnManualIntegrationChanged(){if((this.manuallyIntegrated?ManualIntegrationChanged:ManualIntegrationCleared)!=null){
 // The failure handler is attached only while the event handlers run, so a quantitation failure
 // they cause drops the manual state; finally detaches it.
-try{this.Compound.CompoundQuantitationFailed+=new CompoundQuantitationEventHandler(CompoundQuantitationFailedEventHandler);if(this.manuallyIntegrated){ManualIntegrationChanged(this,EventArgs.Empty);}else{ManualIntegrationCleared(this,EventArgs.Empty);}}catch(Exception ex){SetIntegrationMessage(ex.Message);TraceErrorMessage(ex.Message);}finally{this.Compound.CompoundQuantitationFailed-=new CompoundQuantitationEventHandler(CompoundQuantitationFailedEventHandler);}}// endif ManualIntegrationChanged != null
+try{this.Compound.CompoundQuantitationFailed+=new CompoundQuantitationEventHandler(CompoundQuantitationFailedEventHandler);if(this.manuallyIntegrated){ManualIntegrationChanged(this,EventArgs.Empty);}else{ManualIntegrationCleared(this,EventArgs.Empty);}}catch(Exception ex){SetIntegrationMessage(ex.Message);TraceErrorMessage(ex.Message);}finally{this.Compound.CompoundQuantitationFailed-=new CompoundQuantitationEventHandler(CompoundQuantitationFailedEventHandler);}}// endif handlers != null
 //~ Track last analysis
 this.Compound.Sample.Batch.BatchAttributes.AnalysisTimeStamp=DateTime.Now;}private void CompoundQuantitationFailedEventHandler(object sender,EventArgs args){Compound compound=sender as Compound;
 // Handles failures of this compound only.

@@ -118,7 +118,10 @@ namespace Quantitative.Tests
         {
             using (ExampleBatch example = new ExampleBatch())
             {
+                IMSDataAccess data = example.Batch.GetSample(example.SampleId(Unknown1)).DataAccess;
                 example.Batch.Integrate();
+                // Each step closes the sample data it opened.
+                Assert.False(data.IsOpen);
                 QuantitationDataSet.PeakRow peak = example.Peak(Unknown1, ExampleBatch.AnalyteA);
                 Assert.True(peak.Area > 0);
                 Assert.True(peak.IsCalculatedConcentrationNull());
@@ -191,6 +194,37 @@ namespace Quantitative.Tests
         }
 
         [Fact]
+        public void ManualIntegration_OfQualifiers_WithoutPeakOrMadeByTheirConstructor()
+        {
+            using (ExampleBatch example = new ExampleBatch())
+            {
+                Compound compound = example.Compound(Unknown1, ExampleBatch.AnalyteA);
+                // Nothing integrated yet: there is no qualifier peak to clear.
+                compound.Qualifiers[0].ClearManualIntegration();
+                example.Batch.Analyze();
+
+                // An ion made by the public constructor runs the hooks and raises to the
+                // subscribers it has: one to the changes only, one to the clearing only.
+                QualifierIon changes = new QualifierIon(compound, 1), clearings = new QualifierIon(compound, 1);
+                int changed = 0, cleared = 0;
+                changes.ManualIntegrationChanged += (sender, e) => changed++;
+                clearings.ManualIntegrationCleared += (sender, e) => cleared++;
+                QuantitationDataSet.PeakQualifierRow peak = compound.Qualifiers[0].PeakQualifierRow;
+                double start = peak.IntegrationStartTime, end = peak.IntegrationEndTime - 0.01, baseline = peak.BaselineStart;
+                foreach (QualifierIon qualifier in new[] { changes, clearings })
+                {
+                    // Clearing removes the peak's qualifier row, which integrating again restores.
+                    compound.Integrate(true);
+                    qualifier.ManualIntegrate(start, baseline, end, baseline);
+                    qualifier.ClearManualIntegration();
+                    Assert.Null(qualifier.IntegrationErrorMessage);
+                }
+                Assert.Equal(1, changed);
+                Assert.Equal(1, cleared);
+            }
+        }
+
+        [Fact]
         public void ResponseStatisticsByLevel_GiveEachLevelsReplicates()
         {
             using (ExampleBatch example = new ExampleBatch())
@@ -207,6 +241,69 @@ namespace Quantitative.Tests
                 double[] responses = reference.CompoundRow.GetCalibrationRows().OrderBy(r => r.LevelConcentration).Select(r => r.LevelResponse).ToArray();
                 Assert.Equal(responses, levels.Select(l => l.AverageResponse).OrderBy(r => r));
                 AssertNear(example.Peak("Cal_L3.d", ExampleBatch.AnalyteB).TargetResponse, responses[2]);
+
+                // The ISTD has no ISTD of its own; a level whose concentration was emptied is no zero level.
+                reference = example.Batch.GetCalibrationReferenceCompound(example.Compound(Unknown1, ExampleBatch.Istd));
+                reference.CompoundRow.GetCalibrationRows()[0]["LevelConcentration"] = DBNull.Value;
+                Assert.Equal(4, CompoundCalibration.GetResponseStatisticsByLevel(
+                    new TargetCompoundRowId(example.BatchId, reference.Sample.SampleID, ExampleBatch.Istd)).Length);
+            }
+        }
+
+        [Fact]
+        public void Calibrate_SelectedSamples_AMissingPeakLeavesAMethodRowInTheReferencesTable()
+        {
+            using (ExampleBatch example = new ExampleBatch())
+            {
+                // No ion of m/z 150 was recorded, so Cal L3 has no Analyte A peak.
+                example.Compound("Cal_L3.d", ExampleBatch.AnalyteA).CompoundRow.MZ = 150;
+                example.Batch.Integrate();
+                Compound reference = example.Batch.GetCalibrationReferenceCompound(example.Compound(Unknown1, ExampleBatch.AnalyteA));
+
+                reference.Calibrate(new[] { "Cal_L1.d", "Cal_L2.d", "Cal_L3.d", "Cal_L4.d" }.Select(example.SampleId).ToArray(), null, false);
+
+                QuantitationDataSet.CalibrationRow level3 = reference.CompoundRow.GetCalibrationRows().Single(l => l.LevelName == "L3");
+                Assert.Equal("Method", level3.CalibrationType);
+                Assert.Empty(example.Compound("Cal_L3.d", ExampleBatch.AnalyteA).CompoundRow.GetCalibrationRows());
+                example.Compound(Unknown1, ExampleBatch.AnalyteA).Quantitate();
+                AssertNear(25, example.Concentration(Unknown1, ExampleBatch.AnalyteA));
+            }
+        }
+
+        [Fact]
+        public void RelativeIstd_AnIstdWithoutResponseGivesNoConcentration()
+        {
+            using (ExampleBatch example = new ExampleBatch())
+            {
+                example.Batch.BatchAttributes.RelativeISTD = true;
+                example.Batch.Integrate();
+                example.Compound(Unknown2, ExampleBatch.Istd).Quantifier.ZeroOutPeak();
+                example.Compound(Unknown2, ExampleBatch.AnalyteA).Integrate(true);
+
+                // Relative to the ISTD: height 25 x 100 over 20000, times 100 ng/mL.
+                AssertNear(12.5, example.Concentration(Unknown1, ExampleBatch.AnalyteA));
+                Assert.True(example.Peak(Unknown2, ExampleBatch.AnalyteA).IsCalculatedConcentrationNull());
+            }
+        }
+
+        [Fact]
+        public void BlankResponseOrigin_ABlankWithoutIstdResponseIsLeftOutOfTheOffset()
+        {
+            using (ExampleBatch example = new ExampleBatch())
+            {
+                foreach (QuantitationDataSet.TargetCompoundRow row in example.DataSet.TargetCompound.Where(c => c.CompoundID == ExampleBatch.AnalyteA))
+                {
+                    row.CurveFitOrigin = "BlankResponse";
+                }
+                // A blank with Analyte A in it, whose ISTD peak is then zeroed out.
+                example.DataSet.Batch.FindByBatchIDSampleID(example.BatchId, example.SampleId(Unknown1)).SampleType = "Blank";
+                example.Batch.Analyze();
+                example.Compound(Unknown1, ExampleBatch.Istd).Quantifier.ZeroOutPeak();
+
+                example.Batch.Analyze();
+
+                Assert.Equal(0.0, example.Compound(Unknown2, ExampleBatch.AnalyteA).CompoundRow.BlankResponseOffset);
+                AssertNear(80, example.Concentration(Unknown2, ExampleBatch.AnalyteA));
             }
         }
 
@@ -232,6 +329,26 @@ namespace Quantitative.Tests
 
                 example.DataSet.Batch.FindByBatchIDSampleID(example.BatchId, example.SampleId(Unknown1)).Dilution = 2.5;
                 Assert.Equal(2.5, example.Compound(Unknown1, ExampleBatch.AnalyteB).CompoundRow.Multiplier);
+            }
+        }
+
+        [Fact]
+        public void Edits_TypeOrLevelNameOfTheReferenceSample_LeaveItTheReferenceOfTheOthers()
+        {
+            foreach (string column in new[] { "SampleType", "LevelName" })
+            {
+                using (ExampleBatch example = new ExampleBatch())
+                {
+                    example.Batch.Analyze();
+                    // Cal L1 holds the calibration tables.
+                    QuantitationDataSet.BatchRow reference = example.DataSet.Batch.FindByBatchIDSampleID(example.BatchId, example.SampleId("Cal_L1.d"));
+                    reference[column] = column == "SampleType" ? "QC" : "L1b";
+
+                    Sample unknown = example.Batch.GetSample(example.SampleId(Unknown1));
+                    Assert.Same(example.Batch.GetSample(reference.SampleID), example.Batch.GetCalibrationReferenceSample(unknown));
+                    example.Batch.Analyze();
+                    AssertNear(25, example.Concentration(Unknown1, ExampleBatch.AnalyteA));
+                }
             }
         }
 

@@ -1763,6 +1763,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                     // the sample moves to the right list and class.
                     if (proposedSampleType != existingSample.SampleType || isSampleTypeNull)
                     {
+                        bool wasReference = this.calReferenceSamples.Contains(existingSample);
                         DeleteSampleImpl(existingSample.SampleRow);
                         if (!isSampleTypeNull)
                             newSample = AddSampleImpl(sampleRow, true);
@@ -1776,7 +1777,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                         }
                         // The deleted sample was a reference, so references are rebuilt. Its
                         // compounds then get calibration reassigned where missing.
-                        if (this.calReferenceSamples.Contains(existingSample))
+                        if (wasReference)
                         {
                             InitCalReferenceSamples();
                             AssignCalibrationTable(existingSample);
@@ -1813,6 +1814,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                     string proposedLevelName = args.ProposedValue as string;
                     if (proposedLevelName != existingSample.LevelName && !sampleRow.IsSampleTypeNull())
                     {
+                        bool wasReference = calReferenceSamples.Contains(existingSample);
                         DeleteSampleImpl(existingSample.SampleRow);
                         
                         newSample = AddSampleImpl(sampleRow, true);
@@ -1823,8 +1825,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                                 InitCalibrationBracketing();
                             InvalidateAllCompoundResults();
                         }
-                        if (calReferenceSamples.Contains(existingSample))
+                        if (wasReference)
                         {
+                            InitCalReferenceSamples();
                             AssignCalibrationTable(existingSample);
                         }
                     }

@@ -803,7 +803,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
 
                 var row = compoundRow.BatchRowParent;
                 PeakRow quantPeakRow = Quantifier.PeakRow;
-                if (null != quantPeakRow)
+                if (null != quantPeakRow && istdCompound.Quantifier.Response != 0)
                 {
                     var istdResponse = istdCompound.Quantifier.Response;
                     var relativeRatio = quantPeakRow.TargetResponse / istdResponse;
@@ -1352,7 +1352,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                         if (cmpd.HasISTD())
                         {
                             PeakRow istdPeakRow = batch.DataSet.FindPrimaryPeak(cmpd.istdCompound.CompoundRow);
-                            if (istdPeakRow != null)
+                            if (istdPeakRow != null && !istdPeakRow.IsTargetResponseNull() && istdPeakRow.TargetResponse != 0)
                             { 
                                 cmpdResponse = cmpdResponse / istdPeakRow.TargetResponse;
                                 aggSum += cmpdResponse;

@@ -652,9 +652,15 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                     calRowsBySamplePath.Add(calRow.CalibrationSTDPathName, calRowCopy);
                 }                
             }
-            // Sort is ordinal-by-culture string order, so level names like "10" sort before "2";
-            // the order of rows added below follows this list.
-            sortedLevelNames.Sort();
+            // Numeric level names sort by value, so "2" comes before "10", and before any other
+            // name; the other names sort as strings. The order of rows added below follows this list.
+            sortedLevelNames.Sort((a, b) =>
+            {
+                double x, y;
+                bool isNumberA = double.TryParse(a, NumberStyles.Float, CultureInfo.InvariantCulture, out x);
+                bool isNumberB = double.TryParse(b, NumberStyles.Float, CultureInfo.InvariantCulture, out y);
+                return (isNumberA && isNumberB) ? x.CompareTo(y) : (isNumberA != isNumberB) ? (isNumberA ? -1 : 1) : string.Compare(a, b);
+            });
 
             savedCalRows = saveList.ToArray();
 
@@ -1074,7 +1080,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                 Trace.WriteLineIf(ts.TraceError, errorMessage, CatError);
 
                 // Peaks are required to create Calibration table even if missing so add (with no response value)
-                CreateMethodCalibrationRow(batchDataSet, calibrationCompound.CompoundRow, levelNameCalRow, levelId, levelConcentration);
+                CreateMethodCalibrationRow(batchDataSet, targetCompoundRow, levelNameCalRow, levelId, levelConcentration).LevelName = levelName;
             }
             // ISTD            
             if (hasIstd)
@@ -1113,7 +1119,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                     Trace.WriteLineIf(ts.TraceError, errorMessage, CatError);
 
                     // Peaks are required to create Calibration table even if missing so add (with no response value)
-                    CreateMethodCalibrationRow(batchDataSet, calibrationIstdCompound.CompoundRow, levelNameCalRow, levelId, calibrationIstdCompound.CompoundRow.ISTDConcentration);
+                    CreateMethodCalibrationRow(batchDataSet, istdCompound.CompoundRow, levelNameCalRow, levelId, calibrationIstdCompound.CompoundRow.ISTDConcentration).LevelName = levelName;
                 }
             }
 
@@ -1773,7 +1779,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
             }
 
             // If concentration is 0 and istd cal info is null, return an empty array to indicate that this is a 0 level 
-            else if (calRowsInLevel.Count > 0 && calRowsInLevel[0].LevelConcentration == 0.0 && istdCalRowsInLevel == null)
+            else if (calRowsInLevel.Count > 0 && !calRowsInLevel[0].IsLevelConcentrationNull() && calRowsInLevel[0].LevelConcentration == 0.0 && istdCalRowsInLevel == null)
             {
                 // An empty array marks a zero level without ISTD data; null means the level is not
                 // a zero level.

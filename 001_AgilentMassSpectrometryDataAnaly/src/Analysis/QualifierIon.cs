@@ -95,10 +95,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
         public QualifierIon(Compound compound, short qualifierId)
             : base(compound)
         {
-            // This constructor does not restore manual integration or initialise the scripting
-            // hooks, so scriptableQualifier stays null here.
+            // This constructor does not restore manual integration.
             QuantitationDataSet batchDataSet = compound.Sample.Batch.DataSet;
             this.targetQualifierRow = FindQualifierRow(batchDataSet, compound, qualifierId);
+            CustomInit();
 
             TraceInfoMessage("Created");
         }
@@ -266,7 +266,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
         {
             // The row comes from the current primary hit peak and may be null.
             QuantitationDataSet.PeakQualifierRow pqRow = PeakQualifierRow;
-            ((QuantitationDataSet)DataSet).PeakQualifier.RemovePeakQualifierRow(pqRow);
+            if (pqRow != null)
+                ((QuantitationDataSet)DataSet).PeakQualifier.RemovePeakQualifierRow(pqRow);
         }
 
         public static bool IsValidManuallyIntegratedPeak(QuantitationDataSet.PeakQualifierRow peakQualifierRow)

@@ -297,7 +297,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
       {
          // Only height quantitation copies the height into TargetResponse. For area quantitation
          // TargetResponse is left as it is.
-         if (!peakRow.TargetCompoundRowParent.QuantitateByHeight)
+         if (peakRow.TargetCompoundRowParent.IsQuantitateByHeightNull() || !peakRow.TargetCompoundRowParent.QuantitateByHeight)
             return;
          if (!peakRow.IsHeightNull())
             peakRow.TargetResponse = peakRow.Height;
@@ -400,7 +400,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
             {
                peakRow.ReferenceLibraryMatchScore = search.ComputeMatchScore_ByCASNumber(mzValues, abundanceValues, compoundRow.CASNumber, filter, massAccuracy);
                // -1 is the score that means no match was found.
-               if (-1.0 == peakRow.ReferenceLibraryMatchScore)
+               if (-1.0 == peakRow.ReferenceLibraryMatchScore && !compoundRow.IsCompoundNameNull())
                   peakRow.ReferenceLibraryMatchScore = search.ComputeMatchScore_ByCompoundName(mzValues, abundanceValues, compoundRow.CompoundName, filter, massAccuracy);
             }
             else if (!compoundRow.IsCompoundNameNull())

@@ -177,9 +177,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                 }
 
                 double xValue = calibrationInfo.GetCurveFitXValue(response);
-                // MaxValue marks a response above the curve; it is left unscaled so that
-                // PostProcessCurveFitResults can still detect it.
-                if (hasIstd &&  xValue!= double.MaxValue)
+                // MaxValue and MinValue mark a response off the curve; they are left unscaled so
+                // that PostProcessCurveFitResults can still detect them.
+                if (hasIstd &&  xValue!= double.MaxValue && xValue != double.MinValue)
                 {
                     // caclulated concentration is really concentration ratio (n/a for standard addition).
                     // convert it to actual concentration.
@@ -219,7 +219,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                 // they never collide with a real sample row; DeleteWorkingCopies removes that row
                 // again in the finally block.
                 QuantitationDataSet.BatchRow dummySampleRow = CreateDummySample();
-                
+                QuantitationDataSet.TargetCompoundRow newCompoundRow = null;
+                QuantitationDataSet.TargetCompoundRow newIstdCompoundRow = null;
+                try
+                {
 
                 /*
                 * If this is the default mode for all compounds - do once for all compounds
@@ -230,9 +233,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                 // The copy takes the calibration rows of the calibration reference sample, so the
                 // engine fits the curve that applies to this sample rather than to whatever this
                 // sample's own row carries.
-                QuantitationDataSet.TargetCompoundRow newCompoundRow = CopyCompound(compoundRow, calRefSample.SampleRow);
+                newCompoundRow = CopyCompound(compoundRow, calRefSample.SampleRow);
                 
-                QuantitationDataSet.TargetCompoundRow newIstdCompoundRow = null;
                 if (compound.HasISTD())
                 {
                     QuantitationDataSet.TargetCompoundRow istdCompoundRow = compound.GetISTD().CompoundRow;
@@ -245,8 +247,6 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                     newCompoundRow.ISTDCompoundID = newIstdCompoundRow.CompoundID;
                 }
 
-                try
-                {
                 if (bComputeConcentration)
                 {
                     // This runs only when concentrations are wanted, and it deletes calibration
@@ -705,14 +705,16 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
         private void DeleteWorkingCopies(QuantitationDataSet.BatchRow dummySampleRow, QuantitationDataSet.TargetCompoundRow newCompoundRow, 
             QuantitationDataSet.TargetCompoundRow newIstdCompoundRow)
         {
-            // Edit is ended when exception occurs
-            newCompoundRow.BeginEdit();
+            // Edit is ended when exception occurs. A copy is null when its copying failed.
+            if (newCompoundRow != null)
+                newCompoundRow.BeginEdit();
             if (newIstdCompoundRow != null)
             {
                 newIstdCompoundRow.BeginEdit();
                 CleanUpCompound(newIstdCompoundRow);
             }
-            CleanUpCompound(newCompoundRow);
+            if (newCompoundRow != null)
+                CleanUpCompound(newCompoundRow);
             dummySampleRow.EndEdit();
 
             this.batchDataSet.Batch.RemoveBatchRow(dummySampleRow);

@@ -719,9 +719,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
 
         private void ReleaseDataAccess()
         {
-            // Drops the reference without closing; the next DataAccess read reopens the file,
-            // while Dispose only closes a handle still held.
-            dataAccess = null;
+            // Closes the handle and drops the reference; the next DataAccess read reopens the file.
+            if (dataAccess != null)
+            {
+                dataAccess.CloseSampleData();
+                dataAccess = null;
+            }
         }
 
         #endregion
@@ -769,11 +772,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                     compound.QuantitationChanged += new CompoundQuantitationEventHandler(this.UpdateOnCompoundQuantitationChange);
                     compound.CompoundIntegrated += new CompoundQuantitationEventHandler(this.UpdateOnCompoundQuantitationChange);
                 }
-                // Parsed once per row although it only depends on the sample row; a sample with no
-                // compound rows keeps the enum's default value.
-                sampleType = (SampleType)Enum.Parse
-                    (typeof(SampleType), this.sampleRow.SampleType);
             }
+            sampleType = (SampleType)Enum.Parse
+                (typeof(SampleType), this.sampleRow.SampleType);
             compounds.TrimExcess();
             targetCompounds.TrimExcess();
             istdCompounds.TrimExcess();
@@ -845,9 +846,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
         {
             public int Compare(Sample x, Sample y)
             {
-                // Used only when an acquisition time is missing: equal for the same instance,
-                // otherwise x sorts first.
-                int result = (x == y) ? 0 : -1;
+                // Used only when an acquisition time is missing: a sample without one sorts after
+                // one with a time, and two without are equal.
+                int result = x.sampleRow.IsAcqDateTimeNull().CompareTo(y.sampleRow.IsAcqDateTimeNull());
                 Quantitation.QuantitationDataSet.BatchRow xSampleRow = x.sampleRow;
                 Quantitation.QuantitationDataSet.BatchRow ySampleRow = y.sampleRow;
                 if (!xSampleRow.IsAcqDateTimeNull() && !ySampleRow.IsAcqDateTimeNull())
