@@ -33,5 +33,28 @@ namespace Quantitative.Tests
             Assert.Contains("Data version: 3", shown);
             Assert.Contains("Audit trail: yes", shown);
         }
+
+        [Fact]
+        public void Open_ShowsAFileWithAMalformedAttributeAsNoBatch()
+        {
+            string dir = TestUtil.NewTempDir();
+            string[] attributes = { "DataVersion=\"99999999999\"", "AnalysisTimeStamp=\"yesterday\"", "AuditTrail=\"maybe\"" };
+            string[] shown = new string[attributes.Length];
+            WorkflowHelperTests.AnswerBatchDialog(form =>
+            {
+                for (int i = 0; i < attributes.Length; i++)
+                {
+                    string path = Path.Combine(dir, i + ".batch.xml");
+                    File.WriteAllText(path, "<QuantitationDataSet xmlns=\"Quantitation\" " + attributes[i] + " />");
+                    WorkflowHelperTests.TypeFile(form, path);
+                    shown[i] = form.Controls.Find("Batch", true)[0].Text;
+                }
+            });
+            using (BatchFileDialog dialog = new BatchFileDialog(BatchFileDialogMode.Open))
+            {
+                Assert.True(dialog.ShowDialog(null));
+            }
+            Assert.All(shown, text => Assert.Equal("Not a batch file.", text));
+        }
     }
 }

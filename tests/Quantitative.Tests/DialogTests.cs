@@ -167,6 +167,33 @@ namespace Quantitative.Tests
         }
     
         [Fact]
+        public void UnknownsParameters_RefusesValuesOutsideTheirBounds()
+        {
+            LibrarySearchParams search = new LibrarySearchParams();
+            CompoundIdentificationParams identification = new CompoundIdentificationParams();
+            using (UnknownsAnalysisParametersDialog dialog = new UnknownsAnalysisParametersDialog())
+            {
+                dialog.LibrarySearchParams = search;
+                dialog.CompoundIdentificationParams = identification;
+                dialog.Show();
+                int shown = 0;
+                foreach (string[] entry in new[] { new[] { "m_tbLibraryMinMatchScore", "150" }, new[] { "m_tbMaxCompoundsPerComponent", "0" } })
+                {
+                    TextBox box = FormDriver.Get<TextBox>(dialog, entry[0]);
+                    string old = box.Text;
+                    box.Text = entry[1];
+                    FormDriver.OnNextDialog(message => { shown++; message.Close(); });
+                    FormDriver.Click(dialog, "m_buttonOk");
+                    Assert.NotEqual(DialogResult.OK, dialog.DialogResult);
+                    box.Text = old;
+                }
+                Assert.Equal(2, shown);
+                Assert.Equal(50, search.MinMatchScore);
+                Assert.Equal(1, identification.MaxCompoundsPerComponent);
+            }
+        }
+
+        [Fact]
         public void BatchAttributes_ShowsTheValuesOfTheBatch()
         {
             BatchAttributes attributes = new BatchAttributes();

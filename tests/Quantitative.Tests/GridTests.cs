@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative;
+using Agilent.MassSpectrometry.DataAnalysis.Quantitative.Grid;
 using ClosedXML.Excel;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
@@ -144,6 +145,16 @@ namespace Quantitative.Tests
                 Assert.True(grid.IsColumnVisible("Batch", "DataFileName"));
                 grid.SaveLayout();
             }
+        }
+
+        [Fact]
+        public void BandConfig_NamesTheVisibleColumnsByIndexAfterOneIsHidden()
+        {
+            BandConfig config = new BandConfig("Batch");
+            config.SetVisibleColumnNames(new[] { "A", "B", "C" });
+            config.HideColumn("A");
+            string[] names = Enumerable.Range(0, config.VisibleColumnCount).Select(config.GetVisibleColumnName).ToArray();
+            Assert.Equal(new[] { "B", "C" }, names);
         }
 
         private static BatchGrid ShowGrid(Form form)

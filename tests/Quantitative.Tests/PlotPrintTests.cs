@@ -3,6 +3,7 @@ using System.Data;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils;
 using QuantExample;
@@ -124,6 +125,34 @@ namespace Quantitative.Tests
                     ((Button)FormDriver.FindByText(dialog, "OK")).PerformClick();
                 });
                 PrintDataGridViewUtil.Print(grid, true, "Samples");
+                AssertPages(file, 1);
+            }
+        }
+
+        [Fact]
+        public void PrintOfADataGridView_PrintsOnlyThePagesChosen()
+        {
+            DataTable table = new DataTable();
+            table.Columns.Add("Sample", typeof(string));
+            for (int i = 1; i <= 120; i++)
+            {
+                table.Rows.Add("Cal " + i);
+            }
+            using (PlotWindow window = NewWindow(table))
+            {
+                window.Show();
+                string file = Path.Combine(TestUtil.NewTempDir(), "table.ps");
+                FormDriver.OnNextDialog(dialog =>
+                {
+                    ((RadioButton)FormDriver.FindByText(dialog, "Pa&ges")).Checked = true;
+                    Control[] range = FormDriver.FindByText(dialog, "Print range").Controls.OfType<TextBox>().OrderBy(box => box.Left).ToArray();
+                    range[0].Text = "2";
+                    range[1].Text = "2";
+                    ((CheckBox)FormDriver.FindByText(dialog, "Print to fil&e")).Checked = true;
+                    FormDriver.OnNextFileDialog(file);
+                    ((Button)FormDriver.FindByText(dialog, "OK")).PerformClick();
+                });
+                PrintDataGridViewUtil.Print(FormDriver.Get<DataGridView>(window, "m_table"), true, "Samples");
                 AssertPages(file, 1);
             }
         }

@@ -30,6 +30,16 @@ namespace Quantitative.Tests
         }
 
         [Fact]
+        public void ParseByPath_WithoutANameOption_NamesTheScriptAfterItsFile()
+        {
+            string path = Path.Combine(TestUtil.NewTempDir(), "peaks.quant.script");
+            File.WriteAllText(path, "//! <script><description>Lists peaks</description></script>\nclass A {}\n");
+            ScriptFile f = ScriptFile.ParseOptions(path);
+            Assert.Equal("peaks", f.Name);
+            Assert.Equal(path, f.PathName);
+        }
+
+        [Fact]
         public void Collection_OneBadHeaderAbortsTheLoad()
         {
             string dir = TestUtil.NewTempDir();

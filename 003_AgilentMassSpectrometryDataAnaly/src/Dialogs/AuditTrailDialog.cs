@@ -368,6 +368,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs
                         streamWriter.Flush();
                         streamWriter.Dispose();
                     }
+                    else if (null != fileStream)
+                    {
+                        // The XML case: closes the file when the export failed before the
+                        // exporter closed it.
+                        fileStream.Dispose();
+                    }
                 }
             }
         }

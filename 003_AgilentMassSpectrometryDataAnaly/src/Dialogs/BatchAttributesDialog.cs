@@ -79,6 +79,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs {
 		internal class _AttributesConverter : TypeConverter {
 			PropertyDescriptorCollection m_properties;
 			/// <summary>
+			/// The instrument type m_properties were built for.
+			/// </summary>
+			InstrumentType m_instrument;
+			/// <summary>
 			/// Constructor.
 			/// </summary>
 			public _AttributesConverter() {
@@ -100,16 +104,17 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs {
 			/// <param name="attributes">The attributes.</param>
 			/// <returns>A filtered collection of properties.</returns>
 			public override PropertyDescriptorCollection GetProperties( ITypeDescriptorContext context, Object value, Attribute[] attributes ) {
-				// Built once, from the instrument type of the first value passed in, and returned
-				// for every later call on this converter instance. The attributes filter is not
-				// applied.
-				if ( null == m_properties ) {
+				// Built from the instrument type of the value passed in, and returned for later
+				// calls on this converter instance with the same instrument type. The attributes
+				// filter is not applied.
+				if ( null == m_properties || m_instrument != ( (_Attributes)value ).InstrumentType ) {
 					m_properties = new PropertyDescriptorCollection( new PropertyDescriptor[0] );
 					// Properties come from BatchAttributes itself, since the wrapper exposes none
 					// of them publicly.
 					PropertyDescriptorCollection props = TypeDescriptor.GetProperties( typeof( BatchAttributes ) );
 					// Throws InvalidCastException if the value is not an _Attributes.
 					_Attributes attrs = (_Attributes)value;
+					m_instrument = attrs.InstrumentType;
 					foreach ( PropertyDescriptor property in props ) {
 						m_properties.Add( new _BatchPropertyDescriptor( attrs.InstrumentType, property ) );
 					}

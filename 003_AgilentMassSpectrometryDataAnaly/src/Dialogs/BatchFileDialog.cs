@@ -234,6 +234,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs {
                 return false;
             } catch ( XmlException ) {
                 return false;
+            } catch ( FormatException ) {
+                // A malformed timestamp, version or audit trail attribute.
+                return false;
+            } catch ( OverflowException ) {
+                return false;
             }
         }
         /// <summary>

@@ -117,10 +117,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs {
 			if ( 0 > iSelectedRow ) {
 				return;
 			}
-			// Scrolls only when the first match lies below the visible rows. With first displayed
-			// row 10, 15 rows visible and a match at 40, the new first row is 40 - 15 = 25.
-			if ( iSelectedRow > ( m_gridView.FirstDisplayedScrollingRowIndex + m_gridView.DisplayedRowCount( false ) ) ) {
-				int iFirstDisplayed = iSelectedRow - m_gridView.DisplayedRowCount( false );
+			// Scrolls only when the first match lies below the visible rows, so that it becomes the
+			// last visible row. With first displayed row 10, 15 rows visible and a match at 40, the
+			// new first row is 40 - 15 + 1 = 26.
+			if ( iSelectedRow >= ( m_gridView.FirstDisplayedScrollingRowIndex + m_gridView.DisplayedRowCount( false ) ) ) {
+				int iFirstDisplayed = iSelectedRow - m_gridView.DisplayedRowCount( false ) + 1;
 				// Keeps the index from going negative when the match is near the top.
 				if ( 0 > iFirstDisplayed ) {
 					iFirstDisplayed = 0;

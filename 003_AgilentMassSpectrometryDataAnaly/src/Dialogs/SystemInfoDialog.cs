@@ -617,8 +617,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs
                     if (assem.IsDynamic) continue;
                     // Assemblies with no location are keyed by FullName, so they can never match a
                     // module path and always end up in the remaining-assemblies pass. If two
-                    // assemblies give the same key, Add throws and the empty catch ends the load
-                    // with only the items added so far.
+                    // assemblies give the same key, Add throws and the catch traces it and ends the
+                    // load with only the items added so far.
                     if (String.IsNullOrEmpty(assem.Location))
                     {
                         assemDict.Add(assem.FullName, assem);
@@ -656,6 +656,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs
                         assemDict.Remove(key);
                     }
                 }
+                process.Dispose();
 
                 // add the remaining assemblies.
                 foreach (Assembly assembly in assemDict.Values)
@@ -667,8 +668,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs
                 }
 
             }
-            catch
+            catch (Exception x)
             {
+                Trace.WriteLineIf(ts.TraceError, x, "[ERROR] SystemInfoLoader");
             }
         }
 

@@ -435,7 +435,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs
       {
         // Parsing uses the same culture that SetText formats with, so displayed values read back
         // unchanged. Empty text throws FormatException, which GetData reports.
-        return double.Parse(tb.Text, m_cultureInfo);
+        double value = double.Parse(tb.Text, m_cultureInfo);
+        // A value outside the bounds is reported like one too large for its type.
+        if ((min.HasValue && value < min.Value) || (max.HasValue && value > max.Value))
+          throw new OverflowException(UIUtils.Properties.Resources.Msg_PleaseEnterValidNumber);
+        return value;
       }
       catch (Exception)
       {
@@ -451,7 +455,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs
     {
       try
       {
-        return int.Parse(tb.Text, m_cultureInfo);
+        int value = int.Parse(tb.Text, m_cultureInfo);
+        if ((min.HasValue && value < min.Value) || (max.HasValue && value > max.Value))
+          throw new OverflowException(UIUtils.Properties.Resources.Msg_PleaseEnterValidNumber);
+        return value;
       }
       catch (Exception)
       {

@@ -22,8 +22,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Grid
 		private bool _hidden;
 		private string _caption;
 		/// <summary>
-		/// Maps each visible column name to its display position. Only relative order matters:
-		/// HideColumn leaves gaps, and sorting with CompareColumnOrder still gives the right order.
+		/// Maps each visible column name to its display position, numbered from 0 with no gaps;
+		/// HideColumn renumbers the columns after the one it removes.
 		/// </summary>
 		private Dictionary<string, int> _visibleColumns;
 		private Dictionary<string, ColumnConfig> _columnConfigs;
@@ -225,8 +225,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Grid
 			keys.AddRange(_visibleColumns.Keys);
 			keys.Sort(this.CompareColumnOrder);
 
-			// Positions come from the sorted index, so gaps left by HideColumn are closed. Names
-			// missing from the band are skipped but still take an index.
+			// Positions come from the sorted index. Names missing from the band are skipped but
+			// still take an index.
 			for (int index = keys.Count - 1; 0 <= index; index--)
 			{
 				if (band.Columns.Exists(keys[index]))
@@ -391,6 +391,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Grid
 			if (_visibleColumns.ContainsKey(columnName))
 			{
 				_visibleColumns.Remove(columnName);
+				SetVisibleColumnNames(GetVisibleColumnNames());
 			}
 		}
 

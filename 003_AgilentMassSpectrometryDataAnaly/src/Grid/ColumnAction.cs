@@ -78,6 +78,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Grid
                 startInfo.UseShellExecute = true;
                 startInfo.FileName = args;
                 p.Start();
+                p.Dispose();
             }
             catch( InvalidOperationException ioe )
             {

@@ -286,6 +286,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
                 {
                     InitPages(e.Graphics, e.MarginBounds);
                 }
+                // With a page range chosen, printing starts at its first page (numbered from 1),
+                // or at the last page when the range starts past it.
+                if (PrintRange.SomePages == PrinterSettings.PrintRange)
+                {
+                    m_currPage = Math.Min(Math.Max(PrinterSettings.FromPage - 1, 0), m_pages.Count - 1);
+                }
             }
 
             int y = e.MarginBounds.Top;
@@ -310,8 +316,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
             }
 
             m_currPage++;
-            // Each page in the layout prints once, in the order of rows first and then columns.
-            e.HasMorePages = m_currPage < m_pages.Count;
+            // Each page in the layout, or in the chosen range, prints once, in the order of rows
+            // first and then columns.
+            e.HasMorePages = m_currPage < m_pages.Count
+                && (PrintRange.SomePages != PrinterSettings.PrintRange || m_currPage < PrinterSettings.ToPage);
         }
 
         private Size DrawCell(Graphics graphics, int c, int r, int x, int y)

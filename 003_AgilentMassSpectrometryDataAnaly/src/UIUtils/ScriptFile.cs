@@ -142,10 +142,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
     {
       using (StreamReader sr = new StreamReader(path))
       {
-        ScriptFile sf = ParseOptions(sr);
-        // The reader overload builds the object with a null path, so the path is set here
-        // afterwards; the name option, if any, is kept rather than recomputed from the path.
-        sf.m_path = path;
+        // Built from the path, as the path constructor does, so the name comes from the file
+        // name unless a name option is parsed.
+        ScriptFile sf = new ScriptFile(path);
+        ParseOptions(sr, sf);
         return sf;
       }
     }
