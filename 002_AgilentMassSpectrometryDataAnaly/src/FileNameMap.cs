@@ -145,7 +145,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         }
 
         // Member data
-        private Dictionary<Key, String> m_fileNames;
+        private SortedDictionary<Key, String> m_fileNames;
 
         /**********************************************************************/
         /// <summary>
@@ -155,7 +155,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         /**********************************************************************/
         internal FileNameMap()
         {
-            m_fileNames = new Dictionary<Key, string>();
+            m_fileNames = new SortedDictionary<Key, string>();
         }
 
         /**********************************************************************/
@@ -205,9 +205,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
         internal void Add(ResultGraphicsType type, object[] keys, string fileName)
         {
             Key key = new Key(type, keys);
-            // Key overrides neither Equals nor GetHashCode, so the dictionary matches entries by
-            // Key instance and never calls CompareTo. The indexer assigns rather than adds, so it
-            // never throws on an existing entry.
+            // The sorted dictionary matches entries by CompareTo, so the same type and key values
+            // give one entry. The indexer assigns rather than adds, so it never throws on an
+            // existing entry.
             m_fileNames[key] = fileName;
         }
 

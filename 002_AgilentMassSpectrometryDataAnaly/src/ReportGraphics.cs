@@ -372,7 +372,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                         // out of the list.
                         if (cachedPeak.Initialize(psr, FXDataSeries.GetYFromX(chromatogram, psr.RetentionTime)))
                         {
-                            cachedPeak.CompoundName = compoundRow.CompoundName;
+                            cachedPeak.CompoundName = compoundName;
                             cachedPeak.CalculatedConcentration = psr.IsCalculatedConcentrationNull() ? null : (double?)psr.CalculatedConcentration;
                             cachedPeak.FinalConcentration = psr.IsFinalConcentrationNull() ? null : (double?)psr.FinalConcentration;
                             cachedPeak.ConcentrationUnits = compoundRow.IsConcentrationUnitsNull() ? null : compoundRow.ConcentrationUnits;
@@ -514,12 +514,16 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             MetafileWrap metafile = new MetafileWrap(outputFile, m_chromSpec, parameters.GetGraphicsSize(ResultGraphicsType.PeakSpectrum, keys), parameters.BackColor, parameters.AllowOverwrite);
             try
             {
-                double? rtMin, rtMax;
-                ChromSpecData.SpecData.GetFitToPeakMZRange(tcr, out rtMin, out rtMax);
+                // Without the compound row (a failed move), only the error text is drawn.
+                double? rtMin = null, rtMax = null;
+                if (tcr != null)
+                {
+                    ChromSpecData.SpecData.GetFitToPeakMZRange(tcr, out rtMin, out rtMax);
+                }
                 // The selected m/z stays 0 unless it is set and the scan type is one of the listed
                 // types. Other scan types draw with 0.
                 double selectedMZ = 0;
-                if (!tcr.IsSelectedMZNull())
+                if (tcr != null && !tcr.IsSelectedMZNull())
                 {
                     if (!tcr.IsScanTypeNull())
                     {
@@ -535,7 +539,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                     }
                 }
 
-                PlotRange? rangeX = tcr.IsCompoundNameNull() ? default(PlotRange?) : parameters.GetSpectrumRangeX(tcr.CompoundName);
+                PlotRange? rangeX = tcr == null || tcr.IsCompoundNameNull() ? default(PlotRange?) : parameters.GetSpectrumRangeX(tcr.CompoundName);
                 // Missing fit-to-peak m/z limits are passed as 0.
                 m_chromSpec.DrawSpectrumTo(spectrum, selectedMZ,
                     rtMin.HasValue ? rtMin.Value : 0, rtMax.HasValue ? rtMax.Value : 0,
@@ -882,7 +886,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                         xw.WriteElementString(kv.Key, kv.Value);
                     }
                 }
-                IXYStore store = data.XYStore;
+                IXYStore store = data != null ? data.XYStore : null;
                 int count = data != null ? data.Count : 0;
                 double x = 0, y = 0;
                 for (int i = 0; i < count; ++i)

@@ -77,8 +77,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
         /// <summary>
         /// Only managed state is released, so the finalizer path does nothing. Nulling the map
-        /// makes repeated Dispose calls harmless, but Generate must not run afterwards because it
-        /// uses the map.
+        /// and the cancel event makes repeated Dispose calls harmless, but Generate must not run
+        /// afterwards because it uses the map.
         /// </summary>
         void Dispose(bool disposing)
         {
@@ -87,6 +87,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
                 m_fileNameMap.Dispose();
                 m_fileNameMap = null;
+            }
+            if (disposing && m_waitHandle != null)
+            {
+                m_waitHandle.Close();
+                m_waitHandle = null;
             }
         }
 
@@ -337,19 +342,19 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 }
                 catch (System.ArgumentException e)
                 {
-                    WriteLogError("Exception occured while deleting temporary file.\r\n" + e);
+                    WriteLogError("Exception occured while deleting temporary file.\r\n{0}", e);
                 }
                 catch (System.UnauthorizedAccessException e)
                 {
-                    WriteLogError("Exception occured while deleting temporary file.\r\n" + e);
+                    WriteLogError("Exception occured while deleting temporary file.\r\n{0}", e);
                 }
                 catch (System.IO.IOException e)
                 {
-                    WriteLogError("Exception occured while deleting temporary file.\r\n" + e);
+                    WriteLogError("Exception occured while deleting temporary file.\r\n{0}", e);
                 }
                 catch (Exception e)
                 {
-                    WriteLogError("Exception occured while deleting temporary file.\r\n" + e);
+                    WriteLogError("Exception occured while deleting temporary file.\r\n{0}", e);
                     throw;
                 }
 
@@ -441,7 +446,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             {
                 // Any failure is logged and rethrown; files already written stay in the output
                 // folder.
-                WriteLogError("Exception occured.\r\n" + ex);
+                WriteLogError("Exception occured.\r\n{0}", ex);
                 throw;
             }
             finally
@@ -1434,11 +1439,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             catch (IOException e)
             {
                 // Only logged; the report goes on without an audit trail copy.
-                WriteLogError(e.ToString());
+                WriteLogError("{0}", e);
             }
             catch (XmlException e)
             {
-                WriteLogError(e.ToString());
+                WriteLogError("{0}", e);
             }
             finally
             {

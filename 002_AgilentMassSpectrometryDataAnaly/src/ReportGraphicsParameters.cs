@@ -642,7 +642,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 					settingName, value),
 					CatVerbose);
 
-				// Try to interpret the value as a length in inch.
+				// Try to interpret the value as a length in inch. The default stays where the
+				// text looks like a length but cannot be parsed.
+				row[columnName] = defaultValue;
 				if (ParseLength(row, columnName, value))
 				{
 					// The setting is successfully interpreted.
@@ -725,9 +727,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 			{
 				Trace.WriteLineIf(QuantReportTrace.TraceError, ex, CatError);
 			}
-			// Text that passes the digit check but not float.Parse, such as "1.2.3", is traced and
-			// still reported as a length. No expression is set, and the column keeps its previous
-			// value.
+			// Text that passes the digit check but not float.Parse, such as "1.2.3" or an empty
+			// text, is traced and still reported as a length. No expression is set, and the column
+			// keeps its previous value (the default that LoadSizeSetting stored).
 			return true;  // The text is considered to be explicitly specifying a length.
 		}
 	}

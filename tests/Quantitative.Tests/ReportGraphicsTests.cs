@@ -136,11 +136,9 @@ namespace Quantitative.Tests
             }
         }
 
-        [Fact]
-        public void SettingsFile_SetsSizesColourSkippedTypeAndFixedRanges()
+        /// <summary>A settings file (settings.exe.config in dir) with the given ReportGraphics sections.</summary>
+        private static string WriteSettings(string dir, string sections)
         {
-            string dir = CopyBatch();
-            string output = Path.Combine(dir, "report");
             string settings = Path.Combine(dir, "settings.exe");
             File.WriteAllText(settings, string.Empty);
             string section = "<section name=\"{0}\" type=\"System.Configuration.AppSettingsSection, System.Configuration, " +
@@ -148,12 +146,20 @@ namespace Quantitative.Tests
             File.WriteAllText(settings + ".config",
                 "<configuration><configSections><sectionGroup name=\"ReportGraphics\">" +
                 string.Format(section, "General") + string.Format(section, "GraphicsSize") + string.Format(section, "SkipGraphics") +
-                "</sectionGroup></configSections><ReportGraphics>" +
+                "</sectionGroup></configSections><ReportGraphics>" + sections + "</ReportGraphics></configuration>");
+            return settings;
+        }
+
+        [Fact]
+        public void SettingsFile_SetsSizesColourSkippedTypeAndFixedRanges()
+        {
+            string dir = CopyBatch();
+            string output = Path.Combine(dir, "report");
+            string settings = WriteSettings(dir,
                 "<General><add key=\"BackColor\" value=\"#FFFF00\" /></General>" +
                 "<GraphicsSize><add key=\"PeakChromatogram.Width\" value=\"50.8mm\" />" +
                 "<add key=\"PeakChromatogram.Height\" value=\"[Paper.Height] / 5\" /></GraphicsSize>" +
-                "<SkipGraphics><add key=\"PeakSpectrum.Skip\" value=\"true\" /></SkipGraphics>" +
-                "</ReportGraphics></configuration>");
+                "<SkipGraphics><add key=\"PeakSpectrum.Skip\" value=\"true\" /></SkipGraphics>");
             string fixedRanges = Path.Combine(dir, "small.quantfixedgr.xml");
             File.WriteAllText(fixedRanges, "<ReportFixedGraphicsDataSet><Compound><CompoundName>Analyte A</CompoundName>" +
                 "<MinX>4.9</MinX><MaxX>5.1</MaxX></Compound></ReportFixedGraphicsDataSet>");
@@ -180,6 +186,35 @@ namespace Quantitative.Tests
                 Assert.Equal(192, bitmap.Height);
                 Assert.Equal(Color.FromArgb(255, 255, 0).ToArgb(), bitmap.GetPixel(0, 0).ToArgb());
             }
+        }
+
+        [Fact]
+        public void SampleDataMissing_SpectrumPictureShowsTheError()
+        {
+            // The unknown's data folder is gone, and the sample chromatogram and qualifier overlay,
+            // which stop the run when a sample cannot be read, are skipped: its peak spectrum is
+            // drawn with the error in place of the spectrum.
+            string dir = CopyBatch();
+            Directory.Delete(Path.Combine(dir, "Unknown.d"), true);
+            string output = Path.Combine(dir, "report");
+            string settings = WriteSettings(dir, "<SkipGraphics><add key=\"SampleChromatogram.Skip\" value=\"true\" />" +
+                "<add key=\"PeakQualifiers.Skip\" value=\"true\" /></SkipGraphics>");
+            using (ReportGraphicsParameters parameters = new ReportGraphicsParameters(settings, null))
+            using (ReportGraphicsGeneratorProxy proxy = new ReportGraphicsGeneratorProxy())
+            {
+                proxy.Parameters = parameters;
+                proxy.Log = new ReportGraphicsLog(dir);
+                proxy.Generate(dir, BatchFile, output, ResultsFile);
+            }
+
+            XmlDocument results = new XmlDocument();
+            results.Load(Path.Combine(output, ResultsFile));
+            Assert.Equal(3, results.GetElementsByTagName("GraphicPeakSpectrum").Count);
+            using (Bitmap bitmap = new Bitmap(Path.Combine(output, "PeakSpectrum", "PeakSpectrum.1.3.1.png")))
+            {
+                Assert.Equal(240, bitmap.Width);
+            }
+            Assert.Contains("Failed to get target compound spectrum", File.ReadAllText(Path.Combine(dir, "graphics.log")));
         }
     }
 }
