@@ -80,13 +80,7 @@ namespace Quantitative.Tests
         [Fact]
         public void PrintPreview_OfADataGridView_DrawsItsRows_PrintToFileWritesThePage()
         {
-            DataTable table = new DataTable();
-            table.Columns.Add("Sample", typeof(string));
-            for (int i = 1; i <= 12; i++)
-            {
-                table.Rows.Add("Cal " + i);
-            }
-            using (PlotWindow window = NewWindow(table))
+            using (PlotWindow window = NewWindow(SampleTable(12)))
             {
                 window.Show();
                 DataGridView grid = FormDriver.Get<DataGridView>(window, "m_table");
@@ -132,13 +126,7 @@ namespace Quantitative.Tests
         [Fact]
         public void PrintOfADataGridView_PrintsOnlyThePagesChosen()
         {
-            DataTable table = new DataTable();
-            table.Columns.Add("Sample", typeof(string));
-            for (int i = 1; i <= 120; i++)
-            {
-                table.Rows.Add("Cal " + i);
-            }
-            using (PlotWindow window = NewWindow(table))
+            using (PlotWindow window = NewWindow(SampleTable(120)))
             {
                 window.Show();
                 string file = Path.Combine(TestUtil.NewTempDir(), "table.ps");
@@ -163,6 +151,18 @@ namespace Quantitative.Tests
             string postScript = File.ReadAllText(file);
             Assert.StartsWith("%!PS-Adobe", postScript);
             Assert.Contains("%%Pages: " + pages + "\n", postScript);
+        }
+
+        /// <summary>A table of one Sample column with the rows "Cal 1" to "Cal <paramref name="rows"/>".</summary>
+        private static DataTable SampleTable(int rows)
+        {
+            DataTable table = new DataTable();
+            table.Columns.Add("Sample", typeof(string));
+            for (int i = 1; i <= rows; i++)
+            {
+                table.Rows.Add("Cal " + i);
+            }
+            return table;
         }
 
         private static PlotWindow NewWindow(DataTable table = null)

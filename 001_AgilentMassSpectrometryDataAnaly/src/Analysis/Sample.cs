@@ -76,11 +76,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
             {
                 // Closes the open sample data once and clears the field; a later DataAccess read
                 // opens the file again.
-                if (!(dataAccess == null))
-                {
-                    dataAccess.CloseSampleData();
-                    dataAccess = null;
-                }
+                ReleaseDataAccess();
 
                 // Each compound is disposed here, so a compound must not be used after its sample
                 // is disposed.
@@ -848,9 +844,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
             {
                 // Used only when an acquisition time is missing: a sample without one sorts after
                 // one with a time, and two without are equal.
-                int result = x.sampleRow.IsAcqDateTimeNull().CompareTo(y.sampleRow.IsAcqDateTimeNull());
                 Quantitation.QuantitationDataSet.BatchRow xSampleRow = x.sampleRow;
                 Quantitation.QuantitationDataSet.BatchRow ySampleRow = y.sampleRow;
+                int result = xSampleRow.IsAcqDateTimeNull().CompareTo(ySampleRow.IsAcqDateTimeNull());
                 if (!xSampleRow.IsAcqDateTimeNull() && !ySampleRow.IsAcqDateTimeNull())
                 {
                     DateTime xTime = xSampleRow.AcqDateTime;
