@@ -51,14 +51,14 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 		}
     private static float _res(IntPtr hdc)
     {
-      int vsize = GetDeviceCaps(hdc,HORZSIZE);
-      int vres = GetDeviceCaps(hdc,HORZRES);
-      int hsize = GetDeviceCaps(hdc, VERTSIZE);
-      int hres = GetDeviceCaps(hdc, VERTRES);
-      Trace.WriteLine(String.Format("Horz Size={0}, Horz Res={1}, Horz DPI={2}, Vert Size={3}, Vert Res={4}, Vert DPI={5}", vsize,vres,vres/(vsize/25.4f),hsize,hres,hres/(hsize/25.4f)));
+      int horzSize = GetDeviceCaps(hdc,HORZSIZE);
+      int horzRes = GetDeviceCaps(hdc,HORZRES);
+      int vertSize = GetDeviceCaps(hdc, VERTSIZE);
+      int vertRes = GetDeviceCaps(hdc, VERTRES);
+      Trace.WriteLine(String.Format("Horz Size={0}, Horz Res={1}, Horz DPI={2}, Vert Size={3}, Vert Res={4}, Vert DPI={5}", horzSize,horzRes,horzRes/(horzSize/25.4f),vertSize,vertRes,vertRes/(vertSize/25.4f)));
       // Vertical pixels per inch, from VERTRES pixels over VERTSIZE millimetres; 1080 pixels over
       // 286 mm gives about 95.9.
-      return (float)hres/(float)(hsize/25.4f);
+      return (float)vertRes/(vertSize/25.4f);
     }
 		/// <summary>
 		/// Graphics is disposed before the picture is saved, so all drawing is in it before the
