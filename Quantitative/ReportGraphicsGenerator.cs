@@ -223,11 +223,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                     // The Batch table holds one row per sample (each row carries a SampleID), so
                     // this counts samples. That matches the one Step per row in GenerateSampleTics
                     // and GenerateSampleTicIonFiles.
-                    int numBatches = source.DataSet.Batch.Select(SchemaConsts.BatchBatchID + "=" + source.BatchId).Length;
+                    int numSamples = source.DataSet.Batch.Select(SchemaConsts.BatchBatchID + "=" + source.BatchId).Length;
                     int numCompounds = source.DataSet.TargetCompound.Select(SchemaConsts.TargetCompoundBatchID + "=" + source.BatchId).Length;
                     int numQualifiers = source.DataSet.TargetQualifier.Select(SchemaConsts.PeakQualifierBatchID + "=" + source.BatchId).Length;
 
-                    if (!m_noGraphics && !m_parameters.SkipGraphics(ResultGraphicsType.SampleChromatogram)) steps += numBatches; // per batch
+                    if (!m_noGraphics && !m_parameters.SkipGraphics(ResultGraphicsType.SampleChromatogram)) steps += numSamples; // per sample
                     // Internal standards are counted too, because GenerateCalibrations calls Step
                     // for them even though it draws no plot.
                     if (!m_noGraphics && !m_parameters.SkipGraphics(ResultGraphicsType.TargetCompoundCalibration)) steps += numCompounds; // per compound
@@ -239,7 +239,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
                     if (m_ionTraceFiles)
                     {
-                        steps += numBatches; // sample TIC
+                        steps += numSamples; // sample TIC
                         steps += numCompounds; // peaks
                         steps += numQualifiers; // qualifiers
                     }
@@ -1208,9 +1208,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 XPathNavigator quantReportDataSetNav = navigator.SelectSingleNode(@"/Quantitation:QuantitationDataSet", nsmgr);
                 // GetAttribute returns an empty string when the attribute is missing, so the
                 // caller gets "" rather than null.
-                string reportResultDataHashCode = quantReportDataSetNav.GetAttribute("HashCode", string.Empty);
-
-                return reportResultDataHashCode;
+                return quantReportDataSetNav.GetAttribute("HashCode", string.Empty);
             }
         }
 
