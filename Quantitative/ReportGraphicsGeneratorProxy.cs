@@ -428,8 +428,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 				// Suppresses the message.
 				CmdOpenBatchTable cmdOpen = new CmdOpenBatchTable(
 					m_context, batchFolder, batchFile, true /* suppressMessage */);
-				short batchId = (short) cmdOpen.Execute();
-				return batchId;
+				return (short) cmdOpen.Execute();
 			}
 			finally
 			{
