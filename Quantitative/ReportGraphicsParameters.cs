@@ -720,8 +720,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
 
 			try
 			{
-				float length2 = float.Parse(value, CultureInfo.InvariantCulture) * factor;
-				row[columnName] = length2;
+				row[columnName] = float.Parse(value, CultureInfo.InvariantCulture) * factor;
 			}
 			catch (FormatException ex)
 			{
