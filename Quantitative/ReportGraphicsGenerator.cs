@@ -391,25 +391,25 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 WriteSchema(dataset, outputDirectory);
                 CheckCancel();
 
-                BatchFile backFile = m_context.BatchFiles[batchId];
+                BatchFile batchFile = m_context.BatchFiles[batchId];
                 if (string.IsNullOrEmpty(m_reporterName))
                 {
                     // Without a reporter name, the user running the process is recorded.
-                    backFile.BatchAttributes.ReportGeneratorName = Environment.UserName;
+                    batchFile.BatchAttributes.ReportGeneratorName = Environment.UserName;
                 }
                 else
                 {
-                    backFile.BatchAttributes.ReportGeneratorName = m_reporterName;
+                    batchFile.BatchAttributes.ReportGeneratorName = m_reporterName;
                 }
                 // Set before WriteResult and WriteAuditTrail, which both receive these attributes.
                 // The audit trail copy writes every attribute, so it records this timestamp, the
                 // reporter and the results path.
-                backFile.BatchAttributes.ReportGenerationStartedTimeStamp = System.DateTime.Now;
-                string backFileHashCode = backFile.BatchAttributes.HashCode;
+                batchFile.BatchAttributes.ReportGenerationStartedTimeStamp = System.DateTime.Now;
+                string batchFileHashCode = batchFile.BatchAttributes.HashCode;
 
                 // some old files don't have a hash code
                 // then we have to open the file and read the header
-                if (string.IsNullOrEmpty(backFileHashCode))
+                if (string.IsNullOrEmpty(batchFileHashCode))
                 {
                     // When the attributes hold no hash, the raw hash bytes are read from the file
                     // header. If ReadFileHeader returns false, the hash stays empty and is passed
@@ -417,7 +417,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                     int flags, size, version, reserved; byte[] hashBytes;
                     // FileShare.ReadWrite lets the header be read while another process holds the
                     // batch file open for writing.
-                    using (FileStream f = new FileStream(backFile.BatchFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+                    using (FileStream f = new FileStream(batchFile.BatchFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                     {
                         if (BinaryBatch.ReadFileHeader(out flags, out size, out version, out reserved, out hashBytes, new BinaryReader(f)))
                         {
@@ -425,7 +425,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                             // bytes 0x1F, 0xA0 into "1F-A0" and then "1FA0".
                             StringBuilder result = new StringBuilder(BitConverter.ToString(hashBytes));
                             result.Replace("-", "");
-                            backFileHashCode = result.ToString();
+                            batchFileHashCode = result.ToString();
                         }
                     }
                 }
@@ -434,13 +434,13 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 string resultFile = Path.Combine(outputDirectory, outputFileName);
                 // Set before the result is written, so the audit trail copy carries the full path
                 // of this results file.
-                backFile.BatchAttributes.ReportResultsDataPathFileName = Path.GetFullPath(resultFile);
-                string reportResultHashCode = WriteResult(resultFile, backFileHashCode, dataset, backFile);
+                batchFile.BatchAttributes.ReportResultsDataPathFileName = Path.GetFullPath(resultFile);
+                string reportResultHashCode = WriteResult(resultFile, batchFileHashCode, dataset, batchFile);
                 dataset.Dispose();
 
                 // Runs last, because the audit trail copy records the hash of the finished results
                 // file.
-                WriteAuditTrail(backFile.BatchFilePath, outputDirectory, backFileHashCode, reportResultHashCode, backFile.BatchAttributes);
+                WriteAuditTrail(batchFile.BatchFilePath, outputDirectory, batchFileHashCode, reportResultHashCode, batchFile.BatchAttributes);
             }
             catch (Exception ex)
             {
