@@ -32,34 +32,34 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs
       {
         m_formatId = codec.FormatID;
         m_description = codec.FormatDescription;
-        m_extention = codec.FilenameExtension;
+        m_extension = codec.FilenameExtension;
       }
 
       internal ImageFormatInfo (Guid formatId, string description, string extension)
       {
         m_formatId = formatId;
         m_description = description;
-        m_extention = extension;
+        m_extension = extension;
       }
 
       internal Guid FormatId { get { return m_formatId; } }
       internal string Description { get { return m_description; } }
       internal string Extension
       {
-        get { return m_extention; }
-        set { m_extention = value; }
+        get { return m_extension; }
+        set { m_extension = value; }
       }
 
       /// <summary>
       /// Uses the first pattern with the leading asterisks stripped, e.g. "*.BMP;*.DIB" gives
       /// ".BMP". Null patterns give an empty string.
       /// </summary>
-      internal string GetDefaultExtention ()
+      internal string GetDefaultExtension ()
       {
-        if (null == m_extention)
+        if (null == m_extension)
           return string.Empty;
 
-        string[] extensions = m_extention.Split (new char [] { ';' });
+        string[] extensions = m_extension.Split (new char [] { ';' });
         if (0 == extensions.Length)
           return string.Empty;
 
@@ -77,7 +77,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs
           string extension = Path.GetExtension (filePath);
           if (null == extension || 0 == extension.Length)
           {
-            string defaultExtension = GetDefaultExtention ();
+            string defaultExtension = GetDefaultExtension ();
             if (null != defaultExtension)
               filePath += defaultExtension;
           }
@@ -87,7 +87,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs
 
       private Guid m_formatId;
       private string m_description;
-      private string m_extention;
+      private string m_extension;
     } 
 
     private ExportPlotDialog ()
