@@ -393,7 +393,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs
       this.m_rbAdditive.Name = "m_rbAdditive";
       this.m_rbAdditive.TabStop = true;
       this.m_rbAdditive.UseVisualStyleBackColor = true;
-      this.m_rbAdditive.CheckedChanged += new System.EventHandler(this.RadioButtonAdditive_ChckedChanged);
+      this.m_rbAdditive.CheckedChanged += new System.EventHandler(this.RadioButtonAdditive_CheckedChanged);
       // 
       // m_rbMultiplicative
       // 

@@ -283,7 +283,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs
         // directly to bring the enabled state in line with the loaded values.
         CheckBoxUseRTMatch_CheckedChanged(null, null);
         RadioButtonTrapezoidal_CheckedChanged(null, null);
-        RadioButtonAdditive_ChckedChanged(null, null);
+        RadioButtonAdditive_CheckedChanged(null, null);
         
         return true;
       }
@@ -605,7 +605,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs
       m_tbLibraryStandardDeviation.Enabled = !m_rbTrapezoidal.Checked;
     }
 
-    private void RadioButtonAdditive_ChckedChanged(object sender, EventArgs e)
+    private void RadioButtonAdditive_CheckedChanged(object sender, EventArgs e)
     {
       m_tbMaxRTPenalty.Enabled = m_rbAdditive.Checked;
     }
