@@ -140,9 +140,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs {
         /// </returns>
         [SecurityPermissionAttribute( SecurityAction.LinkDemand, UnmanagedCode = true )]
         public bool ShowDialog( IWin32Window parent ) {
-            bool bResult = false;
-            bResult = ShowCustomDialog( parent );
-            return bResult;
+            return ShowCustomDialog( parent );
         }
         /// <summary>
         /// Retrieve information about the passed batch file.

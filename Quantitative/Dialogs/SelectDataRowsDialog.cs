@@ -66,8 +66,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs {
 		/// </summary>
 		public DataView DataView {
 			get {
-				DataView view = m_gridView.DataSource as DataView;
-				return view;
+				return m_gridView.DataSource as DataView;
 			}
 		}
 		/// <summary>
@@ -105,8 +104,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs {
 			int iSelectedRow = -1;
 			for ( int index = 0; index < m_gridView.Rows.Count; ++index ) {
 				DataGridViewRow gridRow = m_gridView.Rows[index];
-				DataRowView gridView = gridRow.DataBoundItem as DataRowView;
-				DataRow gridRowItem = ( null != gridView ) ? gridView.Row : null;
+				DataRowView rowView = gridRow.DataBoundItem as DataRowView;
+				DataRow gridRowItem = ( null != rowView ) ? rowView.Row : null;
 				if ( null != gridRowItem && selectRows.ContainsKey( gridRowItem ) ) {
 					gridRow.Selected = true;
 					if ( -1 == iSelectedRow ) {
