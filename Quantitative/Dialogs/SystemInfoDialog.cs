@@ -50,8 +50,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs
                     // The form is created inside the new domain, and because Form derives from
                     // MarshalByRefObject, dlg is a proxy to it. If the cast fails, dlg stays null
                     // and nothing is shown, but the domain is still unloaded.
-                    object obj = ad.CreateInstanceAndUnwrap(typeof(SystemInfoDialog).Assembly.FullName, typeof(SystemInfoDialog).FullName);
-                    dlg = obj as SystemInfoDialog;
+                    dlg = ad.CreateInstanceAndUnwrap(typeof(SystemInfoDialog).Assembly.FullName, typeof(SystemInfoDialog).FullName) as SystemInfoDialog;
                 }
 
                 if (null != dlg)
@@ -271,12 +270,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs
                             {
                                 if (0 < ic) { writer.Write('\t'); }
 
-                                object obj = row.Cells[ic].Value;
+                                object value = row.Cells[ic].Value;
                                 // A null cell becomes an empty field, which keeps the columns
                                 // aligned.
-                                if (null != obj)
+                                if (null != value)
                                 {
-                                    writer.Write(obj.ToString());
+                                    writer.Write(value.ToString());
                                 }
                             }
                             writer.WriteLine();

@@ -32,12 +32,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs
     /// Every property stays null on an instance built this way.
     /// </summary>
     public SystemInfoItem ()
-      : this ((FileVersionInfo) null, (Assembly) null)
+      : this (null, null)
     {
     }
 
     public SystemInfoItem (FileVersionInfo fileVersionInfo)
-      : this (fileVersionInfo, (Assembly) null)
+      : this (fileVersionInfo, null)
     {
     }
 

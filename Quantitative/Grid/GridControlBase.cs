@@ -655,7 +655,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Grid
 
       // If no information available from configuration, use the caption (equivalent to colUi.HeaderTextUnclipped)
       if (null == retText)
-        retText = ((HeaderBase)header).Caption;
+        retText = header.Caption;
 
       return retText;
     }
