@@ -97,9 +97,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Grid
 			{
 				foreach (DataColumn c in table.Columns)
 				{
-					ColumnConfig d = new ColumnConfig(c.ColumnName);
-					d.SetDefault(configSectionName, _name, instrumentType);
-					_columnConfigs.Add(c.ColumnName, d);
+					ColumnConfig columnConfig = new ColumnConfig(c.ColumnName);
+					columnConfig.SetDefault(configSectionName, _name, instrumentType);
+					_columnConfigs.Add(c.ColumnName, columnConfig);
 				}
 			}
 

@@ -68,7 +68,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Grid
             SecurityPermission perm = new SecurityPermission( PermissionState.Unrestricted );
             perm.Demand();
 
-            string args = String.Format( CultureInfo.InvariantCulture, m_url, cellValue );
+            string url = String.Format( CultureInfo.InvariantCulture, m_url, cellValue );
 
             try
             {
@@ -76,7 +76,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Grid
                 Process p = new Process();
                 ProcessStartInfo startInfo = p.StartInfo;
                 startInfo.UseShellExecute = true;
-                startInfo.FileName = args;
+                startInfo.FileName = url;
                 p.Start();
                 p.Dispose();
             }
