@@ -208,8 +208,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
         {
             if (!(obj is CompoundKey)) return false;
 
-            CompoundKey ck = (CompoundKey) obj;
-            return Equals(ck);
+            return Equals((CompoundKey) obj);
         }
 
         /// <summary>

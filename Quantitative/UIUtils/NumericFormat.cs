@@ -16,8 +16,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils {
       /// Explicit implementation: reachable only through an INumericFormat reference.
       /// </summary>
       string INumericFormat.GetFormat(NumericColumnCategory category) {
-         string format = NumberFormats.GetCategoryNumberFormat(m_instrumentType, category);
-         return format;
+         return NumberFormats.GetCategoryNumberFormat(m_instrumentType, category);
       }
 
       InstrumentType m_instrumentType;

@@ -210,8 +210,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
                 dlg.nPageRanges = m_nPageRanges;
                 dlg.lpPageRanges = m_pageRanges;
 
-                int iRet = NativeMethods.PrintGraphicsDialog(ref dlg);
-                CustomDialogs.PrintGraphicsDialogResult ret = (CustomDialogs.PrintGraphicsDialogResult)iRet;
+                CustomDialogs.PrintGraphicsDialogResult ret = (CustomDialogs.PrintGraphicsDialogResult)NativeMethods.PrintGraphicsDialog(ref dlg);
 
                 // Apply is treated like OK, so the choices are saved while the caller decides what
                 // to do next; any other result leaves every setting unchanged.
