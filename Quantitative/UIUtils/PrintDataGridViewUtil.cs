@@ -423,16 +423,16 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
             Size glyphSize;
             // The glyph is measured on a screen Graphics and drawn into a bitmap first, so it
             // looks the same as the on-screen renderer.
-            using (Graphics graphics2 = m_grid.CreateGraphics())
+            using (Graphics screenGraphics = m_grid.CreateGraphics())
             {
-                glyphSize = CheckBoxRenderer.GetGlyphSize(graphics2, state);
+                glyphSize = CheckBoxRenderer.GetGlyphSize(screenGraphics, state);
             }
 
             using (Bitmap bitmap = new Bitmap(glyphSize.Width, glyphSize.Height))
             {
-                using (Graphics graphics2 = Graphics.FromImage(bitmap))
+                using (Graphics bitmapGraphics = Graphics.FromImage(bitmap))
                 {
-                    CheckBoxRenderer.DrawCheckBox(graphics2, new Point(0, 0), state);
+                    CheckBoxRenderer.DrawCheckBox(bitmapGraphics, new Point(0, 0), state);
                 }
 
                 // Centres the glyph in the cell; integer halving can move it up to one unit left

@@ -85,14 +85,14 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
             {
                 // Both paths are made full and stripped of trailing backslashes so that
                 // "C:\Batch\" and "C:\Batch" compare equal.
-                string folder1 = Path.GetFullPath(m_batchFolder);
-                string folder2 = Path.GetFullPath(m_uiState.BatchDirectory);
+                string chosenFolder = Path.GetFullPath(m_batchFolder);
+                string currentFolder = Path.GetFullPath(m_uiState.BatchDirectory);
 
-                folder1 = folder1.TrimEnd(new char[] { '\\' });
-                folder2 = folder2.TrimEnd(new char[] { '\\' });
+                chosenFolder = chosenFolder.TrimEnd(new char[] { '\\' });
+                currentFolder = currentFolder.TrimEnd(new char[] { '\\' });
 
                 // Case-insensitive: Windows folder names differ only by case name the same folder.
-                if (String.Compare(folder1, folder2, StringComparison.CurrentCultureIgnoreCase) != 0)
+                if (String.Compare(chosenFolder, currentFolder, StringComparison.CurrentCultureIgnoreCase) != 0)
                 {
                     m_uiState.ShowMessage(
                         Properties.Resources.Msg_PleaseSaveBatchInSameFolder,

@@ -229,26 +229,26 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
             // options exist. With no option lines at all they stay null, so callers of
             // GetReferences and GetImports must handle null.
             XPathNodeIterator iterator = navigator.Select("/script/reference");
-            List<string> names = new List<string>();
+            List<string> referenceNames = new List<string>();
             if (null != iterator)
             {
               while (iterator.MoveNext())
               {
-                names.Add(iterator.Current.Value);
+                referenceNames.Add(iterator.Current.Value);
               }
             }
-            file.m_references = names.ToArray();
+            file.m_references = referenceNames.ToArray();
 
-            List<string> names2 = new List<string>();
+            List<string> importNames = new List<string>();
             iterator = navigator.Select("/script/import");
             if (null != iterator)
             {
               while (iterator.MoveNext())
               {
-                names2.Add(iterator.Current.Value);
+                importNames.Add(iterator.Current.Value);
               }
             }
-            file.m_imports = names2.ToArray();
+            file.m_imports = importNames.ToArray();
           }
         }
       }

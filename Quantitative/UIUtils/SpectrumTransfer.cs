@@ -177,14 +177,14 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
 
                 for (int i = 0; i < numPeaks; ++i)
                 {
-                    IPeak peakLocal = peakList[i];
+                    IPeak sourcePeak = peakList[i];
 
                     PEAK peak;
-                    peak.x = peakLocal.CenterX;
+                    peak.x = sourcePeak.CenterX;
                     // The stored intensity is the absolute apex: peak height plus the baseline
                     // under the peak center. For example, a height of 900 over a baseline of 100
                     // stores 1000.
-                    peak.y = peakLocal.Height + peakLocal.BaselineAtCenterX;
+                    peak.y = sourcePeak.Height + sourcePeak.BaselineAtCenterX;
                     m_peaks.Add(peak);
                 }
             }

@@ -229,11 +229,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
             //to make sure all error messages can be displayed
             Dictionary<string, bool> showDictionary = new Dictionary<string, bool>();
 
-            Exception e1 = ex;
+            Exception current = ex;
 
-            while (e1 != null)
+            while (current != null)
             {
-                ExceptionItem item = new ExceptionItem(e1);
+                ExceptionItem item = new ExceptionItem(current);
                 // Same cycle guard as in FindKnownExceptions, so a self-referencing chain still
                 // ends.
                 if (exceptionList.ContainsKey(item))
@@ -243,20 +243,20 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
                 exceptionList.Add(item, true);
 
                 //exclude two kinds of message by comparing the message string, exclude duplicated messages
-                if (!(e1 is System.Reflection.TargetInvocationException)
-                    && !(e1 is UIException)
-                    && e1.Message != null
-                    && !showDictionary.ContainsKey(e1.Message))
+                if (!(current is System.Reflection.TargetInvocationException)
+                    && !(current is UIException)
+                    && current.Message != null
+                    && !showDictionary.ContainsKey(current.Message))
                 {
-                    showDictionary.Add(e1.Message, true);
+                    showDictionary.Add(current.Message, true);
                     if (0 < builder.Length)
                     {
                         builder.AppendLine();
                     }
-                    builder.Append(e1.Message);
+                    builder.Append(current.Message);
                 }
                
-                e1 = e1.InnerException;
+                current = current.InnerException;
             } // end while
 
             // A zero help id means no Help button; see ShowMessageImpl.
@@ -631,16 +631,16 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
 
             if (spectrum is IMassSpectrum)
             {
-                IFindPeaks peak;
+                IFindPeaks peakFinder;
                 // QuantSpectrum needs its own peak finder. All other mass spectra use the generic
                 // one.
                 if (spectrum is QuantSpectrum)
                 {
-                    peak = new QuantFindPeaksMS();
+                    peakFinder = new QuantFindPeaksMS();
                 }
                 else
                 {
-                    peak = new FindPeaksMS();
+                    peakFinder = new FindPeaksMS();
                 }
                 FindPeaksMSParameters param = new FindPeaksMSParameters();
                 param.PeakFilterParameters = new PSetMSPeakFilter();
@@ -653,7 +653,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
 
                 try
                 {
-                    peak.FindPeaks(spectrum, param, out peakList);
+                    peakFinder.FindPeaks(spectrum, param, out peakList);
                     // The result is stored on the spectrum as well as returned. If FindPeaks
                     // fails, the spectrum is not touched.
                     spectrum.PeakList = peakList;
