@@ -173,7 +173,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
 
       using (StringWriter writer = new StringWriter(sb, System.Globalization.CultureInfo.InvariantCulture))
       {
-        for (; !code.EndOfStream; )
+        while (!code.EndOfStream)
         {
           string line = code.ReadLine();
           // Only lines that start with "//!" or "''!" in column zero count as options; indented

@@ -397,7 +397,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.UIUtils
             }
 
             // Not reached when a non-argument exception is rethrown.
-            Trace.WriteLineIf(ts.TraceInfo, "Finish - ShowHelpTopic", CatFinish); ;
+            Trace.WriteLineIf(ts.TraceInfo, "Finish - ShowHelpTopic", CatFinish);
         }
 
         /// <summary>
