@@ -358,9 +358,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
         /// Clears calibration of the given compounds.
         /// </summary>
         /// <param name="compoundIds">An array of compoundIds whose calibration will be cleared.</param>
-        /// <param name="levleNames">An array of level names to clear in the target compound(s)</param>
+        /// <param name="levelNames">An array of level names to clear in the target compound(s)</param>
         /// <param name="levelTypes">An array of level types to clear in the target compounds(s)</param>
-        public void ClearCalibration(short[] compoundIds, string[] levleNames, string[] levelTypes)
+        public void ClearCalibration(short[] compoundIds, string[] levelNames, string[] levelTypes)
         {
             try
             {
@@ -370,7 +370,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                     this.TraceInfoMessage("Clearing calibration for compoundId " + compoundId);
                     this.State = ProcessingState.Dirty;
                     foreach (Sample sample in samples.Values)
-                        sample.ClearCalibration(compoundId, levleNames, levelTypes);
+                        sample.ClearCalibration(compoundId, levelNames, levelTypes);
                     this.TraceInfoMessage("Finished clearing calibration for compoundId " + compoundId);
                 }
                 CleanUpTuneCheckSamples(true);
@@ -438,16 +438,16 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
         /// </summary>
         private static void ValidateISTDDependents(short[] compoundIds, short compoundId, Sample sample)
         {
-            Compound targetCompund = sample.GetCompound(compoundId);
-            if (targetCompund.HasISTD())
+            Compound targetCompound = sample.GetCompound(compoundId);
+            if (targetCompound.HasISTD())
             {
-                Compound istdCompund = targetCompund.GetISTD();
-                foreach (Compound dependent in istdCompund.Dependents)
+                Compound istdCompound = targetCompound.GetISTD();
+                foreach (Compound dependent in istdCompound.Dependents)
                 {
-                    short istdCompundId = dependent.CompoundID;
-                    string cpdName = sample.GetCompound(istdCompundId).CompoundRow.CompoundName;
-                    if (Array.IndexOf(compoundIds, istdCompundId) < 0 &&
-                        istdCompundId != compoundId)
+                    short dependentId = dependent.CompoundID;
+                    string cpdName = sample.GetCompound(dependentId).CompoundRow.CompoundName;
+                    if (Array.IndexOf(compoundIds, dependentId) < 0 &&
+                        dependentId != compoundId)
                     {
                         throw new ApplicationCommandException(Properties.Resources.Msg_ISTDDependentNotSelectedForRemoveCalibration);
                     }
@@ -1639,8 +1639,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
             //QLUE/Analyze initial reporting is 3 times the sample count 
             //due to pre-FC-phase 1 implementation which includes
             //integrate, quantitate, calibrate featuring all sample analysis;
-            int _analysisSteps = 3 * samples.Count;
-            BatchAnalysisContext.NotifyAnalysisStart(_analysisSteps);
+            BatchAnalysisContext.NotifyAnalysisStart(3 * samples.Count);
         }
 
         /// <summary>
@@ -1648,14 +1647,12 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
         /// </summary>
         private void NotifyCalibrationStart()
         {
-            int _analysisSteps = samples.Count;
-            BatchAnalysisContext.NotifyAnalysisStart(_analysisSteps);
+            BatchAnalysisContext.NotifyAnalysisStart(samples.Count);
         }
 
         private void NotifyQuantitationStart()
         {
-            int _analysisSteps = samples.Count;
-            BatchAnalysisContext.NotifyAnalysisStart(_analysisSteps);
+            BatchAnalysisContext.NotifyAnalysisStart(samples.Count);
         }
 
         /// <summary>
@@ -1723,8 +1720,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
         {
             State = ProcessingState.Dirty;
 
-            Sample[] depenents = GetDependentSamples(sender as CalibrationSample);
-            foreach (Sample dependentSample in depenents)
+            Sample[] dependents = GetDependentSamples(sender as CalibrationSample);
+            foreach (Sample dependentSample in dependents)
                 dependentSample.InvalidateCompoundResults();
         }
 
