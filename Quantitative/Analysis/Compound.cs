@@ -139,7 +139,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
         }
         private Boolean IgnorePeakNotFoundException_(TargetCompoundRow compoundRow, ApplicationException e, Boolean manuallyIntegrated)
         {
-            return scriptableCompound._IgnorePeakNotFoundException(compoundRow, (ApplicationException)e, manuallyIntegrated);
+            return scriptableCompound._IgnorePeakNotFoundException(compoundRow, e, manuallyIntegrated);
         }
 
         internal Compound(Sample sample, TargetCompoundRow compoundRow) : this()
@@ -543,8 +543,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
             }
             else if (!IsReadyForQuantitation())
             {
-                string msg = "Compound not ready for quantitation";
-                Trace.WriteLineIf(ts.TraceError, msg, CatError);
+                Trace.WriteLineIf(ts.TraceError, "Compound not ready for quantitation", CatError);
                 throw new ApplicationCommandException(Resources.Msg_NotReadyForQuantitation);
 
             }
@@ -1317,7 +1316,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                         // Always set ISTDResponseRatio, even when ds file version does not have isotopic dilution params
                         else
                         {
-                            peakRow.ISTDResponseRatio = responseRatio; ;
+                            peakRow.ISTDResponseRatio = responseRatio;
                         }
                     }
 
@@ -1369,7 +1368,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                 }
             }
 
-            Double avgBlankResp = (aggCount > 0) ? (aggSum / (Double)aggCount) : 0.0;
+            Double avgBlankResp = (aggCount > 0) ? (aggSum / aggCount) : 0.0;
 
             // store this against the target compound row for each sample of this compound
             foreach (Sample sample in batch.GetSamples())
@@ -1384,8 +1383,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
 
         private void QuantifierManualIntegrationChangedEventHandler(object sender, EventArgs args)
         {
-            var peak = sender as QuantifierIon;
-            if (peak != null)
+            var quantifier = sender as QuantifierIon;
+            if (quantifier != null)
             {
                 try
                 {
@@ -1406,8 +1405,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
         }
         private void QualifierManualIntegrationChangedEventHandler(object sender, EventArgs args)
         {
-            var peak = sender as QualifierIon;
-            if (peak != null)
+            var qualifier = sender as QualifierIon;
+            if (qualifier != null)
             {
                 try
                 {
@@ -1429,8 +1428,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
 
         private void QuantifierManualIntegrationClearedEventHandler(object sender, EventArgs args)
         {
-            var peak = sender as QuantifierIon;
-            if (peak != null)
+            var quantifier = sender as QuantifierIon;
+            if (quantifier != null)
             {
                 try
                 {
@@ -1451,8 +1450,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
         }
         private void QualifierManualIntegrationClearedEventHandler(object sender, EventArgs args)
         {
-            var peak = sender as QualifierIon;
-            if (peak != null)
+            var qualifier = sender as QualifierIon;
+            if (qualifier != null)
             {
                 try
                 {
