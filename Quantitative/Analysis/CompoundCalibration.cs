@@ -401,14 +401,13 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
 
             Batch batch = sample.Batch;
             BatchDataSet batchDataSet = batch.DataSet;
-            QuantitationDataSet.PeakRow qualRow = zeroStandardCompound.Quantifier.PeakRow;
+            QuantitationDataSet.PeakRow quantPeakRow = zeroStandardCompound.Quantifier.PeakRow;
             string calibrationSTDPathName = zeroStandardCompound.Sample.DataAccess.SampleDataPath;
 
             bool foundTargetPeak = false;
-            if (qualRow != null && !qualRow.IsTargetResponseNull())
+            if (quantPeakRow != null && !quantPeakRow.IsTargetResponseNull())
             {
                 foundTargetPeak = true;
-                double levelResponse = qualRow.TargetResponse;
             }
 
             // Save the acquisition date/time
@@ -438,7 +437,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                 calibrationRow.LevelID = levelId;
                 calibrationRow.CalibrationType = CalibrationType.StandardAddition.ToString();
                 calibrationRow.LevelName = levelName;
-                calibrationRow.LevelResponse = qualRow.TargetResponse;
+                calibrationRow.LevelResponse = quantPeakRow.TargetResponse;
                 // Standard addition places the unspiked sample at concentration zero as the first
                 // point of the curve.
                 calibrationRow.LevelConcentration = CalLevelStd0;  // concentration value is zero for standard addition
@@ -448,7 +447,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                 calibrationRow.CalibrationSTDAcquisitionDateTime = calibrationSTDAcquisitionDateTime;
                 // A standard addition zero level has concentration zero, so its response factor is
                 // infinite by definition and is left out of the average response factor.
-                calibrationRow.LevelResponseFactor = (qualRow.TargetResponse > 0) ? Double.PositiveInfinity : Double.NegativeInfinity;
+                calibrationRow.LevelResponseFactor = (quantPeakRow.TargetResponse > 0) ? Double.PositiveInfinity : Double.NegativeInfinity;
                 calibrationRow.LevelLastUpdateTime = System.DateTime.Now;
                 batchDataSet.Calibration.AddCalibrationRow(calibrationRow);
             }
@@ -541,11 +540,11 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                 // Calibration RSD
                 if (levelStats.EnabledReplicateCount > 1)
                 {
-                    string levelType1 = CalibrationType.Calibration.ToString();
-                    string levelType2 = CalibrationType.StandardAddition.ToString();
+                    string calibrationType = CalibrationType.Calibration.ToString();
+                    string standardAdditionType = CalibrationType.StandardAddition.ToString();
                     foreach (QuantitationDataSet.CalibrationRow calRow in calRowsInLevel)
                     {
-                        if ((calRow.CalibrationType == levelType1 || calRow.CalibrationType == levelType2) && calRow.LevelEnable)
+                        if ((calRow.CalibrationType == calibrationType || calRow.CalibrationType == standardAdditionType) && calRow.LevelEnable)
                         {
                             // RSD in percent is 100 * standard deviation / mean, for example 100 *
                             // 5 / 200 = 2.5; a zero mean response gives infinity or NaN.
