@@ -28,7 +28,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
         {
             // A script implementation registered with the component manager takes over all four
             // hooks; without one, the empty hook methods on this instance are used.
-            this.scriptableQualifier = (sQualifierScript != null) ? sQualifierScript : (IScriptableQualifierIon)this;
+            this.scriptableQualifier = (sQualifierScript != null) ? sQualifierScript : this;
         }
 
         /// <summary>
@@ -111,12 +111,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
         /// <param name="peakId">The peak ID of the compound selected.</param>
         public void SelectPeak(short peakId)
         {
-            QuantitationDataSet.TargetCompoundRow primaryPeak = Compound.CompoundRow;
-
             // The peak is looked up by the qualifier row's own batch, sample, compound and
             // qualifier IDs plus the given peak ID; an unknown peak ID throws instead of clearing
             // the selection.
-            QuantitationDataSet.PeakQualifierRow pqRow = ((QuantitationDataSet)DataSet).PeakQualifier.FindByBatchIDSampleIDCompoundIDQualifierIDPeakID(targetQualifierRow.BatchID, targetQualifierRow.SampleID, targetQualifierRow.CompoundID, targetQualifierRow.QualifierID, peakId);
+            QuantitationDataSet.PeakQualifierRow pqRow = DataSet.PeakQualifier.FindByBatchIDSampleIDCompoundIDQualifierIDPeakID(targetQualifierRow.BatchID, targetQualifierRow.SampleID, targetQualifierRow.CompoundID, targetQualifierRow.QualifierID, peakId);
             if (pqRow != null)
             {
                 UpdateOnManualPeakSelection(pqRow.IntegrationStartTime, pqRow.BaselineStart, pqRow.IntegrationEndTime, pqRow.BaselineEnd);
@@ -159,7 +157,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                 {
                     // The qualifier peak is matched to the compound's primary hit peak ID, so this
                     // row follows whichever compound peak is selected.
-                    pqRow = ((QuantitationDataSet)DataSet).PeakQualifier.FindByBatchIDSampleIDCompoundIDQualifierIDPeakID(compoundRow.BatchID, compoundRow.SampleID, compoundRow.CompoundID, targetQualifierRow.QualifierID, compoundRow.PrimaryHitPeakID);
+                    pqRow = DataSet.PeakQualifier.FindByBatchIDSampleIDCompoundIDQualifierIDPeakID(compoundRow.BatchID, compoundRow.SampleID, compoundRow.CompoundID, targetQualifierRow.QualifierID, compoundRow.PrimaryHitPeakID);
                     if (pqRow != null)
                     {
                         TraceInfoMessage("Found Peak Qualifier Row:");
@@ -267,7 +265,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
             // The row comes from the current primary hit peak and may be null.
             QuantitationDataSet.PeakQualifierRow pqRow = PeakQualifierRow;
             if (pqRow != null)
-                ((QuantitationDataSet)DataSet).PeakQualifier.RemovePeakQualifierRow(pqRow);
+                DataSet.PeakQualifier.RemovePeakQualifierRow(pqRow);
         }
 
         public static bool IsValidManuallyIntegratedPeak(QuantitationDataSet.PeakQualifierRow peakQualifierRow)

@@ -115,7 +115,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
       public void SelectPeak(Int16 peakId)
       {
          QuantitationDataSet.TargetCompoundRow compoundRow = this.Compound.CompoundRow;
-         QuantitationDataSet.PeakRow peakRow = ((QuantitationDataSet)DataSet).Peak.FindByBatchIDSampleIDCompoundIDPeakID(
+         QuantitationDataSet.PeakRow peakRow = DataSet.Peak.FindByBatchIDSampleIDCompoundIDPeakID(
             compoundRow.BatchID, compoundRow.SampleID, compoundRow.CompoundID, peakId);
          if (peakRow != null)
          {
@@ -137,7 +137,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
       {
          get
          {
-            return ((QuantitationDataSet)DataSet).FindPrimaryPeak(this.Compound.CompoundRow);
+            return DataSet.FindPrimaryPeak(this.Compound.CompoundRow);
          }
       }
 
@@ -433,7 +433,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
 
       protected override void ClearManualIntegrationImpl()
       {
-         ((QuantitationDataSet)DataSet).Peak.RemovePeakRow(PeakRow);
+         DataSet.Peak.RemovePeakRow(PeakRow);
       }
 
       private static bool IsValidManuallyIntegratedPeak(QuantitationDataSet.PeakRow peakRow)
@@ -553,7 +553,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
          }
          else
          {
-            IFXArrayStore store = ((IFXData)spectrum).XYStore as IFXArrayStore;
+            IFXArrayStore store = spectrum.XYStore as IFXArrayStore;
             mzValuesTarget = store.GetXArray();
             abundances = store.GetYArray();
          }

@@ -168,7 +168,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                     {
                         string filePath = DataItemNavigator.GetFullSampleDataPath(DataSet, sampleRow);
                         dataAccess = MSDataAccess.OpenSampleData(
-                            (QuantitationDataSet)DataSet, this.Batch.BatchID, this.SampleID, filePath);
+                            DataSet, this.Batch.BatchID, this.SampleID, filePath);
 
                         // The recursive DataAccess read finds the field already set and open, so
                         // it returns the new handle instead of opening the file a second time.
