@@ -30,10 +30,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                 // a curve fit.
                 if (compound.Quantifier.ManuallyIntegrated)
                 {
-                    Agilent.MassSpectrometry.DataAnalysis.Quantitative.QuantitationDataSet.PeakRow PR = compound.Quantifier.PeakRow;
-                    if (PR != null && PR.Area == 0)
+                    Agilent.MassSpectrometry.DataAnalysis.Quantitative.QuantitationDataSet.PeakRow peakRow = compound.Quantifier.PeakRow;
+                    if (peakRow != null && peakRow.Area == 0)
                     {
-                        PR.CalculatedConcentration = 0;
+                        peakRow.CalculatedConcentration = 0;
                         return;
                     }
                 }
@@ -200,11 +200,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
         private void RunQuantEngine(Compound compound, bool bComputeConcentration)
         {
             bool quantDone = false;
-            object dataSetLock = this.batchDataSet.LockObject;
             // Everything below runs under the data set's lock, so the temporary batch row and
             // compound copies are never seen half-built by another quantitation on the same data
             // set.
-            lock (dataSetLock)
+            lock (this.batchDataSet.LockObject)
             {
             QuantitationDataSet.TargetCompoundRow compoundRow = compound.CompoundRow;
             if (bComputeConcentration)
@@ -375,8 +374,8 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
             QuantitationDataSet.BatchRow dummySampleRow = this.batchDataSet.Batch.NewBatchRow();
             // The -1 keys are the same ones CopyCompound passes to CopyCompoundRow for the working
             // copies.
-            dummySampleRow.BatchID = (short)-1;
-            dummySampleRow.SampleID = (short)-1;
+            dummySampleRow.BatchID = -1;
+            dummySampleRow.SampleID = -1;
             this.batchDataSet.Batch.AddBatchRow(dummySampleRow);
             // The edit is left open and is ended in DeleteWorkingCopies just before the row is
             // removed.
@@ -395,10 +394,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
             
             // Copy compound row and peak qualifier, target qualifier & calibration rows from
             // the calibration reference sample into the new copy
-            QuantitationDataSet.TargetCompoundRow newCompoundRow =
-                this.batchDataSet.CopyCompoundRow(compoundRow, calRefCompoundRow, -1, -1, compoundRow.CompoundID);
-
-            return newCompoundRow;
+            return this.batchDataSet.CopyCompoundRow(compoundRow, calRefCompoundRow, -1, -1, compoundRow.CompoundID);
         }
 
         /// <summary>
@@ -535,7 +531,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
             Quantitative.IIntegrator integrator = IntegratorFactory.GetIntegrator(compoundRow);
             IChromPeakList peakList = integrator.FindPeaks(chrom);
             
-            quantEngine.AddPeaks((IPeakList)peakList, compoundRow.AreaCorrectionMZ);
+            quantEngine.AddPeaks(peakList, compoundRow.AreaCorrectionMZ);
         }
 
         /// <summary>
