@@ -653,8 +653,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
             }
             if (!IsReadyForQuantitation())
             {
-                string errMsg = "Sample not ready for quantitation";
-                Trace.WriteLineIf(ts.TraceError, errMsg, CatError);
+                Trace.WriteLineIf(ts.TraceError, "Sample not ready for quantitation", CatError);
                 throw new ApplicationCommandException(Properties.Resources.Msg_NotReadyForQuantitation);
             }
         }
@@ -849,8 +848,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                 int result = xSampleRow.IsAcqDateTimeNull().CompareTo(ySampleRow.IsAcqDateTimeNull());
                 if (!xSampleRow.IsAcqDateTimeNull() && !ySampleRow.IsAcqDateTimeNull())
                 {
-                    DateTime xTime = xSampleRow.AcqDateTime;
-                    result = xTime.CompareTo(ySampleRow.AcqDateTime);
+                    result = xSampleRow.AcqDateTime.CompareTo(ySampleRow.AcqDateTime);
                 }
                 return result;
             }
