@@ -168,7 +168,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                     {
                         string filePath = DataItemNavigator.GetFullSampleDataPath(DataSet, sampleRow);
                         dataAccess = MSDataAccess.OpenSampleData(
-                            (QuantitationDataSet)DataSet, this.Batch.BatchID, this.SampleID, filePath);
+                            DataSet, this.Batch.BatchID, this.SampleID, filePath);
 
                         // The recursive DataAccess read finds the field already set and open, so
                         // it returns the new handle instead of opening the file a second time.
@@ -653,8 +653,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
             }
             if (!IsReadyForQuantitation())
             {
-                string errMsg = "Sample not ready for quantitation";
-                Trace.WriteLineIf(ts.TraceError, errMsg, CatError);
+                Trace.WriteLineIf(ts.TraceError, "Sample not ready for quantitation", CatError);
                 throw new ApplicationCommandException(Properties.Resources.Msg_NotReadyForQuantitation);
             }
         }
@@ -849,8 +848,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                 int result = xSampleRow.IsAcqDateTimeNull().CompareTo(ySampleRow.IsAcqDateTimeNull());
                 if (!xSampleRow.IsAcqDateTimeNull() && !ySampleRow.IsAcqDateTimeNull())
                 {
-                    DateTime xTime = xSampleRow.AcqDateTime;
-                    result = xTime.CompareTo(ySampleRow.AcqDateTime);
+                    result = xSampleRow.AcqDateTime.CompareTo(ySampleRow.AcqDateTime);
                 }
                 return result;
             }
