@@ -1218,8 +1218,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
             if (this.IsISTD)
             {
                 List<Compound> deps = new List<Compound>();
-                var cmpdDataTable = DataSet.TargetCompound;
-                TargetCompoundRow[] targetCompoundRows = (TargetCompoundRow[]) cmpdDataTable.Select("BatchID=" + CompoundRow.BatchID + " AND SampleID=" + CompoundRow.SampleID + " AND ISTDFlag=FALSE AND ISTDCompoundID=" + this.CompoundID);
+                TargetCompoundRow[] targetCompoundRows = (TargetCompoundRow[]) DataSet.TargetCompound.Select("BatchID=" + CompoundRow.BatchID + " AND SampleID=" + CompoundRow.SampleID + " AND ISTDFlag=FALSE AND ISTDCompoundID=" + this.CompoundID);
                 foreach (TargetCompoundRow cr in targetCompoundRows)
                 {
                     deps.Add(this.Sample.GetCompound(cr.CompoundID));
@@ -1260,8 +1259,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
             if (HasISTD())
             {
                 var istdConcentration = GetISTD().compoundRow.ISTDConcentration;
-                var corrected = CompoundCalibration.GetCorrectedISTDConcentration(this, istdConcentration);
-                compoundRow.ISTDConcentration = corrected;
+                compoundRow.ISTDConcentration = CompoundCalibration.GetCorrectedISTDConcentration(this, istdConcentration);
             }
         }
 

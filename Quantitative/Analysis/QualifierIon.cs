@@ -272,10 +272,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
         {
             // A peak counts as manually integrated only when the flag is set and all four
             // integration and baseline bounds are present.
-            bool valid = peakQualifierRow != null && !peakQualifierRow.IsManuallyIntegratedNull() && peakQualifierRow.ManuallyIntegrated
-                         && !peakQualifierRow.IsIntegrationStartTimeNull() && !peakQualifierRow.IsIntegrationEndTimeNull()
-                         && !peakQualifierRow.IsBaselineStartNull() && !peakQualifierRow.IsBaselineEndNull();
-            return valid;
+            return peakQualifierRow != null && !peakQualifierRow.IsManuallyIntegratedNull() && peakQualifierRow.ManuallyIntegrated
+                   && !peakQualifierRow.IsIntegrationStartTimeNull() && !peakQualifierRow.IsIntegrationEndTimeNull()
+                   && !peakQualifierRow.IsBaselineStartNull() && !peakQualifierRow.IsBaselineEndNull();
         }
 
         internal override void UpdatePeakAttributes()
