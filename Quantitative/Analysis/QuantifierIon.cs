@@ -208,10 +208,9 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Analysis
                if (chromPeak.StartX <= retentionTime && retentionTime <= chromPeak.EndX)
                {
                   found = true;
-                  IPeak peak = chromPeak;
                   // Integrating from the peak centre to itself gives a zero-width peak. That is
                   // what leaves this ion with no response.
-                  ManualIntegrate(peak.CenterX, peak.Height, peak.CenterX, peak.Height);
+                  ManualIntegrate(chromPeak.CenterX, chromPeak.Height, chromPeak.CenterX, chromPeak.Height);
                   // Read the primary peak row again after manual integration, so the edits below
                   // go to the row that is current now.
                   peakRow = PeakRow;
