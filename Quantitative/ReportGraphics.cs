@@ -515,10 +515,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
             try
             {
                 // Without the compound row (a failed move), only the error text is drawn.
-                double? rtMin = null, rtMax = null;
+                double? mzMin = null, mzMax = null;
                 if (tcr != null)
                 {
-                    ChromSpecData.SpecData.GetFitToPeakMZRange(tcr, out rtMin, out rtMax);
+                    ChromSpecData.SpecData.GetFitToPeakMZRange(tcr, out mzMin, out mzMax);
                 }
                 // The selected m/z stays 0 unless it is set and the scan type is one of the listed
                 // types. Other scan types draw with 0.
@@ -542,7 +542,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative
                 PlotRange? rangeX = tcr == null || tcr.IsCompoundNameNull() ? default(PlotRange?) : parameters.GetSpectrumRangeX(tcr.CompoundName);
                 // Missing fit-to-peak m/z limits are passed as 0.
                 m_chromSpec.DrawSpectrumTo(spectrum, selectedMZ,
-                    rtMin.HasValue ? rtMin.Value : 0, rtMax.HasValue ? rtMax.Value : 0,
+                    mzMin.HasValue ? mzMin.Value : 0, mzMax.HasValue ? mzMax.Value : 0,
                     metafile.Graphics, metafile.Bounds, error, refLibPath, casNumber, compoundName, rangeX);
             }
             finally
