@@ -142,8 +142,7 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Grid
         {
           // An unknown style name is logged and the default header style is kept. Any other
           // exception is rethrown.
-          HeaderStyle styleType = (HeaderStyle)Enum.Parse(typeof(HeaderStyle), styleName);
-          DisplayLayout.Override.HeaderStyle = styleType;
+          DisplayLayout.Override.HeaderStyle = (HeaderStyle)Enum.Parse(typeof(HeaderStyle), styleName);
         }
         catch (ArgumentException ex)
         {
@@ -248,10 +247,10 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Grid
         return;
       UltraGridCell cell = Selected.Cells[0];
 
-      IDataObject iObject = Clipboard.GetDataObject();
-      if (null == iObject)
+      IDataObject clipboardData = Clipboard.GetDataObject();
+      if (null == clipboardData)
         return;
-      GridDataObject gridData = (null != iObject) ? iObject.GetData(typeof(GridDataObject)) as GridDataObject : null;
+      GridDataObject gridData = (null != clipboardData) ? clipboardData.GetData(typeof(GridDataObject)) as GridDataObject : null;
       if (null == gridData)
         return;
       // Only a clipboard holding exactly one value is pasted. Multi-value data, null, or a value
