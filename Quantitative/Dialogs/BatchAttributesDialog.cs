@@ -107,13 +107,13 @@ namespace Agilent.MassSpectrometry.DataAnalysis.Quantitative.Dialogs {
 				// Built from the instrument type of the value passed in, and returned for later
 				// calls on this converter instance with the same instrument type. The attributes
 				// filter is not applied.
-				if ( null == m_properties || m_instrument != ( (_Attributes)value ).InstrumentType ) {
+				// Throws InvalidCastException if the value is not an _Attributes.
+				_Attributes attrs = (_Attributes)value;
+				if ( null == m_properties || m_instrument != attrs.InstrumentType ) {
 					m_properties = new PropertyDescriptorCollection( new PropertyDescriptor[0] );
 					// Properties come from BatchAttributes itself, since the wrapper exposes none
 					// of them publicly.
 					PropertyDescriptorCollection props = TypeDescriptor.GetProperties( typeof( BatchAttributes ) );
-					// Throws InvalidCastException if the value is not an _Attributes.
-					_Attributes attrs = (_Attributes)value;
 					m_instrument = attrs.InstrumentType;
 					foreach ( PropertyDescriptor property in props ) {
 						m_properties.Add( new _BatchPropertyDescriptor( attrs.InstrumentType, property ) );
